@@ -107,6 +107,43 @@ namespace GARSATEC
             }
             return s;
         }
+        /// <summary>
+        /// Reads the station number from COMSN and the ";KEY=VALUE" presets that TOANY appends
+        /// into the per-PLC tables. A name such as "X+0-7+0-7" is kept as "X" and "0-7+0-7"; an
+        /// area without a name takes its letter and "0-10+.+0-F" (word, dot, hex bit).
+        /// </summary>
+        public void Translate(int pid, string TXT)
+        {
+            byte sn;
+            if (byte.TryParse(COMSN, out sn)) SN[pid] = sn;
+            XBNAME[pid, 0] = "X"; YBNAME[pid, 0] = "Y"; MBNAME[pid, 0] = "M"; DBNAME[pid, 0] = "D";
+            XBNAME[pid, 1] = YBNAME[pid, 1] = MBNAME[pid, 1] = DBNAME[pid, 1] = "0-10+.+0-F";
+            foreach (string F in TXT.Split(';'))
+            {
+                string[] KV = F.Split('=');
+                if (KV.Length != 2) continue;
+                string V = KV[1].Trim();
+                bool B = V.ToUpper() == "TRUE";
+                int N;
+                int.TryParse(V, out N);
+                switch (KV[0].Trim())
+                {
+                    case "DWLargeEnd": IS_DW_MAXEND[pid] = B; break;
+                    case "DBLargeEnd": IS_DB_MAXEND[pid] = B; break;
+                    case "ISDIRECTADDR": ISDIRECTADDR[pid] = B; break;
+                    case "IS02MOD": IS02MOD[pid] = B; break;
+                    case "XOFFSET": XOFFSET[pid].Add(new int[] { N }); break;
+                    case "YOFFSET": YOFFSET[pid].Add(new int[] { N }); break;
+                    case "MOFFSET": MOFFSET[pid].Add(new int[] { N }); break;
+                    case "DOFFSET": DOFFSET[pid].Add(new int[] { N }); break;
+                    case "XBNAME": XBNAME[pid, 0] = V.Split('+')[0]; XBNAME[pid, 1] = V.Substring(V.IndexOf('+') + 1); break;
+                    case "YBNAME": YBNAME[pid, 0] = V.Split('+')[0]; YBNAME[pid, 1] = V.Substring(V.IndexOf('+') + 1); break;
+                    case "MBNAME": MBNAME[pid, 0] = V.Split('+')[0]; MBNAME[pid, 1] = V.Substring(V.IndexOf('+') + 1); break;
+                    case "DBNAME": DBNAME[pid, 0] = V.Split('+')[0]; DBNAME[pid, 1] = V.Substring(V.IndexOf('+') + 1); break;
+                    case "OUTTIME": OUTTIM[pid] = N; break;
+                }
+            }
+        }
         #region 串口参数
         /// <summary>
         /// The String MOD
@@ -134,7 +171,6 @@ namespace GARSATEC
         PANASONIC_COM PNC; 
         ALL_MODBUS MRTU;
         SIEMENS_S7_COM S7;
-        MC_QNA_3E_COM MC;
         OMRON_FINS_TCP_COM FINS;
         KEYENCE_HOSTLINK_COM KE;
         OMRON_HOSTLINK_COM OHL;
@@ -200,7 +236,6 @@ namespace GARSATEC
             PNC = new PANASONIC_COM(pid, this);
             MRTU = new ALL_MODBUS(pid, this);
             S7 = new SIEMENS_S7_COM(pid, this);
-            MC = new MC_QNA_3E_COM(pid, this);
             KE = new KEYENCE_HOSTLINK_COM(pid, this);
             FINS = new OMRON_FINS_TCP_COM(pid, this);
             OHL = new OMRON_HOSTLINK_COM(pid, this);

@@ -91,7 +91,7 @@ namespace GARSATEC
             string startAddrPre = addrstr_arr[0].Length > 0 ? addrstr_arr[0].Substring(0, 1) : "";
             int bit;
             int temp;
-            uint temp1;
+            int temp1;
             try
             {
                 if (IsBit == true)

@@ -11,7 +11,7 @@ namespace GARSATEC
         /// address, count or value) and sends it through MC. An unrecognised command or a failure
         /// returns "Rnull" if the command starts with G, otherwise "Wnull".
         /// </summary>
-        public byte[] TXD(MC_QNA_3E_COM MC, COM C, byte[] TxData)
+        public byte[] TXD(MITSUBISHI_Q_MC_QNA_3E_COM MC, COM C, byte[] TxData)
         {
             string[] TxTXT = System.Text.Encoding.Default.GetString(TxData).Split(',');
             try

@@ -159,7 +159,7 @@ namespace GARSATEC
             }
             catch (Exception ex)
             {
-                系统错误.ADD("发送数据错误:MITSUBISHI_FX_MC_QNA_3E_COM=" + System.Text.Encoding.Default.GetString(TxData));
+                new PClass().WErrTxt("发送数据错误:MITSUBISHI_FX_MC_QNA_3E_COM=" + System.Text.Encoding.Default.GetString(TxData));
             }
 
             // This is reached for other than four fields, a first field starting with neither GET
@@ -327,7 +327,7 @@ namespace GARSATEC
             }
             catch (Exception ex)
             {
-                系统错误.ADD("发送数据错误:MITSUBISHI_FX_MC_QNA_1E_COM=" + System.Text.Encoding.Default.GetString(TxData));
+                new PClass().WErrTxt("发送数据错误:MITSUBISHI_FX_MC_QNA_1E_COM=" + System.Text.Encoding.Default.GetString(TxData));
             }
 
             return System.Text.Encoding.Default.GetBytes(RW[0].Substring(0, 1) == "G" ? "Rnull" : "Wnull");
@@ -378,7 +378,7 @@ namespace GARSATEC
             }
             catch (Exception ex)
             {
-                系统错误.ADD("发送数据错误:FX_SERIAL=" + System.Text.Encoding.Default.GetString(TxData));
+                new PClass().WErrTxt("发送数据错误:FX_SERIAL=" + System.Text.Encoding.Default.GetString(TxData));
             }
             
             return System.Text.Encoding.Default.GetBytes(RW[0].Substring(0, 1) == "G" ? "Rnull" : "Wnull");

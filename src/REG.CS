@@ -504,7 +504,7 @@ namespace GARSATEC
                     return "";
                 }
             }
-            catch (Exception) { 系统错误.ADD("GET_String(" + pid + "," + ADDR + "," + len + "," + TYPE + ")"); }
+            catch (Exception) { new PClass().WErrTxt("GET_String(" + pid + "," + ADDR + "," + len + "," + TYPE + ")"); }
             return "";
         }
         public static string GET_SIEMENS_STRING(int pid, string ADDR, int len) { return GET_SIEMENS_STRING(pid, ADDR, len, "SIEMENS_String"); }
@@ -612,7 +612,7 @@ namespace GARSATEC
                     }
                 }
             }
-            catch (Exception) { 系统错误.ADD("GET_SIEMENS_String(" + pid + "," + ADDR + "," + len + "," + TYPE + ")"); }
+            catch (Exception) { new PClass().WErrTxt("GET_SIEMENS_String(" + pid + "," + ADDR + "," + len + "," + TYPE + ")"); }
             return "";
         }
         public static uint GET_VAL(int i, string ADDR, string TYPE)

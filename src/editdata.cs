@@ -23,7 +23,7 @@ namespace GARSATEC
         {
             try
             {
-                string kv = new FILE().GET_RELEASE_DIR() + "\\DATA\\文本.xls";
+                string kv = new FILE().GETRELEASEDIR() + "\\DATA\\文本.xls";
                 string kvD = Path.GetDirectoryName(kv);
                 // An empty directory name is skipped, since CreateDirectory rejects it.
                 if (!Directory.Exists(kvD) && kvD.Length > 0)
@@ -67,7 +67,7 @@ namespace GARSATEC
             {
                 new Process()
                 {
-                    StartInfo = { FileName = new FILE().GET_RELEASE_DIR() }
+                    StartInfo = { FileName = new FILE().GETRELEASEDIR() }
                 }.Start();
 
             }
@@ -88,7 +88,7 @@ namespace GARSATEC
         {
             try
             {
-                string kv = new FILE().GET_RELEASE_DIR() + "\\DATA\\VAR.xls";
+                string kv = new FILE().GETRELEASEDIR() + "\\DATA\\VAR.xls";
                 string kvD = Path.GetDirectoryName(kv);
                 if (!Directory.Exists(kvD) && kvD.Length > 0)
                 {
