@@ -106,6 +106,7 @@ namespace GARSATEC
             ADDCTR(PClass.CTRL);  //加载所有画面
 
             new PControl().WFindControl(PClass.CTRL, UE); // 扫描所有控件的元素
+            jumpbit[0] = 心跳位; //心跳位由定时器在PLC 0上取反
             ToolTipTouttime.Elapsed += new ElapsedEventHandler(touttime); //启动定时器
             ToolTipTouttime.Enabled = true; //开启定时器
             new LICENSE(); //显示是什么密码功能

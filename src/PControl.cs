@@ -295,6 +295,12 @@ namespace GARSATEC
         {
             try
             {
+                // Each registered control is read by its own refresh; reading through REG also
+                // puts its address on the poll list.
+                if (CTRL_Type == "数据显示器" || CTRL_Type == "字符显示器") new PControl().RH_TBOX_CTR((数据显示器)CTR, ((数据显示器)CTR).数据类型.ToString());
+                if (CTRL_Type == "标签" || CTRL_Type == "标签字符显示器") new PControl().RH_LABOX_CTR((标签)CTR, ((标签)CTR).数据类型.ToString());
+                if (CTRL_Type == "按钮" || CTRL_Type == "按钮互锁") new PControl().RH_BUT_CTR((按钮)CTR);
+                if (CTRL_Type == "图片") new PControl().RH_IMG_CTR((图片)CTR);
             }
             catch (Exception) { new PClass().WErrTxt("READ_DAT"); }
         }
