@@ -14,4 +14,5 @@ def block():
 
 port = int(sys.argv[1]) if len(sys.argv) > 1 else 5020
 store = ModbusSlaveContext(di=block(), co=block(), hr=block(), ir=block(), zero_mode=True)
-StartTcpServer(context=ModbusServerContext(slaves=store, single=True), address=("127.0.0.1", port))
+StartTcpServer(context=ModbusServerContext(slaves=store, single=True), address=("127.0.0.1", port),
+               allow_reuse_address=True)

@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using GARSATEC.Example;
+using Xunit;
 
 namespace GARSATEC.Tests
 {
@@ -14,6 +16,7 @@ namespace GARSATEC.Tests
     /// </summary>
     public static class HMI
     {
+        static readonly List<Process> stubs = new List<Process>();
         public const int MODBUS = 5020;
         static 主窗体 form;
         static readonly object started = new object();
@@ -26,7 +29,7 @@ namespace GARSATEC.Tests
                 {
                     if (form == null)
                     {
-                        Stub("modbus_plc.py", MODBUS);
+                        Stubs();
                         var shown = new ManualResetEvent(false);
                         var ui = new Thread(() =>
                         {
@@ -46,15 +49,23 @@ namespace GARSATEC.Tests
             }
         }
 
-        /// <summary>Starts stubs/NAME on 127.0.0.1:port unless something listens there already.</summary>
-        public static void Stub(string name, int port, params string[] args)
+        /// <summary>
+        /// Starts the stand-ins that example/start.sh starts, each line "/usr/bin/python3 stubs/NAME PORT …",
+        /// unless something listens on that port already.
+        /// </summary>
+        static void Stubs()
         {
-            if (Listens(port)) return;
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, "stubs"))) dir = Path.GetDirectoryName(dir);
-            var p = Process.Start(new ProcessStartInfo("/usr/bin/python3", Path.Combine(dir, "stubs", name) + " " + port + " " + string.Join(" ", args)) { UseShellExecute = false });
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { p.Kill(); } catch (Exception) { } };
-            Until(() => Listens(port));
+            foreach (string line in File.ReadAllLines(Path.Combine(dir, "example", "start.sh")))
+            {
+                if (!line.StartsWith("/usr/bin/python3 stubs/")) continue;
+                string[] cmd = line.TrimEnd('&', ' ').Split(' ');
+                int port = int.Parse(cmd[2]);
+                if (Listens(port)) continue;
+                stubs.Add(Process.Start(new ProcessStartInfo(cmd[0], string.Join(" ", cmd, 1, cmd.Length - 1)) { UseShellExecute = false, WorkingDirectory = dir }));
+                if (!Until(() => Listens(port), 30000)) throw new TimeoutException(line);
+            }
         }
 
         static bool Listens(int port)
@@ -91,5 +102,24 @@ namespace GARSATEC.Tests
         public static ushort 读字(int addr) { byte[] r = Modbus(MODBUS, 3, addr, 1); return (ushort)((r[9] << 8) + r[10]); }
         public static void 写字(int addr, ushort val) { Modbus(MODBUS, 6, addr, val); }
         public static int 读位(int addr) { return Modbus(MODBUS, 1, addr, 1)[9] & 1; }
+
+        /// <summary>
+        /// Once the tests are done, closes the window (its disposal ends GARSATEC's polling threads,
+        /// so the test host can exit) and stops the stand-ins.
+        /// </summary>
+        public class 停止 : IDisposable
+        {
+            public void Dispose()
+            {
+                if (form != null) form.Invoke(new Action(form.Close));
+                foreach (var p in stubs) { try { p.Kill(); } catch (Exception) { } }
+            }
+        }
+    }
+
+    /// <summary>Every test class runs in this collection, against the one running HMI.</summary>
+    [CollectionDefinition("HMI")]
+    public class HMI集合 : ICollectionFixture<HMI.停止>
+    {
     }
 }

@@ -7,6 +7,7 @@ namespace GARSATEC.Tests
     /// <summary>
     /// CONFIG.START as the example host runs it, against the Modbus TCP stand-in.
     /// </summary>
+    [Collection("HMI")]
     public class 启动Tests
     {
         [Fact]

@@ -7,6 +7,7 @@ namespace GARSATEC.Tests
     /// A channel's COM reads the presets that TOANY appends (COM.Translate), and MREG then reads
     /// the register images in REG through those names (MARP.UNIFY).
     /// </summary>
+    [Collection("HMI")]
     public class 地址Tests
     {
         [Fact]
