@@ -29,6 +29,14 @@ namespace GARSATEC
             if (IntPtr.Size == 8) return "Provider=Microsoft.ACE.OLEDB.12.0;";
             else return "Provider=Microsoft.Jet.OLEDB.4.0;";
         }
+        /// <summary>
+        /// OLE DB (Excel and Access files) needs the Windows Jet/ACE provider. Mono's OleDb throws
+        /// in its constructor and again in its finalizer, which ends the process.
+        /// </summary>
+        public static bool HasOleDb()
+        {
+            return Type.GetType("Mono.Runtime") == null;
+        }
         public static String SLNERR = "由于打开工程方式不对！不可以在VS里打开工程，请先关闭VS软件，找到工程文件夹里的**.sln文件，双击**.sln文件打开工程！"+Environment.CurrentDirectory;
         private static String version = "5.05";
         public static String TESTTXT = "";

@@ -98,7 +98,7 @@ namespace GARSATEC
                     }
                 }
             }
-            if (File.Exists(URL[ID]) == false)
+            if (File.Exists(URL[ID]) == false && CONFIG.HasOleDb())
             {
                 string myDir;
                 myDir = Path.GetDirectoryName(URL[ID]);

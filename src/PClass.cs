@@ -908,6 +908,7 @@ namespace GARSATEC
        /// </summary>
        public string ErrLOAD() {
 
+           string ADDRS = "";
            try
            {
                string WHERE = "";
@@ -934,7 +935,7 @@ namespace GARSATEC
                string PATH = (AlarmPath.Length > 0) ? AlarmPath : Application.StartupPath + "\\DATA\\报警.xls";
 
 
-               if (File.Exists(PATH))
+               if (File.Exists(PATH) && CONFIG.HasOleDb())
                {
 
                    OleDbDataAdapter da = new OleDbDataAdapter();
@@ -956,6 +957,8 @@ namespace GARSATEC
                    {
                        int n = 0;
                        string s = "";
+                       // {PLC, 类型, 地址} of each alarm, for the poll list of SendTxtAdd.
+                       string[,] addr = new string[ErrTable.Rows.Count, 3];
 
                        for (int ii = 0; ii < ErrTable.Rows.Count; ii++)
                        {
@@ -970,10 +973,10 @@ namespace GARSATEC
 
 
                            ErrTable.Rows[ii][1] = new VAR().GADDR(n, s);
-
+                           addr[ii, 0] = n.ToString(); addr[ii, 1] = ""; addr[ii, 2] = ErrTable.Rows[ii][1].ToString();
 
                        }
-
+                       ADDRS = ArrayAddr2Txt(addr).Replace(',', ';');
                    }
                }
 
@@ -986,7 +989,7 @@ namespace GARSATEC
            }
 
            IS_ERR_LOAD = true;
-           return "";
+           return ADDRS;
         }
        /// <summary>
        /// 用于栽入报警寄存器

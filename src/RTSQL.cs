@@ -208,7 +208,7 @@ namespace GARSATEC
                                     break;
                                 }
                             }
-                            else
+                            else if (CONFIG.HasOleDb())
                             {
                                 // The Jet 4.0 provider is not available to 64-bit processes, so
                                 // ACE 12 is used in its place.

@@ -27,7 +27,7 @@ namespace GARSATEC
             {
                 String EXCEL = Application.StartupPath + "\\DATA\\VAR.xls";
                 // When the file is missing, LEN, V and INDEXS keep their previous contents.
-                if (System.IO.File.Exists(EXCEL))
+                if (System.IO.File.Exists(EXCEL) && CONFIG.HasOleDb())
                 {
                     OleDbDataAdapter da = new OleDbDataAdapter();
                     // Extended Properties "Excel 8.0" reads the .xls format. The query reads only

@@ -39,8 +39,9 @@ namespace GARSATEC
             W.返回属性名 = "通讯配置";
             List<string> R = SELECT(path, W);
             CONFIG.MOD_IP_PORT_COM = W.匹配结果 ? R.ToArray() : MOD;
-            // Mono may have sized COM's poll lists from the default list before START ran.
+            // Mono may have sized these per-PLC tables from the default list before START ran.
             COM.SENDTXTs = new string[CONFIG.MOD_IP_PORT_COM.Length];
+            REG.IS_UR_UP = new bool[CONFIG.MOD_IP_PORT_COM.Length];
         }
     }
 }
