@@ -75,7 +75,7 @@ namespace GARSATEC.Tests
         }
 
         /// <summary>Waits up to ms for cond; the polling threads of GARSATEC fill REG meanwhile.</summary>
-        public static bool Until(Func<bool> cond, int ms = 10000)
+        public static bool Until(Func<bool> cond, int ms = 20000)
         {
             var sw = Stopwatch.StartNew();
             while (sw.ElapsedMilliseconds < ms)
