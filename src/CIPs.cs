@@ -505,6 +505,7 @@ namespace GARSATEC
         {
             lock (LockSET_BIT)
             {
+                new EIP_CIP().WRITE(pid, ADDR, new ulong[] { VAL }, "");
             }
         }
         private static object LockSET_BYTE = new object();
@@ -512,6 +513,7 @@ namespace GARSATEC
         {
             lock (LockSET_BYTE)
             {
+                new EIP_CIP().WRITE(pid, ADDR, new ulong[] { VAL }, "");
             }
         }
         private static object LockSET_INT16 = new object();
@@ -559,27 +561,42 @@ namespace GARSATEC
         private static object LockSET_String = new object();
         public static void SET_STRING(int pid, string ADDR, string STR)
         {
-
-
+            lock (LockSET_String)
+            {
+                new EIP_CIP().WRITE(pid, ADDR, new ulong[0], STR);
+            }
         }
         private static object LockSET_4Wd = new object();
         public static void SET_LWORD(int pid, string ADDR, ulong VAL)
         {
-
+            lock (LockSET_4Wd)
+            {
+                new EIP_CIP().WRITE(pid, ADDR, new ulong[] { VAL }, "");
+            }
         }
         private static object LockSET_2Wd = new object();
         public static void SET_DWORD(int pid, string ADDR, uint VAL)
         {
-
+            lock (LockSET_2Wd)
+            {
+                new EIP_CIP().WRITE(pid, ADDR, new ulong[] { VAL }, "");
+            }
         }
         private static object LockSET_Wds = new object();
         public static void SET_WORDs(int pid, string ADDR, ushort[] VAL)
         {
+            lock (LockSET_Wds)
+            {
+                new EIP_CIP().WRITE(pid, ADDR, Array.ConvertAll(VAL, v => (ulong)v), "");
+            }
         }
         private static object LockSET_Wd = new object();
         public static void SET_WORD(int pid, string ADDR, ushort VAL)
         {
-
+            lock (LockSET_Wd)
+            {
+                new EIP_CIP().WRITE(pid, ADDR, new ulong[] { VAL }, "");
+            }
         }
 
         //**************指令调用PLC种类

@@ -87,15 +87,7 @@ namespace GARSATEC
                 }
                 if (AType == "F32")
                 {
-                    if (int.TryParse(val, out int v)) { PControl.MQTTC[pid].SET_VAL(ADDR, val); }
-                    else
-                    {
-                        if (uint.TryParse(val, out uint v1))
-                        {
-                            v = (int)v1;
-                            PControl.MQTTC[pid].SET_VAL(ADDR, v.ToString());
-                        }
-                    }
+                    if (float.TryParse(val, out float v)) { PControl.MQTTC[pid].SET_VAL(ADDR, val); }
                 }
             }
             catch (Exception e) { new PClass().WErrTxt("MQTTs SendValue"); }

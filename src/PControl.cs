@@ -114,6 +114,10 @@ namespace GARSATEC
                 {
                     ECIP[i] = new AB_M8XX_EIP(i, CONFIG.MOD_IP_PORT_COM[i]);
                 }
+                else if (PNA[i].IndexOf("MQTT") > -1)
+                {
+                    MQTTC[i] = new MQTTDLL(i, CONFIG.MOD_IP_PORT_COM[i]);
+                }
                 else
                 {
                     com[i] = new COM(i);
@@ -403,7 +407,7 @@ namespace GARSATEC
                 // branch, which reads the raw DWORD instead.
                 if (new REG().IndexOfs(PNA[pid], new string[] { "OPC", "MQTT" }) && TYPE == "F32")
                 {
-                    string X = OPCDA[pid].GET_VAL(ADDR);
+                    string X = PNA[pid].IndexOf("MQTT") > -1 ? MQTTC[pid].GET_VAL(ADDR) : OPCDA[pid].GET_VAL(ADDR);
                     String[] DXT = X.Split('.');
                     // Digits after the point set the scale: "12.34" gives XC 2 and IFT 1234. Text
                     // without exactly one point gives XC 0, and text that does not parse as int

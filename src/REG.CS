@@ -1258,7 +1258,7 @@ namespace GARSATEC
                         if (PControl.PNA[pid].IndexOf("CIP") > -1 && PControl.ECIP[pid] != null)
                         {
                             uint wd = CIPs.GET_DWORD(pid, ADDR);
-                            return wd;
+                            return BitConverter.ToSingle(BitConverter.GetBytes(wd), 0);
                         }
                     }
                     else
