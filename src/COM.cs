@@ -1013,7 +1013,7 @@ namespace GARSATEC
                                             N1 = (Convert.ToUInt32(RTxt.Substring(8, 2) + RTxt.Substring(6, 2), 16));
                                         }
                                     }
-                                    N1 += val;
+                                    N1 = (N1 + val) & 0xFFFF;
                                     String B1 = N1.ToString("x").PadLeft(4, '0');
                                     if (new REG().IndexOfs(GARSATEC.PControl.PNA[pid], new string[] { "PANASONIC_MEWTOCOL", "MITSUBISHI_Q", "MITSUBISHI_FX" }))
                                     {
@@ -1060,7 +1060,7 @@ namespace GARSATEC
                                             N2 = (Convert.ToUInt32(RTxt.Substring(8, 2) + RTxt.Substring(6, 2), 16));
                                         }
                                     }
-                                    N2 -= val;
+                                    N2 = (N2 - val) & 0xFFFF;
                                     String B2 = N2.ToString("x").PadLeft(4, '0');
                                     if (new REG().IndexOfs(GARSATEC.PControl.PNA[pid], new string[] { "PANASONIC_MEWTOCOL", "MITSUBISHI_Q", "MITSUBISHI_FX" }))
                                     {

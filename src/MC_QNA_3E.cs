@@ -16,27 +16,25 @@ namespace GARSATEC
             string[] TxTXT = System.Text.Encoding.Default.GetString(TxData).Split(',');
             try
             {
+                int B = (TxTXT[1] == "X" || TxTXT[1] == "Y") ? 16 : 10;
                 if (TxTXT.Length == 4 && TxTXT[0].Substring(0, 3) == "GET")
                 {
                     byte[] TD = new byte[] { 0x50, 0x00, 0x00, 0xFF, 0xFF, 0x03, 0x00, 0x0C, 0x00, 0x10, 0x00, 0x01, 0x04, 0x00, 0x00, 0x64, 0x00, 0x00, 0xA8, 0x14, 0x00 };
-                    int ADR = Convert.ToInt32(TxTXT[2]); int Nums = Convert.ToInt32(TxTXT[3]);
+                    // The address is the device number as REG writes it: X and Y in hex
+                    // ("1F0"), M by bit and D by word in decimal.
+                    int ADR = Convert.ToInt32(TxTXT[2], B); int Nums = Convert.ToInt32(TxTXT[3]);
 
                     if (TxTXT[1] == "X")
                     {
                         TD[18] = 0x9C;
-                        // X, Y and M are addressed by bit, so the word address is scaled by 16:
-                        // address 5 becomes 80. D keeps its word address.
-                        ADR = ADR * 16;
                     }
                     if (TxTXT[1] == "Y")
                     {
                         TD[18] = 0x9D;
-                        ADR = ADR * 16;
                     }
                     if (TxTXT[1] == "M")
                     {
                         TD[18] = 0x90;
-                        ADR = ADR * 16;
                     }
                     if (TxTXT[1] == "D")
                     {
@@ -68,20 +66,13 @@ namespace GARSATEC
                     {
                         // Each data word is four hex characters, so "12345678" gives Len 2.
                         Len = TxTXT[3].Length / 4;
-                        ADR = Convert.ToInt32(TxTXT[2]);
-                        if (TxTXT[1] != "D")
-                        {
-                            ADR = ADR * 16;
-                        }
+                        ADR = Convert.ToInt32(TxTXT[2], B);
                     }
                     if (TxTXT[0] == "SET-BIT")
                     {
                         TD[13] = 0x01;
                         Len = 1;
-                        string[] adrs = TxTXT[2].Split('.');
-                        // The address is "word.bit" with the bit in hex: "10.A" gives 10*16+10 =
-                        // 170.
-                        ADR = Convert.ToInt32(adrs[0]) * 16 + Convert.ToInt32(adrs[1], 16);
+                        ADR = Convert.ToInt32(TxTXT[2], B);
                     }
 
                     // The length field is the data bytes plus 12. Two words give 2*2+12 = 16, and

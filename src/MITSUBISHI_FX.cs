@@ -60,11 +60,11 @@ namespace GARSATEC
                         // 根据 X Y 地址 进行转换
                         if (RW[1] != "D" && RW[1] != "M")
                         {
-                            // For X and Y, the digits before the last are read as decimal and
-                            // multiplied by 8, and the last digit is read as octal and added: "27"
-                            // gives 2 * 8 + 7 = 23. A last digit of 8 or 9 throws, which lands in
-                            // the catch and returns the null reply.
-                            SysStartaddress = System.Convert.ToInt32(RW[2].Substring(0, RW[2].Length - 1));
+                            // For X and Y, the digits before the last are read as octal and
+                            // multiplied by 8, and the last digit is read as octal and added: "127"
+                            // gives 10 * 8 + 7 = 87. A digit of 8 or 9 throws, which lands in the
+                            // catch and returns the null reply.
+                            SysStartaddress = System.Convert.ToInt32(RW[2].Substring(0, RW[2].Length - 1), 8);
                             int N = System.Convert.ToInt32(RW[2].Substring(RW[2].Length - 1, 1), 8);
                             SysStartaddress = SysStartaddress * 8 + N;
                         }
@@ -95,7 +95,7 @@ namespace GARSATEC
                         if (RW[1] != "D" && RW[1] != "M")
                         {
                             // This is the same X/Y conversion as in the read branch.
-                            SysStartaddress = System.Convert.ToInt32(RW[2].Substring(0, RW[2].Length - 1));
+                            SysStartaddress = System.Convert.ToInt32(RW[2].Substring(0, RW[2].Length - 1), 8);
                             int N = System.Convert.ToInt32(RW[2].Substring(RW[2].Length - 1, 1), 8);
                             SysStartaddress = SysStartaddress * 8 + N;
                         }
@@ -195,7 +195,7 @@ namespace GARSATEC
                         if (RW[1] != "D" && RW[1] != "M")
                         {
                             // This is the same X/Y conversion as in the 3E read branch.
-                            SysStartaddress = System.Convert.ToInt32(RW[2].Substring(0, RW[2].Length - 1));
+                            SysStartaddress = System.Convert.ToInt32(RW[2].Substring(0, RW[2].Length - 1), 8);
                             int N = System.Convert.ToInt32(RW[2].Substring(RW[2].Length - 1, 1), 8);
                             SysStartaddress = SysStartaddress * 8 + N;
                         }
@@ -236,7 +236,7 @@ namespace GARSATEC
                         if (RW[1] != "D" && RW[1] != "M")
                         {
                             // This is the same X/Y conversion as in the 3E read branch.
-                            SysStartaddress = System.Convert.ToInt32(RW[2].Substring(0, RW[2].Length - 1));
+                            SysStartaddress = System.Convert.ToInt32(RW[2].Substring(0, RW[2].Length - 1), 8);
                             int N = System.Convert.ToInt32(RW[2].Substring(RW[2].Length - 1, 1), 8);
                             SysStartaddress = SysStartaddress * 8 + N;
                         }
@@ -476,15 +476,15 @@ namespace GARSATEC
                         {
                             SEND = "SET-BIT," + ADDR.Substring(0, 1) + "," + AddrInfos[0];
 
-                            // On the serial link the read address is widened. Y drops its last
-                            // digit ("Y13" reads from "1"), and M rounds down to a multiple of 8
+                            // On the serial link the read address is widened. Y sets its last
+                            // digit to 0 ("Y13" reads from "10"), and M rounds down to a multiple of 8
                             // ("M13" reads from 8). The read only survives for 反转; the other bit
                             // actions clear GET below.
                             if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "FX_SERIAL" }))
                             {
                                 string addrh = "0";
                                 if (ADDR.Substring(0, 1) == "Y")
-                                    addrh = AddrInfos[0].Substring(0, AddrInfos[0].Length - 1);
+                                    addrh = AddrInfos[0].Substring(0, AddrInfos[0].Length - 1) + "0";
                                 else
                                     addrh = ((System.Convert.ToInt32(AddrInfos[0]) / 8) * 8).ToString();
 
@@ -497,6 +497,10 @@ namespace GARSATEC
 
                         }
                     }
+                    // Other letters (X, the inputs) are not written: an empty command would end
+                    // TXD in an exception and leave the channel waiting for good.
+                    if (SEND == "")
+                        return;
 
                     // The 1 entry is queued before the 0 entry. Unlike 置位 and 复位, the local bit is
                     // not written.

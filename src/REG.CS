@@ -103,12 +103,12 @@ namespace GARSATEC
                             t0 = t1;
                         }
                         int l1 = bb[z] - t2 + 1;
-                        if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1 || PControl.PNA[pid].IndexOf("FX_MC_QNA_1E") > -1 || PControl.PNA[pid].IndexOf("FX_SERIAL") > -1)
+                        if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1 || PControl.PNA[pid].IndexOf("FX_MC_QNA_1E") > -1 || PControl.PNA[pid].IndexOf("FX_MC_QNA_3E") > -1 || PControl.PNA[pid].IndexOf("FX_SERIAL") > -1)
                         {
                             if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1)
                             {
-                                if (ADDR[aa] == "D" || ADDR[aa] == "M") { h1 = t2.ToString(); } else { h1 = t2.ToString("x").ToUpper(); }
-                                T += "GET-DT," + ADDR[aa] + "," + h1 + (ADDR[aa] != "D" ? HOUZHUI : "") + "," + l1.ToString() + ";";
+                                if (ADDR[aa] == "D" || ADDR[aa] == "M") { h1 = (t2 * (ADDR[aa] == "M" ? 16 : 1)).ToString(); } else { h1 = t2.ToString("x").ToUpper(); }
+                                T += "GET-DT," + ADDR[aa] + "," + h1 + (ADDR[aa] != "D" && ADDR[aa] != "M" ? HOUZHUI : "") + "," + l1.ToString() + ";";
                             }
                             else
                             {
@@ -1581,7 +1581,7 @@ namespace GARSATEC
                             case "X":
                                 if (new MARP().Is8Hex(ADDR.Substring(1, ADDR.Length - 2)) && new MARP().Is8Hex(ADDR.Substring(ADDR.Length - 1, 1)))
                                 {
-                                    int t1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 2));
+                                    int t1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 2), 8);
                                     int t2 = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 8);
                                     if (t2 == 0) { return (ushort)(((GI(pid, t1 + 1) << 8) + GI(pid, t1)) & 0xffff); }
                                     else { return (ushort)((((GI(pid, t1 + 2) << 16) + (GI(pid, t1 + 1) << 8) + GI(pid, t1))) >> t2 & 0xffff); }
@@ -1590,7 +1590,7 @@ namespace GARSATEC
                             case "Y":
                                 if (new MARP().Is8Hex(ADDR.Substring(1, ADDR.Length - 2)) && new MARP().Is8Hex(ADDR.Substring(ADDR.Length - 1, 1)))
                                 {
-                                    int t1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 2));
+                                    int t1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 2), 8);
                                     int t2 = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 8);
                                     if (t2 == 0) { return (ushort)(((GQ(pid, t1 + 1) << 8) + GQ(pid, t1)) & 0xffff); }
                                     else { return (ushort)((((GQ(pid, t1 + 2) << 16) + (GQ(pid, t1 + 1) << 8) + GQ(pid, t1))) >> t2 & 0xffff); }
@@ -1743,7 +1743,7 @@ namespace GARSATEC
                     {
                         string h1 = ADDR.Substring(0, 1);
                         if (ADDR.Length == 2) { ADDR = h1 + "0" + ADDR.Substring(1, 1); }
-                        int t1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 2));
+                        int t1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 2), 8);
                         switch (h1)
                         {
                             case "X":
@@ -3222,7 +3222,7 @@ namespace GARSATEC
                                         w3 = GET_WORD(pid, "X" + Convert.ToString(w1, 8) + "0");
                                         if (VAL == 1) { w3 = w3 |= (uint)(1 << w2); }
                                         else { w3 = w3 &= (uint)(~(1 << w2)); }
-                                        w3 = (uint)((0xffff << w2 ^ 0xffff) & (long)w3 | (uint)(VAL << w2));
+                                        w3 = (uint)((1 << w2 ^ 0xffff) & (long)w3 | (uint)(VAL << w2));
                                         SET_WORD(pid, "X" + Convert.ToString(w1, 8) + "0", (UInt16)w3);
                                         break;
                                     case "Y":
@@ -3231,7 +3231,7 @@ namespace GARSATEC
                                         w3 = GET_WORD(pid, "Y" + Convert.ToString(w1, 8) + "0");
                                         if (VAL == 1) { w3 |= (uint)(1 << w2); }
                                         else { w3 &= (uint)(~(1 << w2)); }
-                                        w3 = (uint)((0xffff << w2 ^ 0xffff) & (long)w3 | (uint)(VAL << w2));
+                                        w3 = (uint)((1 << w2 ^ 0xffff) & (long)w3 | (uint)(VAL << w2));
                                         SET_WORD(pid, "Y" + Convert.ToString(w1, 8) + "0", (UInt16)w3);
                                         break;
                                     case "M":
@@ -3281,7 +3281,7 @@ namespace GARSATEC
                                         w3 = GET_WORD(pid, "X" + (w1 * 16).ToString("X"));
                                         if (VAL == 1) { w3 = w3 |= (uint)(1 << w2); }
                                         else { w3 = w3 &= (uint)(~(1 << w2)); }
-                                        w3 = (uint)((0xffff << w2 ^ 0xffff) & (long)w3 | (uint)(VAL << w2));
+                                        w3 = (uint)((1 << w2 ^ 0xffff) & (long)w3 | (uint)(VAL << w2));
                                         SET_WORD(pid, "X" + (w1 * 16).ToString("X"), (UInt16)w3);
                                         break;
                                     case "Y":
@@ -3290,7 +3290,7 @@ namespace GARSATEC
                                         w3 = GET_WORD(pid, "Y" + (w1 * 16).ToString("X"));
                                         if (VAL == 1) { w3 |= (uint)(1 << w2); }
                                         else { w3 &= (uint)(~(1 << w2)); }
-                                        w3 = (uint)((0xffff << w2 ^ 0xffff) & (long)w3 | (uint)(VAL << w2));
+                                        w3 = (uint)((1 << w2 ^ 0xffff) & (long)w3 | (uint)(VAL << w2));
                                         SET_WORD(pid, "Y" + (w1 * 16).ToString("X"), (UInt16)w3);
                                         break;
                                     case "M":
