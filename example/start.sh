@@ -11,6 +11,9 @@ trap 'kill $(jobs -p) 2>/dev/null' EXIT
 /usr/bin/python3 stubs/mewtocol_plc.py 5094 &
 /usr/bin/python3 stubs/cip_plc.py 5818 &
 (: </dev/tcp/127.0.0.1/1883) 2>/dev/null || { mosquitto -p 1883 & }
+/usr/bin/python3 stubs/mc_plc.py 5030 3E &
+/usr/bin/python3 stubs/mc_plc.py 5031 3E &
+/usr/bin/python3 stubs/mc_plc.py 5032 1E &
 cd example/bin/Debug/net48
 export MONO_IOMAP=all
 if [ -n "${DISPLAY:-}" ]; then mono GARSATEC.Example.exe; else xvfb-run -a mono GARSATEC.Example.exe; fi
