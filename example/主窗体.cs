@@ -34,21 +34,41 @@ namespace GARSATEC.Example
             config.PC时间保存地址 = new PC_DATETIME_ADDR[] { new PC_DATETIME_ADDR { PLC = 0, 地址 = "D40" } };
             config.随机数保存地址 = new PC_RANDOM_ADDR[] { new PC_RANDOM_ADDR { PLC = 0, 地址 = "D50" } };
 
-            按钮1.Name = "按钮1"; 按钮1.Text = "M0"; 按钮1.Location = new Point(10, 10); 按钮1.Size = new Size(120, 40);
-            按钮1.指示灯地址 = "M0";
-            标签1.Name = "标签1"; 标签1.Location = new Point(10, 60); 标签1.Size = new Size(120, 24);
-            标签1.监控地址 = "D10";
+            // 按钮：M0.0 的状态，按下时反转 M0.0
+            按钮1.Name = "按钮1"; 按钮1.Text = "M0.0"; 按钮1.Location = new Point(10, 10); 按钮1.Size = new Size(120, 40);
+            按钮1.指示灯地址 = "M0.0";
+            按钮1.显示内容 = 两个状态("M0.0 OFF", "M0.0 ON", Color.LightGray, Color.LimeGreen);
+            按钮1.开关功能 = new OpSet { 开关 = new[] { OpSet.SW.反转 }, 地址 = new[] { "M0.0" }, PLC = new uint[] { 0 }, 扩展 = new[] { "" } };
+            // 标签：D10，一位小数
+            标签1.Name = "标签1"; 标签1.Location = new Point(10, 60); 标签1.Size = new Size(200, 24);
+            标签1.功能 = 标签.FunType.数值显示; 标签1.监控地址 = "D10"; 标签1.小数位数 = 1; 标签1.前缀 = "D10="; 标签1.后缀 = " ℃";
+            // 数据显示器：D11，点击用数字键盘写入
             数据显示器1.Name = "数据显示器1"; 数据显示器1.Location = new Point(10, 90); 数据显示器1.Size = new Size(120, 24);
             数据显示器1.监控地址 = "D11";
+            // 图片：M0.1 的状态，按住时 M0.1 为 1（瞬动）
             图片1.Name = "图片1"; 图片1.Location = new Point(10, 120); 图片1.Size = new Size(40, 40); 图片1.BackColor = Color.Gray;
-            图片1.指示灯地址 = "M1";
+            图片1.指示灯地址 = "M0.1";
+            图片1.显示内容 = 两个状态("", "", Color.Black, Color.Red);
+            图片1.开关功能 = new OpSet { 开关 = new[] { OpSet.SW.瞬动 }, 地址 = new[] { "M0.1" }, PLC = new uint[] { 0 }, 扩展 = new[] { "" } };
+            // 滑块：D12
             滑块1.Name = "滑块1"; 滑块1.Location = new Point(10, 170); 滑块1.Size = new Size(200, 40);
+            滑块1.Maximum = 100; 滑块1.TickFrequency = 10; 滑块1.监控地址 = "D12";
             IO监控1.Name = "IO监控1"; IO监控1.Location = new Point(320, 10); IO监控1.Size = new Size(300, 150);
+            IO监控1.IO地址 = new[] { "M0.0", "M0.1", "M0.2", "M0.3", "M0.4", "M0.5", "M0.6", "M0.7" };
             报警窗口1.Name = "报警窗口1"; 报警窗口1.Location = new Point(320, 170); 报警窗口1.Size = new Size(300, 160);
             日期时间1.Name = "日期时间1"; 日期时间1.Location = new Point(10, 220); 日期时间1.Size = new Size(200, 24);
+            // 触发器：M0.3 变为 1 时说 "触发器"，然后复位 M0.3
+            触发器1.触发功能 = new[] { new CQ { PLC = 0, 地址 = "M0.3", 操作功能 = new CQ.OPFUN { 功能 = CQ.OPFUN.FUN.播放声音, 参数 = "触发器" },
+                触发确认 = new CQ.CONFIRM { 地址 = "M0.3", 确认方式 = CQ.CONFIRM.MODE.复位 } } };
 
             Controls.AddRange(new Control[] { 按钮1, 标签1, 数据显示器1, 图片1, 滑块1, IO监控1, 报警窗口1, 日期时间1 });
             Load += (s, e) => config.START(this, typeof(主窗体).Assembly.GetTypes(), () => 刷新次数++);
+        }
+
+        /// <summary>Two states by index: 0 off, 1 on.</summary>
+        static Employee 两个状态(string off, string on, Color offColor, Color onColor)
+        {
+            return new Employee { 状态文本 = new[] { new ST_SW_IF { Txt0 = off, Txt1 = off, BkColor = offColor }, new ST_SW_IF { Txt0 = on, Txt1 = on, BkColor = onColor } } };
         }
     }
 }

@@ -421,7 +421,7 @@ namespace GARSATEC
                 uint[] p = OPSET.PLC;
                 for (int i = 0; i < funSTR.Length; i++)
                 {
-                    int cPLC = (p != null && p.Length < funSTR.Length) ? (int)(p[i]) : 0;
+                    int cPLC = (p != null && p.Length >= funSTR.Length) ? (int)(p[i]) : 0;
                     string Cmg = funSTR[i].ToString();
                     // "瞬动" becomes a set on press (KeyVal 1) and a reset on release. Every other
                     // function acts on press only.
@@ -683,7 +683,7 @@ namespace GARSATEC
                         if (MOD == "字减")
                         {
                             uint inst = (uint)Convert.ToInt32(VSTR);
-                            inst = (uint)(REG.GET_WORD(pid, ADDR) + inst);
+                            inst = (uint)(REG.GET_WORD(pid, ADDR) - inst);
                             REG.SET_WORDs(pid, ADDR, new ushort[] { (ushort)(inst & 0xFFFF) });
                         }
                         if (MOD == "双字加")
@@ -695,7 +695,7 @@ namespace GARSATEC
                         if (MOD == "双字减")
                         {
                             uint inst = (uint)Convert.ToInt32(VSTR);
-                            inst = (uint)(REG.GET_DWORD(pid, ADDR) + inst);
+                            inst = (uint)(REG.GET_DWORD(pid, ADDR) - inst);
                             REG.SET_DWORD(pid, ADDR, inst);
                         }
                         if (MOD == "字写入")

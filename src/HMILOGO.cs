@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace GARSATEC
@@ -8,5 +9,17 @@ namespace GARSATEC
     /// </summary>
     public class HMILOGO : UserControl
     {
+        public HMILOGO()
+        {
+            Size = new Size(240, 60);
+            BackColor = Color.FromArgb(0, 64, 128);
+            Label L = new Label();
+            L.Dock = DockStyle.Fill;
+            L.TextAlign = ContentAlignment.MiddleCenter;
+            L.ForeColor = Color.White;
+            L.Font = new Font(Font.FontFamily, 14, FontStyle.Bold);
+            L.Text = CONFIG.GEV("").Trim();
+            Controls.Add(L);
+        }
     }
 }

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace GARSATEC
 {
     /// <summary>
-    /// 图片：指示灯地址的值为 Value；点击交给 DCON.Send_DtImg_Wdt。
+    /// 图片：指示灯地址的值为 Value，按显示内容的颜色显示状态；按下/松开交给 DCON.Send_DtImg_Wdt。
     /// </summary>
     public class 图片 : PictureBox
     {
@@ -84,7 +84,7 @@ namespace GARSATEC
         /// </summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public ulong Value { get { return val; } set { val = value; } }
+        public ulong Value { get { return val; } set { val = value; new PClass().TxtShow(this, 显示内容, val); } }
 
         [Category("GARSATEC")]
         [Description("按状态显示的文本和颜色")]
@@ -94,5 +94,25 @@ namespace GARSATEC
         [Category("GARSATEC")]
         [Description("点击时执行的功能")]
         public OpSet 开关功能 { get { return opset; } set { opset = value; } }
+
+        bool down = false;
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            if (开关功能.开关.Length > 0 && PClass.IsAuthority(this, 安全级别))
+            {
+                down = true;
+                new DCON().Send_DtImg_Wdt(this, 1);
+            }
+        }
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (down)
+            {
+                down = false;
+                new DCON().Send_DtImg_Wdt(this, 0);
+            }
+        }
     }
 }

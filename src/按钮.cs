@@ -6,7 +6,8 @@ using System.Windows.Forms;
 namespace GARSATEC
 {
     /// <summary>
-    /// 按钮：指示灯地址的值为 Value，互锁地址的值为 LockValue；按下/松开交给 DCON.Send_DtBut_Wdt。
+    /// 按钮：指示灯地址的值为 Value，按显示内容显示状态；互锁地址的值为 LockValue，不为 0 时互锁，
+    /// 不能操作；按下/松开交给 DCON.Send_DtBut_Wdt。
     /// </summary>
     public class 按钮 : Button
     {
@@ -125,7 +126,7 @@ namespace GARSATEC
         /// </summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public ulong Value { get { return val; } set { val = value; } }
+        public ulong Value { get { return val; } set { val = value; new PClass().TxtShow(this, 显示内容, val); } }
 
         /// <summary>
         /// 互锁地址读到的值（低32位）
@@ -154,5 +155,32 @@ namespace GARSATEC
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public uint 语言 { get { return lang; } set { lang = value; } }
+
+        bool down = false;
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            if (互锁.ACT.Length > 1 && LockValue != 0)
+            {
+                PClass.Tip.Show("互锁中，不能操作！", this, 0, Height, 3000);
+                PClass.TipState = true;
+                return;
+            }
+            if (开关功能.开关.Length > 0 && PClass.IsAuthority(this, 安全级别))
+            {
+                down = true;
+                new DCON().Send_DtBut_Wdt(this, 1);
+            }
+        }
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            // 只有按下时执行过的按钮才在松开时执行（瞬动复位）
+            if (down)
+            {
+                down = false;
+                new DCON().Send_DtBut_Wdt(this, 0);
+            }
+        }
     }
 }

@@ -48,6 +48,13 @@ namespace GARSATEC
         ulong val = 0;
         string oldtxt = "";
 
+        public 数据显示器()
+        {
+            // 值只能经数字键盘或标准键盘输入
+            ReadOnly = true;
+            BackColor = System.Drawing.SystemColors.Window;
+        }
+
         /// <summary>
         /// 父容器名链加控件名，权限表用它识别控件
         /// </summary>
@@ -95,7 +102,18 @@ namespace GARSATEC
         /// </summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public ulong Value { get { return val; } set { val = value; } }
+        public ulong Value
+        {
+            get { return val; }
+            set
+            {
+                val = value;
+                // 字符串由 RH_TBOX_CTR 直接写 Text
+                if (数据类型 == DatType.String || 数据类型 == DatType.SIEMENS_String) { return; }
+                string s = 数字键盘.数值文本(val, 小数位数, 数据类型.ToString());
+                if (s != OLDTXT) { Text = OLDTXT = s; }
+            }
+        }
 
         /// <summary>
         /// 上次显示的字符串，相同时不再刷新 Text
@@ -103,5 +121,37 @@ namespace GARSATEC
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public string OLDTXT { get { return oldtxt; } set { oldtxt = value; } }
+
+        /// <summary>
+        /// 点击时按数据类型打开数字键盘或标准键盘，确定后写入监控地址
+        /// </summary>
+        protected override void OnClick(EventArgs e)
+        {
+            base.OnClick(e);
+            if (ACT.Length <= 1 || !PClass.IsAuthority(this, 安全级别)) { return; }
+            if (数据类型 == DatType.String || 数据类型 == DatType.SIEMENS_String)
+            {
+                标准键盘 K = 标准键盘.AKEY;
+                K.InPsd = 0;
+                K.Txt = Text;
+                if (K.ShowDialog() == DialogResult.OK)
+                {
+                    string t = K.Txt;
+                    // 补 0 到字符串长度，清掉原来较长的字符串
+                    if (数据类型 == DatType.String) { t = (t + new string('\0', (int)字符串长度)).Substring(0, (int)字符串长度); }
+                    new DCON().SendValue((int)PLC, ACT, 数据类型.ToString(), t);
+                }
+                return;
+            }
+            using (数字键盘 N = new 数字键盘())
+            {
+                N.Txt = Text;
+                ulong v;
+                if (N.ShowDialog() == DialogResult.OK && 数字键盘.文本数值(N.Txt, 小数位数, 数据类型.ToString(), out v))
+                {
+                    new DCON().Send_DtShow_Wdt(this, v);
+                }
+            }
+        }
     }
 }

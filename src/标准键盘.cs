@@ -22,5 +22,7 @@ namespace GARSATEC
         /// 1: 输入的是登录密码
         /// </summary>
         public int InPsd { get { return inpsd; } set { inpsd = value; } }
+
+        public string Txt { get; set; } = "";
     }
 }

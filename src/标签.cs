@@ -127,7 +127,24 @@ namespace GARSATEC
         /// </summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public ulong Value { get { return val; } set { val = value; } }
+        public ulong Value
+        {
+            get { return val; }
+            set
+            {
+                val = value;
+                // 字符串由 RH_LABOX_CTR 直接写 Text
+                if (功能 == FunType.状态显示)
+                {
+                    new PClass().TxtShow(this, 显示内容, val);
+                }
+                else if (功能 == FunType.数值显示 && 数据类型 != DatType.String && 数据类型 != DatType.SIEMENS_String)
+                {
+                    string s = 前缀 + 数字键盘.数值文本(val, 小数位数, 数据类型.ToString()) + 后缀;
+                    if (s != Text) { Text = s; }
+                }
+            }
+        }
 
         [Category("GARSATEC")]
         [Description("按状态显示的文本和颜色")]
@@ -144,5 +161,60 @@ namespace GARSATEC
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public uint 语言 { get { return lang; } set { lang = value; } }
+
+        bool down = false;
+        /// <summary>
+        /// 有开关功能时按下/松开交给 DCON.Send_DtTab_Wdt
+        /// </summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            if (开关功能.开关.Length > 0 && PClass.IsAuthority(this, 安全级别))
+            {
+                down = true;
+                new DCON().Send_DtTab_Wdt(this, 1);
+            }
+        }
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (down)
+            {
+                down = false;
+                new DCON().Send_DtTab_Wdt(this, 0);
+            }
+        }
+
+        /// <summary>
+        /// 没有开关功能的显示标签：点击时按数据类型打开数字键盘或标准键盘，确定后写入监控地址
+        /// </summary>
+        protected override void OnClick(EventArgs e)
+        {
+            base.OnClick(e);
+            if (开关功能.开关.Length > 0 || 功能 == FunType.标签 || ACT.Length <= 1 || !PClass.IsAuthority(this, 安全级别)) { return; }
+            if (数据类型 == DatType.String || 数据类型 == DatType.SIEMENS_String)
+            {
+                标准键盘 K = 标准键盘.AKEY;
+                K.InPsd = 0;
+                K.Txt = REG.GET_STRING((int)PLC, ACT, (int)字符串长度, 数据类型.ToString());
+                if (K.ShowDialog() == DialogResult.OK)
+                {
+                    string t = K.Txt;
+                    // 补 0 到字符串长度，清掉原来较长的字符串
+                    if (数据类型 == DatType.String) { t = (t + new string('\0', (int)字符串长度)).Substring(0, (int)字符串长度); }
+                    new DCON().SendValue((int)PLC, ACT, 数据类型.ToString(), t);
+                }
+                return;
+            }
+            using (数字键盘 N = new 数字键盘())
+            {
+                N.Txt = 数字键盘.数值文本(val, 小数位数, 数据类型.ToString());
+                ulong v;
+                if (N.ShowDialog() == DialogResult.OK && 数字键盘.文本数值(N.Txt, 小数位数, 数据类型.ToString(), out v))
+                {
+                    new DCON().Send_TabShow_Wdt(this, v);
+                }
+            }
+        }
     }
 }
