@@ -2405,6 +2405,7 @@ namespace GARSATEC
                         int y1 = 0;
                         if (int.TryParse(h1 == "W" || h1 == "D" || h1 == "U" ? ADDR.Substring(1, ADDR.Length - 1) : ADDR, out y1))
                         {
+                            if (h1 != "W" && h1 != "D" && h1 != "U") { h1 = ""; }
                             int LEN = VAL.Length;
                             for (int i = 0; i < LEN; i++) { SET_WORD(pid, h1 + (y1 + i).ToString(), VAL[i]); }
                         }
