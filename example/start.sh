@@ -14,6 +14,7 @@ trap 'kill $(jobs -p) 2>/dev/null' EXIT
 /usr/bin/python3 stubs/mc_plc.py 5030 3E &
 /usr/bin/python3 stubs/mc_plc.py 5031 3E &
 /usr/bin/python3 stubs/mc_plc.py 5032 1E &
+/usr/bin/python3 stubs/fins_plc.py 5600 &
 cd example/bin/Debug/net48
 export MONO_IOMAP=all
 if [ -n "${DISPLAY:-}" ]; then mono GARSATEC.Example.exe; else xvfb-run -a mono GARSATEC.Example.exe; fi
