@@ -2,7 +2,6 @@ using System;
 using System.Text;
 
 // The tests check the serial frames, which Mono cannot send here, on this internal class.
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("GARSATEC.Tests")]
 
 namespace GARSATEC
 {
