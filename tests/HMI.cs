@@ -111,8 +111,8 @@ namespace GARSATEC.Tests
         {
             public void Dispose()
             {
-                if (form != null) form.Invoke(new Action(form.Close));
                 foreach (var p in stubs) { try { p.Kill(); } catch (Exception) { } }
+                if (form != null && form.IsHandleCreated) form.Invoke(new Action(form.Close));
             }
         }
     }
