@@ -5,7 +5,7 @@ using System.Drawing.Design;
 namespace GARSATEC
 {
     /// <summary>
-    /// CONFIG.通讯配置 的编辑器
+    /// CONFIG.通讯配置 的编辑器：打开 UpConfig
     /// </summary>
     public class ConfigSet : UITypeEditor
     {
@@ -15,7 +15,9 @@ namespace GARSATEC
         }
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            return value;
+            UpConfig UC = new UpConfig();
+            UC.ShowDialog();
+            return UC.ISUP ? CONFIG.MOD_IP_PORT_COM : value;
         }
     }
 }

@@ -110,6 +110,7 @@ namespace GARSATEC
             ToolTipTouttime.Elapsed += new ElapsedEventHandler(touttime); //启动定时器
             ToolTipTouttime.Enabled = true; //开启定时器
             new LICENSE(); //显示是什么密码功能
+            标准键盘.注销时间 = nottime; //快速登录注销时间
             LoadLanguage();  //加载语言
             // A limit applies only when an address longer than one character is set and the type
             // is not "无效".

@@ -21,7 +21,7 @@ namespace GARSATEC
         public void TECH()
         {
 
-            string ZSkstName = System.Windows.Forms.Application.StartupPath + "\\TECH";
+            string ZSkstName = System.Windows.Forms.Application.StartupPath + "/TECH";
             if (!Directory.Exists(ZSkstName))
             {
                 Directory.CreateDirectory(ZSkstName);
