@@ -97,8 +97,8 @@ namespace GARSATEC.Tests
         public void 权限修改按IDTxt保存_权限不够先登录()
         {
             var f = HMI.Form;
-            var b = f.按钮1;
-            var op = b.开关功能;
+            按钮 b = null;                                                  // not one of the example's: its level is saved by IDTxt
+            在(() => b = new 按钮 { IDTxt = "用户Tests按钮" });
             try
             {
                 new PClass().WUData("USER", "管理员,123,5");
@@ -126,7 +126,6 @@ namespace GARSATEC.Tests
             }
             finally
             {
-                b.开关功能 = op;
                 new PClass().WUData("Authority", ""); 权限修改.RAuthority();
                 清理();
             }
