@@ -133,10 +133,13 @@ namespace GARSATEC.Tests
             写位(5, false);
             Assert.True(HMI.Until(() => 灯().ToArgb() == Color.DarkGray.ToArgb()));
 
-            // Channel 3 has no stand-in: its timeout is listed; an alarm table row shows while its bit is 1
+            // A channel's link message is listed (PLC 11, MQTT, has no COM to clear it); an alarm
+            // table row shows while its bit is 1
             var list = (ListBox)f.报警窗口1.Controls[0];
             Func<string[]> 报警 = () => (string[])f.Invoke(new Func<string[]>(() => list.Items.Cast<string>().ToArray()));
-            Assert.True(HMI.Until(() => 报警().Any(s => s.StartsWith("PLC3,")), 20000));
+            报警窗口.Messages[11] = "PLC11,communication timeout！";
+            Assert.True(HMI.Until(() => 报警().Contains("PLC11,communication timeout！")));
+            报警窗口.Messages[11] = "";
             f.Invoke(new Action(() =>
             {
                 if (PClass.ErrTable.Columns.Count == 0) foreach (string c in new[] { "PLC", "地址", "文本" }) PClass.ErrTable.Columns.Add(c);
