@@ -683,7 +683,7 @@ namespace GARSATEC
                         if (MOD == "字减")
                         {
                             uint inst = (uint)Convert.ToInt32(VSTR);
-                            inst = (uint)(REG.GET_WORD(pid, ADDR) + inst);
+                            inst = (uint)(REG.GET_WORD(pid, ADDR) - inst);
                             REG.SET_WORDs(pid, ADDR, new ushort[] { (ushort)(inst & 0xFFFF) });
                         }
                         if (MOD == "双字加")
@@ -695,7 +695,7 @@ namespace GARSATEC
                         if (MOD == "双字减")
                         {
                             uint inst = (uint)Convert.ToInt32(VSTR);
-                            inst = (uint)(REG.GET_DWORD(pid, ADDR) + inst);
+                            inst = (uint)(REG.GET_DWORD(pid, ADDR) - inst);
                             REG.SET_DWORD(pid, ADDR, inst);
                         }
                         if (MOD == "字写入")

@@ -143,7 +143,7 @@ namespace GARSATEC
                         tmpLen = 9 + tmpLen * 2;
                         Bs = new byte[tmpLen];
                         uint rbyte0 = Convert.ToUInt32(recvBytes[0]);
-                        rbyte0 = (rbyte0 << 8) + Convert.ToUInt32(recvBytes[1]) + 1;
+                        rbyte0 = (rbyte0 << 8) + Convert.ToUInt32(recvBytes[1]);
                         Bs[0] = Convert.ToByte((rbyte0 >> 8) & 0xff); Bs[1] = Convert.ToByte(rbyte0 & 0xff);
                         Bs[2] = Convert.ToByte(recvBytes[2]); Bs[3] = Convert.ToByte(recvBytes[3]);
                         tmpLen = tmpLen - 6; Bs[4] = Convert.ToByte((tmpLen >> 8) & 0xFF); Bs[5] = Convert.ToByte(tmpLen & 0xFF);
@@ -169,7 +169,7 @@ namespace GARSATEC
                         tmpLen = 9 + tmpLen / 8 + (tmpLen % 8 > 0 ? 1 : 0);
                         Bs = new byte[tmpLen];
                         uint rbyte0 = Convert.ToUInt32(recvBytes[0]);
-                        rbyte0 = (rbyte0 << 8) + Convert.ToUInt32(recvBytes[1]) + 1;
+                        rbyte0 = (rbyte0 << 8) + Convert.ToUInt32(recvBytes[1]);
                         Bs[0] = Convert.ToByte((rbyte0 >> 8) & 0xff); Bs[1] = Convert.ToByte(rbyte0 & 0xff);
                         Bs[2] = Convert.ToByte(recvBytes[2]); Bs[3] = Convert.ToByte(recvBytes[3]);
                         tmpLen = tmpLen - 6; Bs[4] = Convert.ToByte((tmpLen >> 8) & 0xFF); Bs[5] = Convert.ToByte(tmpLen & 0xFF);
@@ -200,7 +200,7 @@ namespace GARSATEC
                             try { PControl.FindAddr(tmpStr); }
                             catch (Exception e) { MessageBox.Show(e.ToString()); }
                             tmpD = REG.GET_WORD(PID,tmpStr);
-                            Bs[i + 1] = Convert.ToByte((tmpD >> 8) & 0xff); Bs[i] = Convert.ToByte(tmpD & 0xff);
+                            Bs[i] = Convert.ToByte(tmpD & 0xff); if (i + 1 < Bs.Length) { Bs[i + 1] = Convert.ToByte((tmpD >> 8) & 0xff); }
                             beginAddr += 16;
                         }
                     }
@@ -208,7 +208,7 @@ namespace GARSATEC
                     {
                         Bs = new byte[12];
                         uint rbyte0 = Convert.ToUInt32(recvBytes[0]);
-                        rbyte0 = (rbyte0 << 8) + Convert.ToUInt32(recvBytes[1]) + 1;
+                        rbyte0 = (rbyte0 << 8) + Convert.ToUInt32(recvBytes[1]);
                         Bs[0] = Convert.ToByte((rbyte0 >> 8) & 0xff); Bs[1] = Convert.ToByte(rbyte0 & 0xff);
                         Bs[2] = Convert.ToByte(recvBytes[2]); Bs[3] = Convert.ToByte(recvBytes[3]);
                         Bs[4] = 0x00;Bs[5] = 0x06;Bs[6] = Convert.ToByte(recvBytes[6]);Bs[7] = Convert.ToByte(recvBytes[7]);
@@ -236,7 +236,7 @@ namespace GARSATEC
                     {
                         Bs = new byte[12];
                         uint rbyte0 = Convert.ToUInt32(recvBytes[0]);
-                        rbyte0 = (rbyte0 << 8) + Convert.ToUInt32(recvBytes[1]) + 1;
+                        rbyte0 = (rbyte0 << 8) + Convert.ToUInt32(recvBytes[1]);
                         Bs[0] = Convert.ToByte((rbyte0 >> 8) & 0xff); Bs[1] = Convert.ToByte(rbyte0 & 0xff);
                         Bs[2] = Convert.ToByte(recvBytes[2]); Bs[3] = Convert.ToByte(recvBytes[3]);
                         Bs[4] = 0x00; Bs[5] = 0x06; Bs[6] = Convert.ToByte(recvBytes[6]); Bs[7] = Convert.ToByte(recvBytes[7]);
@@ -271,7 +271,7 @@ namespace GARSATEC
                     {
                         Bs = new byte[12];
                         uint rbyte0 = Convert.ToUInt32(recvBytes[0]);
-                        rbyte0 = (rbyte0 << 8) + Convert.ToUInt32(recvBytes[1]) + 1;
+                        rbyte0 = (rbyte0 << 8) + Convert.ToUInt32(recvBytes[1]);
                         Bs[0] = Convert.ToByte((rbyte0 >> 8) & 0xff); Bs[1] = Convert.ToByte(rbyte0 & 0xff);
                         Bs[2] = Convert.ToByte(recvBytes[2]); Bs[3] = Convert.ToByte(recvBytes[3]);
                         Bs[4] = 0x00; Bs[5] = 0x06; Bs[6] = Convert.ToByte(recvBytes[6]); Bs[7] = Convert.ToByte(recvBytes[7]);
