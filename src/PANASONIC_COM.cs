@@ -126,17 +126,7 @@ namespace GARSATEC
                     socket = new TimeOutSocket().Connect(IP, Port, 1000);
                     socket.SendTimeout = 1000; socket.ReceiveTimeout = 1000;
                 }
-                socket.Send(WDT);
-                byte[] GetData = new byte[2048];
-                int Rxd = 0;
-                while (Rxd == 0 || GetData[Rxd - 1] != '\r')
-                {
-                    int N = socket.Receive(GetData, Rxd, GetData.Length - Rxd, SocketFlags.None);
-                    if (N == 0) throw new SocketException((int)SocketError.ConnectionReset);
-                    Rxd += N;
-                }
-                byte[] data = new byte[Rxd]; Array.Copy(GetData, 0, data, 0, Rxd);
-                return data;
+                return TimeOutSocket.SendUntil(socket, WDT, (byte)'\r', 2048);
             }
             catch (Exception ex)
             {
