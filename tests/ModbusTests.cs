@@ -10,7 +10,7 @@ namespace GARSATEC.Tests
 {
     /// <summary>
     /// Modbus as the example host runs it: the TCP masters of PLC 0, 1 (MITSUBISHI_FX preset) and
-    /// 2 (DELTA_AS preset) against the stand-in, the RTU frames of PLC 14 and 15 on the shared
+    /// 2 (DELTA_AS preset) against the stand-in, the RTU frames of PLC 13 and 14 on the shared
     /// line COM7 (Mono drives no serial port here), and the Modbus TCP server on port 5502.
     /// </summary>
     [Collection("HMI")]
@@ -92,20 +92,20 @@ namespace GARSATEC.Tests
         public void RTU_共用串口的帧_站号_CRC_功能码()
         {
             var form = HMI.Form;
-            MCOM 线 = PControl.mcom[7];                                        // PLC 14 (SN=2) and 15 (XINJE_XC, SN=3) share COM7
+            MCOM 线 = PControl.mcom[7];                                        // PLC 13 (SN=2) and 14 (XINJE_XC, SN=3) share COM7
             Assert.NotNull(线);
-            Assert.Equal(帧(2, 3, 0, 10, 0, 2, 0xE4, 0x3A), 线.CRC16(new MCMD().TxdFormat(14, 码("GET-DT,D,10,2"))));
-            Assert.Equal(帧(2, 0x10, 0, 5, 0, 2, 4, 0, 1, 0, 0x2A, 0xEC, 0xCB), 线.CRC16(new MCMD().TxdFormat(14, 码("SET-DT,D,0005,0001002A"))));
-            Assert.Equal(帧(3, 1, 0x40, 0, 0, 16, 0x29, 0xE4), 线.CRC16(new MCMD().TxdFormat(15, 码("GET-DT,X,0,1"))));
-            Assert.Equal(帧(3, 0x0F, 0x48, 0, 0, 16, 2, 0x34, 0x12, 0xA5, 0x89), 线.CRC16(new MCMD().TxdFormat(15, 码("SET-DT,Y,0,1234"))));
-            REG.SEND_WBit(15, "Y13", 1);                                       // octal Y13 is bit 11, Y coils at 18432
-            string 命令 = DCON.Read(15).Split('_')[0];
-            DCON.RemoveAt(15);
+            Assert.Equal(帧(2, 3, 0, 10, 0, 2, 0xE4, 0x3A), 线.CRC16(new MCMD().TxdFormat(13, 码("GET-DT,D,10,2"))));
+            Assert.Equal(帧(2, 0x10, 0, 5, 0, 2, 4, 0, 1, 0, 0x2A, 0xEC, 0xCB), 线.CRC16(new MCMD().TxdFormat(13, 码("SET-DT,D,0005,0001002A"))));
+            Assert.Equal(帧(3, 1, 0x40, 0, 0, 16, 0x29, 0xE4), 线.CRC16(new MCMD().TxdFormat(14, 码("GET-DT,X,0,1"))));
+            Assert.Equal(帧(3, 0x0F, 0x48, 0, 0, 16, 2, 0x34, 0x12, 0xA5, 0x89), 线.CRC16(new MCMD().TxdFormat(14, 码("SET-DT,Y,0,1234"))));
+            REG.SEND_WBit(14, "Y13", 1);                                       // octal Y13 is bit 11, Y coils at 18432
+            string 命令 = DCON.Read(14).Split('_')[0];
+            DCON.RemoveAt(14);
             Assert.Equal("SET-BIT,Y,11,1", 命令);
-            Assert.Equal(帧(3, 5, 0x48, 0x0B, 0xFF, 0, 0xEB, 0xBA), 线.CRC16(new MCMD().TxdFormat(15, 码(命令))));
+            Assert.Equal(帧(3, 5, 0x48, 0x0B, 0xFF, 0, 0xEB, 0xBA), 线.CRC16(new MCMD().TxdFormat(14, 码(命令))));
 
-            var C = new COM(14);
-            var M = new ALL_MODBUS(14, C);
+            var C = new COM(13);
+            var M = new ALL_MODBUS(13, C);
             byte[] 答 = 帧(2, 3, 4, 0, 10, 0, 20, 0xE9, 0x3E);
             Assert.Equal("", M.RXD(C, 答.Take(4).ToArray()));                 // the rest of the frame is still on its way
             Assert.Equal("%01$RD000A0014**\r", M.RXD(C, 答.Skip(4).ToArray()));
@@ -140,20 +140,21 @@ namespace GARSATEC.Tests
         }
 
         [Fact]
-        public void ModbusTCP服务器_答以REG的值_写入到达PLC()
+        public void ModbusTCP服务器_答以PLC的值_写入的线圈和寄存器读回()
         {
             var form = HMI.Form;
-            var 设置 = form.config.MODBUS_TCP服务器设置.设置端口对应的PLC[0];   // PLC 13 on port 5502
+            var 设置 = form.config.MODBUS_TCP服务器设置.设置端口对应的PLC[0];   // PLC 9 (Mewtocol) on port 5502
             int port = (int)设置.端口号;
-            HMI.写字(70, 4321);
+            基恩士松下Tests.MEW("WDD0007000070E110");                            // DT70 = 4321 on the PLC
             byte[] r = null;
-            Assert.True(HMI.Until(() => (r = 请求(port, 3, 0, 70, 0, 1)).Length == 11 && r[9] * 256 + r[10] == 4321, 20000), BitConverter.ToString(r) + " DT70=" + REG.DT[13, 70]);
-            Assert.Equal(4321, REG.GET_WORD((int)设置.PLC, "DT70"));
+            Assert.True(HMI.Until(() => (r = 请求(port, 3, 0, 70, 0, 1)).Length == 11 && r[9] * 256 + r[10] == 4321), BitConverter.ToString(r));
             Assert.Equal(帧(0x12, 0x34, 0, 0, 0, 5, 1, 3, 2), r.Take(9).ToArray());
 
             Assert.Equal(帧(0x12, 0x34, 0, 0, 0, 6, 1, 0x10, 0, 71, 0, 2), 请求(port, 0x10, 0, 71, 0, 2, 4, 0, 9, 0, 10));
-            请求(port, 5, (2048 + 500) >> 8, (2048 + 500) & 0xFF, 0xFF, 0);    // R coils from 2048: R0314
-            Assert.True(HMI.Until(() => HMI.读字(71) == 9 && HMI.读字(72) == 10 && HMI.读位(500) == 1));
+            Assert.Equal(帧(0x12, 0x34, 0, 0, 0, 6, 1, 5, 0, 2, 0xFF, 0), 请求(port, 5, 0, 2, 0xFF, 0));      // coil 2: Y2
+            Assert.True(HMI.Until(() => (r = 请求(port, 3, 0, 71, 0, 2)).Length == 13 && r[10] == 9 && r[12] == 10), BitConverter.ToString(r));
+            Assert.True(HMI.Until(() => (r = 请求(port, 1, 0, 0, 0, 16)).Length == 11 && r[9] == 4 && r[10] == 0), BitConverter.ToString(r));
+            Assert.Equal("9 10", 基恩士松下Tests.字(基恩士松下Tests.MEW("RDD0007100072")));
 
             r = 请求(port, 1, 0, 0, 0, 8);                                      // 8 coils: one data byte
             Assert.Equal(帧(0x12, 0x34, 0, 0, 0, 4, 1, 1, 1), r.Take(9).ToArray());

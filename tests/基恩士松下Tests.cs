@@ -26,9 +26,9 @@ namespace GARSATEC.Tests
             }
         }
         static string KV(string cmd) { return 问(5501, cmd + "\r").TrimEnd(); }
-        static string MEW(string body) { return 问(5094, "%01#" + body + "**\r"); }
+        internal static string MEW(string body) { return 问(5094, "%01#" + body + "**\r"); }
         /// <summary>Words of a Mewtocol read reply, low byte first, as decimal text.</summary>
-        static string 字(string reply)
+        internal static string 字(string reply)
         {
             string s = "";
             for (int i = 6; i < reply.Length - 3; i += 4) s += " " + System.Convert.ToUInt16(reply.Substring(i + 2, 2) + reply.Substring(i, 2), 16);
