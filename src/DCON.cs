@@ -351,15 +351,15 @@ namespace GARSATEC
                     }
                     else
                     {
-                        if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "OPC", "CIP" }))
+                        if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "OPC", "CIP", "MQTT" }))
                         {
-                            if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "OPC" }))
+                            if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "OPC", "MQTT" }))
                             {
                                 if (AType == "UINT16" || AType == "UINT32")
                                 {
                                     SendValue(pid, ADDR, AType, val.ToString());
                                 }
-                                // For OPC the unsigned register value is turned back into signed
+                                // For OPC and MQTT the unsigned register value is turned back into signed
                                 // text, so 65535 as INT16 is sent as "-1". A value above the
                                 // unsigned type's range sends nothing.
                                 if (AType == "INT16")

@@ -826,8 +826,8 @@ namespace GARSATEC
        public bool IsWordAddr(int pid, string ADDR)
        {
 
-           // OPC and CIP addresses are always treated as words.
-           if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "OPC" ,"CIP" }))
+           // OPC, CIP and MQTT addresses are always treated as words.
+           if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "OPC" ,"CIP", "MQTT" }))
            {
               
                return true;

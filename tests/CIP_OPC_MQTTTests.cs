@@ -64,6 +64,18 @@ namespace GARSATEC.Tests
         }
 
         [Fact]
+        public void MQTT_数据显示器输入的字发布到代理()
+        {
+            var form = HMI.Form;
+            var 显示器 = (数据显示器)form.Controls["通讯" + MQTT];             // garsatec/demo
+            ushort v = (ushort)new Random().Next(1, 60000);              // broker keeps retained values between runs
+            new DCON().Send_DtShow_Wdt(显示器, v);
+            var 客户端 = new MQTTDLL(0, "MQTT;127.0.0.1;1883");
+            Assert.True(HMI.Until(() => 客户端.GET_VAL(显示器.监控地址) == v.ToString()));
+            Assert.True(HMI.Until(() => 显示器.Text == v.ToString()));
+        }
+
+        [Fact]
         public void OPC_项写入后读回()
         {
             var form = HMI.Form;
