@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using GARSATEC;
 using Xunit;
@@ -51,10 +52,13 @@ namespace GARSATEC.Tests
             Assert.True(HMI.Until(() => 555.Equals(查(db, "SELECT 值 FROM 记录 WHERE 编号=7"))));
 
             var 读 = new SQLEXE { 数据库编号 = 0, 表名称 = "记录", 条件 = "编号=[D101]", 替换字符串 = 改.替换字符串 };
-            读.列 = new[] { 列("值", "D120", 字段.DatType.INT16) };
+            db.SQL_EXECUTE(0, "ALTER TABLE 记录 ADD 温度 REAL");
+            db.SQL_EXECUTE(0, "UPDATE 记录 SET 温度=23.75 WHERE 编号=7");
+            读.列 = new[] { 列("值", "D120", 字段.DatType.INT16), 列("温度", "D130", 字段.DatType.F32) };
+            读.列[1].小数位数 = 2;                                            // F32 scaled by 10², as the INT columns are
             REG.GET_WORD(0, "D120");
             db.Select(0, 读);
-            Assert.True(HMI.Until(() => HMI.读字(120) == 555));
+            Assert.True(HMI.Until(() => HMI.读字(120) == 555 && BitConverter.ToSingle(BitConverter.GetBytes(HMI.读字(131) << 16 | HMI.读字(130)), 0) == 23.75f));
         }
 
         [Fact]
