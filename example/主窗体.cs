@@ -66,7 +66,7 @@ namespace GARSATEC.Example
 
             Controls.AddRange(new Control[] { 按钮1, 标签1, 数据显示器1, 图片1, 滑块1, IO监控1, 报警窗口1, 日期时间1 });
 
-            // 其它通讯各一个数据显示器：显示 PLC 3…12 的一个字（PLC 1、2 是 PLC 0 同一个 Modbus 替身的预设通道），点击用数字键盘写入
+            // 其它通讯各一个数据显示器：显示 PLC 3…12 的一个字（PLC 13、14 是 PLC 0 同一个 Modbus 替身的预设通道），点击用数字键盘写入
             string[] 通讯 = { "Q 3E", "FX 3E", "FX 1E", "S7", "FINS", "KEYENCE", "MEWTOCOL", "CIP", "MQTT", "OPC" };
             string[] 地址 = { "D100", "D100", "D100", "DB1.0", "D100", "DM10", "DT10", "Count[1]", "garsatec/demo", "Line1.Count" };
             for (int i = 0; i < 通讯.Length; i++)

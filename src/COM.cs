@@ -209,13 +209,14 @@ namespace GARSATEC
             COM.OUTTIM[pid] = 100;
             string TXT = TOANY(pid);
             // The first three ';' fields fill ComType[0..2] once their prefixes are removed. For
-            // types containing "COM", field 1 holds the port settings and field 2 holds COMSN.
+            // types containing "COM", field 1 holds the port settings and field 2 holds COMSN; for
+            // MITSUBISHI_FX_SERIAL field 1 holds the port settings.
             String[] TXTS = TXT.Split(';');
             ComType[3] = "1";
             for (int i = 0; i < TXTS.Length && i < 3; i++)
             {
                 ComType[i] = TXTS[i].Replace("IP=", "").Replace("PORT=", "").Replace("COM=", "").Replace("SN=", "");
-                if (i == 1 && ComType[0].IndexOf("COM") > -1)
+                if (i == 1 && (ComType[0].IndexOf("COM") > -1 || ComType[0] == "MITSUBISHI_FX_SERIAL"))
                 {
                     COMNBR = ComType[i];
                 }

@@ -9,8 +9,8 @@ using Xunit;
 namespace GARSATEC.Tests
 {
     /// <summary>
-    /// Modbus as the example host runs it: the TCP masters of PLC 0, 1 (MITSUBISHI_FX preset) and
-    /// 2 (DELTA_AS preset) against the stand-in, the RTU frames of PLC 13 and 14 on the shared
+    /// Modbus as the example host runs it: the TCP masters of PLC 0, 13 (MITSUBISHI_FX preset) and
+    /// 14 (DELTA_AS preset) against the stand-in, the RTU frames of PLC 1 and 2 on the shared
     /// line COM7 (Mono drives no serial port here), and the Modbus TCP server on port 5502.
     /// </summary>
     [Collection("HMI")]
@@ -76,13 +76,13 @@ namespace GARSATEC.Tests
             REG.SEND_RDs(0, "D62", 1);
             Assert.True(HMI.Until(() => REG.DT[0, 62] == 777));
 
-            HMI.写字(2012, 555);                                               // PLC 1: D at 2000, M coils at 1000
-            Assert.True(HMI.Until(() => REG.GET_WORD(1, "D12") == 555));
-            REG.SEND_WDs(1, "D13", new ushort[] { 66 });
-            REG.SEND_WBit(1, "M3", 1);
+            HMI.写字(2012, 555);                                               // PLC 13: D at 2000, M coils at 1000
+            Assert.True(HMI.Until(() => REG.GET_WORD(13, "D12") == 555));
+            REG.SEND_WDs(13, "D13", new ushort[] { 66 });
+            REG.SEND_WBit(13, "M3", 1);
             Assert.True(HMI.Until(() => HMI.读字(2013) == 66 && HMI.读位(1003) == 1));
-            HMI.Modbus(HMI.MODBUS, 5, 24576 + 31, 0xFF00);                     // PLC 2: X coils at 24576, X1.15 is bit 31
-            Assert.True(HMI.Until(() => REG.GET_BIT(2, "X1.15") == 1));
+            HMI.Modbus(HMI.MODBUS, 5, 24576 + 31, 0xFF00);                     // PLC 14: X coils at 24576, X1.15 is bit 31
+            Assert.True(HMI.Until(() => REG.GET_BIT(14, "X1.15") == 1));
         }
 
         static byte[] 帧(params byte[] b) { return b; }
@@ -92,20 +92,20 @@ namespace GARSATEC.Tests
         public void RTU_共用串口的帧_站号_CRC_功能码()
         {
             var form = HMI.Form;
-            MCOM 线 = PControl.mcom[7];                                        // PLC 13 (SN=2) and 14 (XINJE_XC, SN=3) share COM7
+            MCOM 线 = PControl.mcom[7];                                        // PLC 1 (SN=2) and 2 (XINJE_XC, SN=3) share COM7
             Assert.NotNull(线);
-            Assert.Equal(帧(2, 3, 0, 10, 0, 2, 0xE4, 0x3A), 线.CRC16(new MCMD().TxdFormat(13, 码("GET-DT,D,10,2"))));
-            Assert.Equal(帧(2, 0x10, 0, 5, 0, 2, 4, 0, 1, 0, 0x2A, 0xEC, 0xCB), 线.CRC16(new MCMD().TxdFormat(13, 码("SET-DT,D,0005,0001002A"))));
-            Assert.Equal(帧(3, 1, 0x40, 0, 0, 16, 0x29, 0xE4), 线.CRC16(new MCMD().TxdFormat(14, 码("GET-DT,X,0,1"))));
-            Assert.Equal(帧(3, 0x0F, 0x48, 0, 0, 16, 2, 0x34, 0x12, 0xA5, 0x89), 线.CRC16(new MCMD().TxdFormat(14, 码("SET-DT,Y,0,1234"))));
-            REG.SEND_WBit(14, "Y13", 1);                                       // octal Y13 is bit 11, Y coils at 18432
-            string 命令 = DCON.Read(14).Split('_')[0];
-            DCON.RemoveAt(14);
+            Assert.Equal(帧(2, 3, 0, 10, 0, 2, 0xE4, 0x3A), 线.CRC16(new MCMD().TxdFormat(1, 码("GET-DT,D,10,2"))));
+            Assert.Equal(帧(2, 0x10, 0, 5, 0, 2, 4, 0, 1, 0, 0x2A, 0xEC, 0xCB), 线.CRC16(new MCMD().TxdFormat(1, 码("SET-DT,D,0005,0001002A"))));
+            Assert.Equal(帧(3, 1, 0x40, 0, 0, 16, 0x29, 0xE4), 线.CRC16(new MCMD().TxdFormat(2, 码("GET-DT,X,0,1"))));
+            Assert.Equal(帧(3, 0x0F, 0x48, 0, 0, 16, 2, 0x34, 0x12, 0xA5, 0x89), 线.CRC16(new MCMD().TxdFormat(2, 码("SET-DT,Y,0,1234"))));
+            REG.SEND_WBit(2, "Y13", 1);                                       // octal Y13 is bit 11, Y coils at 18432
+            string 命令 = DCON.Read(2).Split('_')[0];
+            DCON.RemoveAt(2);
             Assert.Equal("SET-BIT,Y,11,1", 命令);
-            Assert.Equal(帧(3, 5, 0x48, 0x0B, 0xFF, 0, 0xEB, 0xBA), 线.CRC16(new MCMD().TxdFormat(14, 码(命令))));
+            Assert.Equal(帧(3, 5, 0x48, 0x0B, 0xFF, 0, 0xEB, 0xBA), 线.CRC16(new MCMD().TxdFormat(2, 码(命令))));
 
-            var C = new COM(13);
-            var M = new ALL_MODBUS(13, C);
+            var C = new COM(1);
+            var M = new ALL_MODBUS(1, C);
             byte[] 答 = 帧(2, 3, 4, 0, 10, 0, 20, 0xE9, 0x3E);
             Assert.Equal("", M.RXD(C, 答.Take(4).ToArray()));                 // the rest of the frame is still on its way
             Assert.Equal("%01$RD000A0014**\r", M.RXD(C, 答.Skip(4).ToArray()));

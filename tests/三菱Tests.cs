@@ -116,5 +116,22 @@ namespace GARSATEC.Tests
             Assert.Equal("%01$RD3412**\r", 收("\x02" + "34") + 收("12\x03" + "6") + 收("6"));
             Assert.Equal("%01$WD**\r", 收("\x15") + 收("\x06"));
         }
+
+        [Fact]
+        public void FX编程口_COM从通讯配置取串口设置()
+        {
+            var form = HMI.Form;
+            const int pid = 1;                                   // an RTU station of COM7, not driven here
+            string 原 = CONFIG.MOD_IP_PORT_COM[pid];
+            PClass.SystemRun = false;                            // the constructor then opens no port
+            try
+            {
+                CONFIG.MOD_IP_PORT_COM[pid] = "MITSUBISHI_FX_SERIAL;COM=3,9600,2,7,1";
+                var C = new COM(pid);
+                Assert.Equal("MITSUBISHI_FX_SERIAL", C.ComType[0]);
+                Assert.Equal("3,9600,2,7,1", C.COMNBR);
+            }
+            finally { CONFIG.MOD_IP_PORT_COM[pid] = 原; PClass.SystemRun = true; }
+        }
     }
 }

@@ -13,28 +13,28 @@ namespace GARSATEC.Tests
         [Fact]
         public void FX预设_八进制X和十六进制D位()
         {
-            var form = HMI.Form;                          // PLC 1: MITSUBISHI_FX_MODBUS_TCP
-            Assert.Equal("ANY_MODBUS_TCP", PControl.PNA[1]);
-            Assert.True(COM.IS02MOD[1]);
-            Assert.Equal(2000, new MCMD().OFFSET(1, "D"));
-            Assert.True(new MREG().IS7BIT(1, "X"));
+            var form = HMI.Form;                          // PLC 13: MITSUBISHI_FX_MODBUS_TCP
+            Assert.Equal("ANY_MODBUS_TCP", PControl.PNA[13]);
+            Assert.True(COM.IS02MOD[13]);
+            Assert.Equal(2000, new MCMD().OFFSET(13, "D"));
+            Assert.True(new MREG().IS7BIT(13, "X"));
 
-            REG.WX[1, 0] = 0x8000;                       // X17 octal is bit 15: byte 1, bit 7
-            Assert.Equal(1, new MREG().GET_Bit(1, "X17"));
-            Assert.Equal(0, new MREG().GET_Bit(1, "X16"));
-            REG.DT[1, 100] = 0x8000;
-            Assert.Equal(1, new MREG().GET_Bit(1, "D100.F"));
-            Assert.Null(new MARP().UNIFY(1, "X18"));       // 8 is no octal digit
+            REG.WX[13, 0] = 0x8000;                       // X17 octal is bit 15: byte 1, bit 7
+            Assert.Equal(1, new MREG().GET_Bit(13, "X17"));
+            Assert.Equal(0, new MREG().GET_Bit(13, "X16"));
+            REG.DT[13, 100] = 0x8000;
+            Assert.Equal(1, new MREG().GET_Bit(13, "D100.F"));
+            Assert.Null(new MARP().UNIFY(13, "X18"));      // 8 is no octal digit
         }
 
         [Fact]
         public void 字点位预设_和无预设通道()
         {
-            var form = HMI.Form;                          // PLC 2: DELTA_AS_MODBUS_TCP
-            Assert.Equal(24576, new MCMD().OFFSET(2, "X"));
-            Assert.Equal(new[] { "X", "31" }, new MARP().UNIFY(2, "X1.15"));
-            Assert.Equal(new[] { "D", "7.F" }, new MARP().UNIFY(2, "D7.15"));
-            Assert.Null(new MARP().UNIFY(2, "X1.16"));
+            var form = HMI.Form;                          // PLC 14: DELTA_AS_MODBUS_TCP
+            Assert.Equal(24576, new MCMD().OFFSET(14, "X"));
+            Assert.Equal(new[] { "X", "31" }, new MARP().UNIFY(14, "X1.15"));
+            Assert.Equal(new[] { "D", "7.F" }, new MARP().UNIFY(14, "D7.15"));
+            Assert.Null(new MARP().UNIFY(14, "X1.16"));
 
             Assert.Equal(0, new MCMD().OFFSET(0, "D"));   // PLC 0: ANY_MODBUS_TCP, no preset
             Assert.Equal(new[] { "M", "35" }, new MARP().UNIFY(0, "M2.3"));
