@@ -150,19 +150,16 @@ namespace GARSATEC
         /// </summary>
         public void Send_DtShow_Wdt(数据显示器 CTR, ulong val)
         {
-            if (!权限修改.IsOperate(CTR.IDTxt, CTR.安全级别)) return;
             SVAL((int)CTR.PLC, CTR.ACT, CTR.数据类型.ToString(), CTR.小数位数, val);
         }
         public void Send_TabShow_Wdt(标签 CTR, ulong val)
         {
-            if (!权限修改.IsOperate(CTR.IDTxt, CTR.安全级别)) return;
             SVAL((int)CTR.PLC, CTR.ACT, CTR.数据类型.ToString(), CTR.小数位数, val);
         }
         public void Send_DtBut_Wdt(按钮 CTR, int MouseState)
         {
             try
             {
-                if (MouseState == 1 && !权限修改.IsOperate(CTR.IDTxt, CTR.安全级别)) return;
                 // This is the screen position of the control's bottom-left corner, so pop-ups
                 // opened by the action appear just below it.
                 Point kv = new Point(CTR.PointToScreen(CTR.Location).X - CTR.Location.X, CTR.PointToScreen(CTR.Location).Y - CTR.Location.Y + CTR.Height);
@@ -178,7 +175,6 @@ namespace GARSATEC
         {
             try
             {
-                if (MouseState == 1 && !权限修改.IsOperate(CTR.IDTxt, CTR.安全级别)) return;
                 Point kv = new Point(CTR.PointToScreen(CTR.Location).X - CTR.Location.X, CTR.PointToScreen(CTR.Location).Y - CTR.Location.Y + CTR.Height);
                 Send_Dt_Wdt((int)CTR.PLC, kv, CTR.ACT, CTR.数据类型.ToString(), CTR.显示内容, CTR.开关功能, MouseState);
             }
@@ -192,7 +188,6 @@ namespace GARSATEC
         {
             try
             {
-                if (MouseState == 1 && !权限修改.IsOperate(CTR.IDTxt, CTR.安全级别)) return;
                 Point kv = new Point(CTR.PointToScreen(CTR.Location).X - CTR.Location.X, CTR.PointToScreen(CTR.Location).Y - CTR.Location.Y + CTR.Height);
                 Send_Dt_Wdt((int)CTR.PLC, kv, CTR.ACT, CTR.指示类型.ToString(), CTR.显示内容, CTR.开关功能, MouseState);
             }

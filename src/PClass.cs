@@ -169,16 +169,6 @@ namespace GARSATEC
            }
        
        }
-       /// <summary>
-       /// 当前权限低于控件的安全级别时在控件下方提示 3 秒，返回 false。
-       /// </summary>
-       public static bool IsAuthority(Control CTR, uint level)
-       {
-           if (Authority >= level) { return true; }
-           Tip.Show("权限不足，请先登录！", CTR, 0, CTR.Height, 3000);
-           TipState = true;
-           return false;
-       }
         //Get form or Control From Class many
        public Control GET_TYPE(string NA)
        {

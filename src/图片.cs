@@ -99,7 +99,7 @@ namespace GARSATEC
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
-            if (开关功能.开关.Length > 0 && PClass.IsAuthority(this, 安全级别))
+            if (开关功能.开关.Length > 0 && 权限修改.IsOperate(IDTxt, 安全级别))
             {
                 down = true;
                 new DCON().Send_DtImg_Wdt(this, 1);

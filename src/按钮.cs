@@ -166,7 +166,7 @@ namespace GARSATEC
                 PClass.TipState = true;
                 return;
             }
-            if (开关功能.开关.Length > 0 && PClass.IsAuthority(this, 安全级别))
+            if (开关功能.开关.Length > 0 && 权限修改.IsOperate(IDTxt, 安全级别))
             {
                 down = true;
                 new DCON().Send_DtBut_Wdt(this, 1);

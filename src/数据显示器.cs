@@ -128,7 +128,7 @@ namespace GARSATEC
         protected override void OnClick(EventArgs e)
         {
             base.OnClick(e);
-            if (ACT.Length <= 1 || !PClass.IsAuthority(this, 安全级别)) { return; }
+            if (ACT.Length <= 1 || !权限修改.IsOperate(IDTxt, 安全级别)) { return; }
             if (数据类型 == DatType.String || 数据类型 == DatType.SIEMENS_String)
             {
                 标准键盘 K = 标准键盘.AKEY;

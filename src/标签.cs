@@ -169,7 +169,7 @@ namespace GARSATEC
         protected override void OnMouseDown(MouseEventArgs e)
         {
             base.OnMouseDown(e);
-            if (开关功能.开关.Length > 0 && PClass.IsAuthority(this, 安全级别))
+            if (开关功能.开关.Length > 0 && 权限修改.IsOperate(IDTxt, 安全级别))
             {
                 down = true;
                 new DCON().Send_DtTab_Wdt(this, 1);
@@ -191,7 +191,7 @@ namespace GARSATEC
         protected override void OnClick(EventArgs e)
         {
             base.OnClick(e);
-            if (开关功能.开关.Length > 0 || 功能 == FunType.标签 || ACT.Length <= 1 || !PClass.IsAuthority(this, 安全级别)) { return; }
+            if (开关功能.开关.Length > 0 || 功能 == FunType.标签 || ACT.Length <= 1 || !权限修改.IsOperate(IDTxt, 安全级别)) { return; }
             if (数据类型 == DatType.String || 数据类型 == DatType.SIEMENS_String)
             {
                 标准键盘 K = 标准键盘.AKEY;

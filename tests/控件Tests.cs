@@ -18,12 +18,12 @@ namespace GARSATEC.Tests
         static void 写位(int addr, bool on) { HMI.Modbus(HMI.MODBUS, 5, addr, on ? 0xFF00 : 0); }
 
         /// <summary>Runs a protected On* handler of the control on the UI thread, as a mouse would.</summary>
-        static void 操作(Control c, string on, EventArgs e, Action before = null)
+        internal static IAsyncResult 操作(Control c, string on, EventArgs e, Action before = null)
         {
             MethodInfo m = c.GetType().GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null);
-            HMI.Form.BeginInvoke(new Action(() => { before?.Invoke(); m.Invoke(c, new object[] { e }); }));
+            return HMI.Form.BeginInvoke(new Action(() => { before?.Invoke(); m.Invoke(c, new object[] { e }); }));
         }
-        static readonly MouseEventArgs 鼠标 = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
+        internal static readonly MouseEventArgs 鼠标 = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
 
         /// <summary>Waits for the dialog of type T that a click opened, then presses keys or sets Txt.</summary>
         static T 键盘<T>() where T : Form
@@ -41,7 +41,7 @@ namespace GARSATEC.Tests
         }
 
         [Fact]
-        public void 按钮反转_图片瞬动_互锁和权限()
+        public void 按钮反转_图片瞬动_互锁()
         {
             var f = HMI.Form;
             写位(0, true);
@@ -54,18 +54,15 @@ namespace GARSATEC.Tests
             操作(f.图片1, "OnMouseUp", 鼠标);
             Assert.True(HMI.Until(() => HMI.读位(1) == 0 && f.图片1.BackColor == Color.Black));
 
-            // 互锁地址 M0.2 为 1 时按下不执行，安全级别高于当前权限时也不执行
+            // 互锁地址 M0.2 为 1 时按下不执行
             f.按钮1.互锁 = new 按钮.互锁设置 { 互锁地址 = "M0.2" };
             写位(2, true);
             Assert.True(HMI.Until(() => f.按钮1.LockValue == 1));
             操作(f.按钮1, "OnMouseDown", 鼠标); 操作(f.按钮1, "OnMouseUp", 鼠标);
-            写位(2, false);
-            Assert.True(HMI.Until(() => f.按钮1.LockValue == 0));
-            f.按钮1.安全级别 = PClass.Authority + 1;
-            操作(f.按钮1, "OnMouseDown", 鼠标); 操作(f.按钮1, "OnMouseUp", 鼠标);
             System.Threading.Thread.Sleep(1000);
             Assert.Equal(0, HMI.读位(0));
-            f.按钮1.安全级别 = 0;
+            写位(2, false);
+            Assert.True(HMI.Until(() => f.按钮1.LockValue == 0));
             f.按钮1.互锁 = new 按钮.互锁设置();
         }
 

@@ -94,34 +94,41 @@ namespace GARSATEC.Tests
         }
 
         [Fact]
-        public void 权限修改按IDTxt保存_权限不够先登录()
+        public void 权限修改在操作前_按IDTxt保存即生效_权限不够先登录()
         {
             var f = HMI.Form;
-            按钮 b = null;                                                  // not one of the example's: its level is saved by IDTxt
-            在(() => b = new 按钮 { IDTxt = "用户Tests按钮" });
+            按钮 b = null;                                                  // not the example's: their levels are saved by IDTxt
+            数据显示器 s = null;
+            在(() => { b = new 按钮 { IDTxt = "用户Tests按钮", 安全级别 = 2 }; s = new 数据显示器 { IDTxt = "用户Tests显示器", 监控地址 = "D130" }; });
             try
             {
-                new PClass().WUData("USER", "管理员,123,5");
+                new PClass().WUData("USER", "管理员,123,5\r\n操作员,456,1");
                 HMI.Modbus(HMI.MODBUS, 5, 2, 0);
                 b.开关功能 = new OpSet { 开关 = new[] { OpSet.SW.置位 }, 地址 = new[] { "M0.2" }, PLC = new uint[] { 0 }, 扩展 = new[] { "" } };
-                面板(OpSet.SW.权限修改);
-                Assert.True(权限修改.EditAuthority);
-                var r = 开(() => new DCON().Send_DtBut_Wdt(b, 1));     // the next press edits that control's level
+                面板(OpSet.SW.权限修改);                                    // the next press edits that control's level
+                var r = 控件Tests.操作(b, "OnMouseDown", 控件Tests.鼠标);
                 var d = 等<权限修改>();
-                填(d, "安全级别", "3"); 按(d, "确定"); 关了(r);
+                填(d, "安全级别", "1"); 按(d, "确定"); 关了(r);
                 Assert.False(权限修改.EditAuthority);
-                权限修改.RAuthority();
-                Assert.Equal(3u, 权限修改.UpAuthority(b.IDTxt, 0));
                 Assert.Equal(0, HMI.读位(2));
 
-                r = 开(() => new DCON().Send_DtBut_Wdt(b, 1));         // level 0 < 3: login first
+                面板(OpSet.SW.权限修改);                                    // a display: the dialog, not a keyboard
+                r = 控件Tests.操作(s, "OnClick", EventArgs.Empty);
+                d = 等<权限修改>();
+                Assert.Empty(Application.OpenForms.OfType<数字键盘>());
+                填(d, "安全级别", "3"); 按(d, "确定"); 关了(r);
+                权限修改.RAuthority();
+                Assert.Equal(3u, 权限修改.UpAuthority(s.IDTxt, 0));
+                Assert.Equal(1u, 权限修改.UpAuthority(b.IDTxt, 2));
+
+                r = 控件Tests.操作(b, "OnMouseDown", 控件Tests.鼠标);        // level 0 < 1: login first
                 var k = 等<标准键盘>();
                 按(k, "取消"); 关了(r);
                 System.Threading.Thread.Sleep(500);
                 Assert.Equal(0, HMI.读位(2));
-                r = 开(() => new DCON().Send_DtBut_Wdt(b, 1));
+                r = 控件Tests.操作(b, "OnMouseDown", 控件Tests.鼠标);        // 操作员 (1) meets the lowered level at once
                 k = 等<标准键盘>();
-                填(k, "TXT", "123"); 按(k, "确定"); 关了(r);
+                填(k, "TXT", "456"); 按(k, "确定"); 关了(r);
                 Assert.True(HMI.Until(() => HMI.读位(2) == 1));
             }
             finally
