@@ -11,6 +11,7 @@ trap 'kill $(jobs -p) 2>/dev/null' EXIT
 /usr/bin/python3 stubs/mewtocol_plc.py 5094 &
 /usr/bin/python3 stubs/cip_plc.py 5818 &
 (: </dev/tcp/127.0.0.1/1883) 2>/dev/null || { mosquitto -p 1883 & }
+bash stubs/pdf_printer.sh
 /usr/bin/python3 stubs/mc_plc.py 5030 3E &
 /usr/bin/python3 stubs/mc_plc.py 5031 3E &
 /usr/bin/python3 stubs/mc_plc.py 5032 1E &

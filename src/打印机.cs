@@ -25,8 +25,10 @@ namespace GARSATEC
             try
             {
                 Control C = (CS.Length > 0 ? FIND(PClass.CTRL, CS) : null) ?? PClass.CTRL;
-                BMP = new Bitmap(C.Width, C.Height);
-                C.DrawToBitmap(BMP, new Rectangle(0, 0, C.Width, C.Height));
+                // 按屏幕上显示的样子取图：Mono 的 DrawToBitmap 不画子控件
+                Rectangle R = C.RectangleToScreen(C.ClientRectangle);
+                BMP = new Bitmap(R.Width, R.Height);
+                using (Graphics G = Graphics.FromImage(BMP)) G.CopyFromScreen(R.Location, Point.Empty, R.Size);
                 PrintDocument PD = new PrintDocument();
                 PD.DocumentName = CS.Length > 0 ? CS : C.Text;
                 PD.PrintPage += PD_PrintPage;

@@ -191,7 +191,7 @@ namespace GARSATEC.Tests
         }
 
         [Fact]
-        public void 界面弹窗_画面打印无打印机时报出()
+        public void 界面弹窗_画面打印到PDF打印机_预览()
         {
             var f = HMI.Form;
             try
@@ -200,9 +200,23 @@ namespace GARSATEC.Tests
                 var d = 等<Form>(x => x.GetType().Name == "弹窗");
                 在(d.Close);
 
-                var r = 开(() => new 打印机().Printk("", true));
-                var m = 等<Form>(x => x.Text.Contains("打印机"));            // no printer here: reported, nothing hangs
-                在(m.Close); 关了(r);
+                HMI.Modbus(HMI.MODBUS, 5, 0, 0xFF00);                      // 按钮1 shows M0.0 ON in LimeGreen
+                Assert.True(HMI.Until(() => f.按钮1.BackColor == Color.LimeGreen));
+                System.Threading.Thread.Sleep(2000);                           // until the window has painted it
+                string pdf = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");   // stubs/pdf_printer.sh: cups-pdf
+                DateTime t = DateTime.Now.AddSeconds(-1);
+                在(() => 面板(OpSet.SW.画面打印));
+                FileInfo 页 = null;
+                Assert.True(HMI.Until(() => (页 = new DirectoryInfo(pdf).GetFiles("*.pdf").FirstOrDefault(x => x.LastWriteTime > t && x.Length > 0)) != null, 30000), "no PDF in " + pdf);
+                System.Threading.Thread.Sleep(500);
+                string png = Path.Combine(Path.GetTempPath(), "garsatec-print");
+                System.Diagnostics.Process.Start("pdftoppm", "-png -r 50 -singlefile \"" + 页.FullName + "\" " + png).WaitForExit();
+                using (var b = new Bitmap(png + ".png"))                       // the page shows the controls, not only the form's background
+                    Assert.Contains(Enumerable.Range(0, b.Width * b.Height).Select(i => b.GetPixel(i % b.Width, i / b.Width)), c => c.G > 200 && c.R < 60 && c.B < 60);
+
+                var r = 开(() => 面板(OpSet.SW.画面打印预览));
+                var v = 等<PrintPreviewDialog>();
+                在(v.Close); 关了(r);
             }
             finally { 清理(); }
         }
