@@ -39,11 +39,11 @@ namespace GARSATEC
         public static ushort[,] AD { get { return ad; } set { ad = value; } }
         public static ushort[,] DT { get { return dt; } set { dt = value; } }
         public static ushort[,] UR { get { return ur; } set { ur = value; } }
-        public static ushort GX(int ID, int C) { if (wx_[ID, C] == 0) { AFH[ID] = true; wx_[ID, C] = 1; } return (wx[ID, C]); }
-        public static ushort GY(int ID, int C) { if (wy_[ID, C] == 0) { AFH[ID] = true; wy_[ID, C] = 1; } return (wy[ID, C]); }
-        public static ushort GR(int ID, int C) { if (wr_[ID, C] == 0) { AFH[ID] = true; wr_[ID, C] = 1; } return (wr[ID, C]); }
-        public static ushort GA(int ID, int C) { if (ad_[ID, C] == 0) { AFH[ID] = true; ad_[ID, C] = 1; } return (ad[ID, C]); }
-        public static ushort GD(int ID, int C) { if (dt_[ID, C] == 0) { AFH[ID] = true; dt_[ID, C] = 1; } return (dt[ID, C]); }
+        public static ushort GX(int ID, int C) { if (wx_[ID, C] == 0) { wx_[ID, C] = 1; AFH[ID] = true; } return (wx[ID, C]); }
+        public static ushort GY(int ID, int C) { if (wy_[ID, C] == 0) { wy_[ID, C] = 1; AFH[ID] = true; } return (wy[ID, C]); }
+        public static ushort GR(int ID, int C) { if (wr_[ID, C] == 0) { wr_[ID, C] = 1; AFH[ID] = true; } return (wr[ID, C]); }
+        public static ushort GA(int ID, int C) { if (ad_[ID, C] == 0) { ad_[ID, C] = 1; AFH[ID] = true; } return (ad[ID, C]); }
+        public static ushort GD(int ID, int C) { if (dt_[ID, C] == 0) { dt_[ID, C] = 1; AFH[ID] = true; } return (dt[ID, C]); }
         public static ushort GU(int ID, int C) { if (ur_[ID, C] == 0) { ur_[ID, C] = 1; } return (ur[ID, C]); }
 
 
@@ -224,10 +224,10 @@ namespace GARSATEC
         private static byte[,] ub_ = new byte[32, 65536];
         public static List<List<List<Byte>>> db = new List<List<List<Byte>>>();
         public static List<List<List<Byte>>> db_ = new List<List<List<Byte>>>();
-        public static ushort GI(int ID, int C) { if (ib_[ID, C] == 0) { AFH[ID] = true; ib_[ID, C] = 1; } return (ib[ID, C]); }
-        public static ushort GQ(int ID, int C) { if (qb_[ID, C] == 0) { AFH[ID] = true; qb_[ID, C] = 1; } return (qb[ID, C]); }
-        public static ushort GM(int ID, int C) { if (mb_[ID, C] == 0) { AFH[ID] = true; mb_[ID, C] = 1; } return (mb[ID, C]); }
-        public static ushort GV(int ID, int C) { if (vb_[ID, C] == 0) { AFH[ID] = true; vb_[ID, C] = 1; } return (vb[ID, C]); }
+        public static ushort GI(int ID, int C) { if (ib_[ID, C] == 0) { ib_[ID, C] = 1; AFH[ID] = true; } return (ib[ID, C]); }
+        public static ushort GQ(int ID, int C) { if (qb_[ID, C] == 0) { qb_[ID, C] = 1; AFH[ID] = true; } return (qb[ID, C]); }
+        public static ushort GM(int ID, int C) { if (mb_[ID, C] == 0) { mb_[ID, C] = 1; AFH[ID] = true; } return (mb[ID, C]); }
+        public static ushort GV(int ID, int C) { if (vb_[ID, C] == 0) { vb_[ID, C] = 1; AFH[ID] = true; } return (vb[ID, C]); }
         #endregion
         #region 数据交换
         private static object LockGET_String = new object();
@@ -2968,7 +2968,7 @@ namespace GARSATEC
                                 db[pid][y1].Add(0);
                                 db_[pid][y1].Add(0);
                             }
-                            if (db_[pid][y1][y2] == 0) { db_[pid][y1][y2] = 1; }
+                            if (db_[pid][y1][y2] == 0) { db_[pid][y1][y2] = 1; AFH[pid] = true; }
                             db[pid][y1][y2] = VAL;
                         }
                         switch (ADDR.Substring(0, 1))
