@@ -189,19 +189,24 @@ namespace GARSATEC
             try
             {
                 // Registration fills CTRL from index 0 without gaps, so the first null ends the
-                // scan. Hidden controls stay registered but are not read.
-                for (int i = 0; i < CTRL.Length; i++)
+                // scan. Hidden controls stay registered but are not read. The controls are refreshed
+                // on the form's UI thread: Mono's libgdiplus cannot measure and draw text on two
+                // threads at once.
+                PClass.CTRL.BeginInvoke(new Action(() =>
                 {
-                    if (CTRL[i] != null)
+                    for (int i = 0; i < CTRL.Length; i++)
                     {
-                        if (CTRL[i].Visible == true)
+                        if (CTRL[i] != null)
                         {
-                            READ_DAT(CTRL[i], CTRL_Type[i]);
+                            if (CTRL[i].Visible == true)
+                            {
+                                READ_DAT(CTRL[i], CTRL_Type[i]);
+                            }
                         }
+                        else
+                            break;
                     }
-                    else
-                        break;
-                }
+                }));
                 for (int i = 0; i < REG.IS_UR_UP.Length; i++)//REG.IS_UR_UP[i]为“true”或“false”判断,文件是否变动
                 {
                     if (REG.IS_UR_UP[i] == true)
