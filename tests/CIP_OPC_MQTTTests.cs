@@ -13,6 +13,8 @@ namespace GARSATEC.Tests
     public class CIP_OPC_MQTTTests
     {
         const int CIP = 10, MQTT = 11, OPC = 12;
+        /// <summary>A second client of the broker, kept for the whole run: its libmosquitto thread calls back into it.</summary>
+        static readonly MQTTDLL 客户端 = new MQTTDLL(0, "MQTT;127.0.0.1;1883");
 
         [Fact]
         public void CIP_标签经会话读写_各写入方式()
@@ -57,9 +59,8 @@ namespace GARSATEC.Tests
             DCON.Send_Control(MQTT, "garsatec/b", "反转", "");
             Assert.True(HMI.Until(() => REG.GET_BIT(MQTT, "garsatec/b") == 0));
 
-            var device = new MQTTDLL(0, "MQTT;127.0.0.1;1883");
             string v = new Random().Next(1, 60000).ToString();
-            device.SET_VAL("garsatec/device", v);
+            客户端.SET_VAL("garsatec/device", v);
             Assert.True(HMI.Until(() => REG.GET_WORD(MQTT, "garsatec/device").ToString() == v));
         }
 
@@ -70,7 +71,6 @@ namespace GARSATEC.Tests
             var 显示器 = (数据显示器)form.Controls["通讯" + MQTT];             // garsatec/demo
             ushort v = (ushort)new Random().Next(1, 60000);              // broker keeps retained values between runs
             new DCON().Send_DtShow_Wdt(显示器, v);
-            var 客户端 = new MQTTDLL(0, "MQTT;127.0.0.1;1883");
             Assert.True(HMI.Until(() => 客户端.GET_VAL(显示器.监控地址) == v.ToString()));
             Assert.True(HMI.Until(() => 显示器.Text == v.ToString()));
         }

@@ -38,6 +38,9 @@ namespace GARSATEC.Tests
                             form.config.通讯配置文件名 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, form.config.通讯配置文件名);
                             form.Shown += (s, e) => shown.Set();
                             Application.Run(form);
+                            // The thread stays until the process ends: pango's font map, which libgdiplus
+                            // caches for all threads, belongs to the thread that first drew text and goes with it.
+                            Thread.Sleep(Timeout.Infinite);
                         });
                         ui.SetApartmentState(ApartmentState.STA);
                         ui.IsBackground = true;
