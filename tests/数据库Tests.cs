@@ -59,6 +59,9 @@ namespace GARSATEC.Tests
             REG.GET_WORD(0, "D120");
             db.Select(0, 读);
             Assert.True(HMI.Until(() => HMI.读字(120) == 555 && BitConverter.ToSingle(BitConverter.GetBytes(HMI.读字(131) << 16 | HMI.读字(130)), 0) == 23.75f));
+            db.SQL_EXECUTE(0, "UPDATE 记录 SET 温度=-1.5 WHERE 编号=7");    // a negative value passes as signed, as INT32's does
+            db.Select(0, 读);
+            Assert.True(HMI.Until(() => REG.GET_F32(0, "D130") == -1.5f));
         }
 
         [Fact]
