@@ -203,11 +203,11 @@ namespace GARSATEC.Tests
                 HMI.Modbus(HMI.MODBUS, 5, 0, 0xFF00);                      // 按钮1 shows M0.0 ON in LimeGreen
                 Assert.True(HMI.Until(() => f.按钮1.BackColor == Color.LimeGreen));
                 System.Threading.Thread.Sleep(2000);                           // until the window has painted it
-                string pdf = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");   // stubs/pdf_printer.sh: cups-pdf
+                string pdf = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "PDF");   // stubs/pdf_printer.sh: cups-pdf makes it with its first job
                 DateTime t = DateTime.Now.AddSeconds(-1);
                 在(() => 面板(OpSet.SW.画面打印));
                 FileInfo 页 = null;
-                Assert.True(HMI.Until(() => (页 = new DirectoryInfo(pdf).GetFiles("*.pdf").FirstOrDefault(x => x.LastWriteTime > t && x.Length > 0)) != null, 30000), "no PDF in " + pdf);
+                Assert.True(HMI.Until(() => Directory.Exists(pdf) && (页 = new DirectoryInfo(pdf).GetFiles("*.pdf").FirstOrDefault(x => x.LastWriteTime > t && x.Length > 0)) != null, 30000), "no PDF in " + pdf);
                 System.Threading.Thread.Sleep(500);
                 string png = Path.Combine(Path.GetTempPath(), "garsatec-print");
                 System.Diagnostics.Process.Start("pdftoppm", "-png -r 50 -singlefile \"" + 页.FullName + "\" " + png).WaitForExit();
