@@ -107,13 +107,17 @@ namespace GARSATEC.Tests
         public static int 读位(int addr) { return Modbus(MODBUS, 1, addr, 1)[9] & 1; }
 
         /// <summary>
-        /// Once the tests are done, closes the window (its disposal ends GARSATEC's polling threads,
-        /// so the test host can exit) and stops the stand-ins.
+        /// Once the tests are done, turns the channels off and lets their last requests finish, stops
+        /// the stand-ins and closes the window: its disposal ends the process (MCOM calls
+        /// Environment.Exit), and Mono aborts the threads still running, so a channel aborted inside
+        /// a request would open its error MessageBox while the UI thread's fonts are going away.
         /// </summary>
         public class 停止 : IDisposable
         {
             public void Dispose()
             {
+                for (int i = 0; i < CONFIG.PLC_OFF.Length; i++) CONFIG.PLC_OFF[i] = 1;
+                Thread.Sleep(1500);
                 foreach (var p in stubs) { try { p.Kill(); } catch (Exception) { } }
                 if (form != null && form.IsHandleCreated) form.Invoke(new Action(form.Close));
             }

@@ -167,19 +167,22 @@ namespace GARSATEC.Tests
         public void ButtonTxtForm_表格编辑显示内容()
         {
             var e = new Employee { 状态切换条件 = Employee.STSW.按范围值切换状态, 状态文本 = new[] { new ST_SW_IF { Txt0 = "关", MaxVal = 9, BkColor = Color.Red } } };
-            using (var form = new ButtonTxtForm(e))
+            Employee r = null;
+            HMI.Form.Invoke(new Action(() =>                             // on the UI thread, as the editor opens
             {
-                var grid = form.Controls.OfType<DataGridView>().Single();
-                grid.Rows.Add("开", "On", "", "", "", "", "", "", "#00FF00", "", "10", "20");
-                var r = form.GetEmployee;
-                Assert.Equal(Employee.STSW.按范围值切换状态, r.状态切换条件);
-                Assert.Equal(new[] { "关", "开" }, r.状态文本.Select(s => s.Txt0));
-                Assert.Equal(Color.Red.ToArgb(), r.状态文本[0].BkColor.ToArgb());
-                Assert.Equal(Color.Lime.ToArgb(), r.状态文本[1].TxtColor.ToArgb());
-                Assert.Equal(9UL, r.状态文本[0].MaxVal);
-                Assert.Equal("On", r.状态文本[1].Txt1);
-                Assert.Equal(10UL, r.状态文本[1].MinVal);
-            }
+                using (var form = new ButtonTxtForm(e))
+                {
+                    form.Controls.OfType<DataGridView>().Single().Rows.Add("开", "On", "", "", "", "", "", "", "#00FF00", "", "10", "20");
+                    r = form.GetEmployee;
+                }
+            }));
+            Assert.Equal(Employee.STSW.按范围值切换状态, r.状态切换条件);
+            Assert.Equal(new[] { "关", "开" }, r.状态文本.Select(s => s.Txt0));
+            Assert.Equal(Color.Red.ToArgb(), r.状态文本[0].BkColor.ToArgb());
+            Assert.Equal(Color.Lime.ToArgb(), r.状态文本[1].TxtColor.ToArgb());
+            Assert.Equal(9UL, r.状态文本[0].MaxVal);
+            Assert.Equal("On", r.状态文本[1].Txt1);
+            Assert.Equal(10UL, r.状态文本[1].MinVal);
         }
     }
 }
