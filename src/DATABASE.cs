@@ -125,9 +125,13 @@ namespace GARSATEC
                 cmd = new OleDbCommand();
                 cmd.Connection = con2;
                 cmd.CommandText = cmdText;
-                con2.Open();
-                cmd.ExecuteNonQuery();
-                con2.Close();
+                using (con2)
+                using (cmd)
+                {
+                    con2.Open();
+                    cmd.ExecuteNonQuery();
+                    con2.Close();
+                }
             }
         }
         public void GETDBCON(int ID,SQLEXE DATA) {
@@ -272,7 +276,7 @@ namespace GARSATEC
                         val = (DATA.列[i].类型 == 字段.DatType.Bool) ? REG.GET_BIT((int)DATA.列[i].PLC, DATA.列[i].ACT).ToString() : (new PClass()).UuValue(REG.GET_VAL((int)DATA.列[i].PLC, DATA.列[i].ACT, getType), (uint)DATA.列[i].小数位数, DATA.列[i].类型.ToString());
                         UpdateDatTxt += DATA.列[i].名称 + "=" + val;
                     }
-                    if (DATA.列[i].类型 == 字段.DatType.String)
+                    if (DATA.列[i].类型 == 字段.DatType.String || DATA.列[i].类型 == 字段.DatType.SIEMENS_String)
                     {
                         val = REG.GET_STRING((int)DATA.列[i].PLC, DATA.列[i].ACT, DATA.列[i].字符串长度, DATA.列[i].类型.ToString());
                         UpdateDatTxt += DATA.列[i].名称 + "=\"" + (val ?? "").Replace("\"", "\"\"") + "\"";
@@ -294,6 +298,7 @@ namespace GARSATEC
             catch (Exception e)
             {
                 MessageBox.Show(e.ToString(), "生成更新出错");
+                throw;
             }
             return UpdateDatTxt;
         }
@@ -345,7 +350,7 @@ namespace GARSATEC
                 {
                     CreateExcelFile(ID, DATA.数据库链接, DATA.替换字符串, DATA.表名称, DATA.列);
                 }
-                string dburl = DATA.数据库链接;
+                string dburl = UPURL(DATA.数据库链接, DATA.替换字符串);
                 
                 cmdText = database_type=="MYSQL"?"SELECT ":"SELECT TOP 1  ";
 

@@ -86,9 +86,13 @@ namespace GARSATEC
                 System.Data.OleDb.OleDbCommand myCmd = new System.Data.OleDb.OleDbCommand();
                 myCmd.Connection = myConn;
                 myCmd.CommandText = strCom;
-                myConn.Open();
-                myCmd.ExecuteNonQuery();
-                myConn.Close();
+                using (myConn)
+                using (myCmd)
+                {
+                    myConn.Open();
+                    myCmd.ExecuteNonQuery();
+                    myConn.Close();
+                }
             }
             catch (Exception err)
             {

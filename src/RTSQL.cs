@@ -203,9 +203,9 @@ namespace GARSATEC
                                 {
                                     SLCN.Close();
                                     MessageBox.Show(EX.ToString(), "IS SQLSERVER");
-                                    // The break leaves the batch loop, so batches after the
-                                    // failing one in this drain are not run.
-                                    break;
+                                    // Only this batch ends; the batches after it in this drain
+                                    // still run.
+                                    continue;
                                 }
                             }
                             else if (CONFIG.HasOleDb())
@@ -228,12 +228,11 @@ namespace GARSATEC
                                 {
                                     APODLCN.Open();
                                 }
-                                catch (Exception)
+                                catch (Exception EX)
                                 {
-                                    // An open failure shows no message, and the remaining batches
-                                    // of this drain are skipped.
                                     APODLCN.Close();
-                                    break;
+                                    MessageBox.Show(EX.ToString(), "NOT SQLSERVER");
+                                    continue;
                                 }
 
                                 try
@@ -260,7 +259,7 @@ namespace GARSATEC
                                 {
                                     APODLCN.Close();
                                     MessageBox.Show(EX.ToString(), "NOT SQLSERVER");
-                                    break;
+                                    continue;
                                 }
                             }
                         }

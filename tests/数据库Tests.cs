@@ -30,7 +30,7 @@ namespace GARSATEC.Tests
         public void PLC值存入表_按条件更新_再读回PLC()
         {
             var form = HMI.Form;
-            form.config.数据库连接 = new[] { new DBCON { 数据库类型 = DBCON.DBType.MYSQL, 数据库链接 = 链接 } };
+            form.config.数据库连接 = new[] { new DBCON { 数据库类型 = DBCON.DBType.MYSQL, 数据库链接 = 链接 }, new DBCON { 数据库类型 = DBCON.DBType.MYSQL, 数据库链接 = 链接.Replace("=garsatec;Uid", "=[D140];Uid") } };
             var db = new DATABASE();
             db.SQL_EXECUTE(0, "DROP TABLE IF EXISTS 记录");
             db.SQL_EXECUTE(0, "CREATE TABLE 记录 (编号 INT, 值 INT, 名称 VARCHAR(20), 时间 VARCHAR(20))");
@@ -44,14 +44,18 @@ namespace GARSATEC.Tests
             Assert.True(HMI.Until(() => "AB".Equals(查(db, "SELECT 名称 FROM 记录 WHERE 编号=7 AND 值=321"))));
 
             HMI.写字(100, 555);
-            Assert.True(HMI.Until(() => REG.GET_WORD(0, "D100") == 555));
+            REG.SEND_SIEMENS_STRING(6, "DB5.0", "S7");
+            Assert.True(HMI.Until(() => REG.GET_WORD(0, "D100") == 555 && REG.GET_SIEMENS_STRING(6, "DB5.0", 4) == "S7"));
             var 改 = new SQLEXE { 数据库编号 = 0, 表名称 = "记录", 条件 = "编号=[D101]" };
-            改.列 = new[] { 列("值", "D100", 字段.DatType.INT16) };
+            改.列 = new[] { 列("值", "D100", 字段.DatType.INT16), 列("名称", "DB5.0<CF/>6", 字段.DatType.SIEMENS_String) };
             改.替换字符串 = new[] { new REPLACE { 地址 = "D101", 类型 = 字段.DatType.INT16 } };
             db.Update(0, 改);
-            Assert.True(HMI.Until(() => 555.Equals(查(db, "SELECT 值 FROM 记录 WHERE 编号=7"))));
+            Assert.True(HMI.Until(() => 555.Equals(查(db, "SELECT 值 FROM 记录 WHERE 编号=7")) && "S7".Equals(查(db, "SELECT 名称 FROM 记录 WHERE 编号=7"))));
 
-            var 读 = new SQLEXE { 数据库编号 = 0, 表名称 = "记录", 条件 = "编号=[D101]", 替换字符串 = 改.替换字符串 };
+            DCON.Send_Control(0, "D140", "字符串写入", "garsatec");              // the database's name, for [D140] in link 1
+            Assert.True(HMI.Until(() => REG.GET_STRING(0, "D140", 8) == "garsatec"));
+            var 读 = new SQLEXE { 数据库编号 = 1, 表名称 = "记录", 条件 = "编号=[D101]" };
+            读.替换字符串 = new[] { 改.替换字符串[0], new REPLACE { 地址 = "D140", 类型 = 字段.DatType.String, 字符串长度 = 8 } };
             db.SQL_EXECUTE(0, "ALTER TABLE 记录 ADD 温度 REAL");
             db.SQL_EXECUTE(0, "UPDATE 记录 SET 温度=23.75 WHERE 编号=7");
             读.列 = new[] { 列("值", "D120", 字段.DatType.INT16), 列("温度", "D130", 字段.DatType.F32) };
