@@ -65,10 +65,9 @@ namespace GARSATEC
             }
 
         }//Lock
-        static object LockSETVAL = new object();
         public static void SETVAL(int pid, string ADDR, string TY, byte[] VAL)
         {
-            lock (LockSETVAL)
+            lock (LockGETVAL)
             {
                 int iADDR = -1;
                 if (DAT.Count < pid + 1)
@@ -549,7 +548,7 @@ namespace GARSATEC
             lock (LockSET_F32)
             {
                 //按小数位数的 全部转换为int32
-                string vs = VAL.ToString();
+                string vs = VAL.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 string[] sl = vs.Split('.');
                 int R;
                 int.TryParse(vs.Replace(".", ""), out R);

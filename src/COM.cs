@@ -273,7 +273,7 @@ namespace GARSATEC
                         {
                             CS[i] = Convert.ToInt32(COMS[i]);
                         }
-                        serialPort = SET(CS[0], CS[1], CS[2], CS[3]);
+                        serialPort = SET(CS[0], CS[1], CS[2], CS[3], CS[4]);
                         if (serialPort != null)
                         {
                             PortIsOpen = true;
@@ -319,8 +319,9 @@ namespace GARSATEC
         /// <param name="ComNumber">串口号</param>
         /// <param name="Baud">波特率</param>
         /// <param name="ParityBit">是否开启奇偶校验</param>
+        /// <param name="stopBit">停止位</param>
         /// <returns></returns>
-        public SerialPort SET(int ComNumber, int Baud, int ParityBit, int dataBit)
+        public SerialPort SET(int ComNumber, int Baud, int ParityBit, int dataBit, int stopBit)
         {
             SerialPort CPort = new SerialPort();
             try
@@ -330,7 +331,7 @@ namespace GARSATEC
                     CPort.Close();
                 }
                 //COM位
-                CPort = new SerialPort("COM" + ComNumber, Baud, (Parity)ParityBit, dataBit, StopBits.One);
+                CPort = new SerialPort("COM" + ComNumber, Baud, (Parity)ParityBit, dataBit, (StopBits)stopBit);
                 //定义DataReceived事件，当串口收到数据后触发事件  
                 CPort.DataReceived += new SerialDataReceivedEventHandler(OnDataReceived);
                 CPort.Open();
@@ -631,7 +632,12 @@ namespace GARSATEC
                                 //把所有的串口传输先来后到的值都清零
                                 if (new REG().IndexOfs(ComType[0], new string[] { "_TCP", "_S7" }) == false)
                                 {
-                                    COM_Priority(PlcNumber, "");
+                                    // Under the receive thread's lock, so that a reply being
+                                    // handled there keeps strIn and SList.
+                                    lock (LockReadData)
+                                    {
+                                        COM_Priority(PlcNumber, "");
+                                    }
                                 }
                             }
                             OCT++;
@@ -1239,7 +1245,7 @@ namespace GARSATEC
                                     }
                                     if (GARSATEC.PControl.PNA[pid].IndexOf("SIEMENS") > -1)
                                     {
-                                        if (GARSATEC.PControl.PNA[pid].IndexOf("_S7") == -1)
+                                        if (GARSATEC.PControl.PNA[pid].IndexOf("_S7") == -1 && (SList[0].IndexOf(",V,") == -1))
                                         {
                                             N4 = (Convert.ToUInt32(RTxt.Substring(8, 2) + RTxt.Substring(6, 2) + RTxt.Substring(12, 2) + RTxt.Substring(10, 2), 16));
                                         }
@@ -1357,8 +1363,8 @@ namespace GARSATEC
             {
                 N1 -= V;
             }
-            String B1 = N1.ToString("x").PadLeft(4, '0');
-            B1 = B1.Substring(2, 2) + B1.Substring(0, 2).ToUpper();
+            String B1 = (N1 & 0xFFFF).ToString("x").PadLeft(4, '0');
+            B1 = (B1.Substring(2, 2) + B1.Substring(0, 2)).ToUpper();
             WDT.Replace("????", B1, 0, WDT.Length);
             WriteData(pid, Encoding.Default.GetBytes(WDT.ToString()));
         }

@@ -380,17 +380,18 @@ namespace GARSATEC
                     if (OutTime)
                     {
                         OutTime = false;
+                        socket.Dispose();
                         socket = new TimeOutSocket().Connect(IP, Port, 1000);
                         socket.SendTimeout = 1000;
                         socket.ReceiveTimeout = 1000;
                     }
                     // The Modbus TCP header is 6 bytes. Transaction and protocol ids stay zero,
                     // and byte 5 holds the length of what follows. The length is one byte, so only
-                    // its low 8 bits are kept.
+                    // its low 8 bits are kept. The unit id is the channel's slave, not WDT[0].
                     byte[] zs = new byte[6 + WDT.Length];
                     zs[5] = (byte)(WDT.Length);
                     zs[6] = Convert.ToByte(Slave);
-                    for (int I = 0; I < WDT.Length; I++)
+                    for (int I = 1; I < WDT.Length; I++)
                     {
                         zs[6 + I] = WDT[I];
                     }
@@ -468,6 +469,7 @@ namespace GARSATEC
                     NADDR = Convert.ToUInt16(voc[2].Split('.')[0]);
                     NVAL = Convert.ToUInt16(voc[3]);
                     int Noffs = 0;
+                    if (voc[1] == "X") { Noffs = MRTU.Xoffset; };
                     if (voc[1] == "Y") { Noffs = MRTU.Yoffset; };
                     if (voc[1] == "M") { Noffs = MRTU.Roffset; };
                     if (C.ComType[0].IndexOf("PANASONIC") > -1 || C.ComType[0].IndexOf("OMRON") > -1 || C.ComType[0].IndexOf("DELTA") > -1)
@@ -918,7 +920,7 @@ namespace GARSATEC
             try
             {
                 string DTType = ADDR.Substring(0, 1);
-                if (DTType == "I" || DTType == "Q" || DTType == "M" || DTType == "D")
+                if (DTType == "X" || DTType == "Y" || DTType == "M" || DTType == "D")
                 {
                     int LEN = 0;
                     // Reads are split into chunks of 16 words the same way SEND_WDs splits writes.
@@ -946,7 +948,7 @@ namespace GARSATEC
                 if (VAL < 1) VAL = 1;
                 string RDAD = "";
                 string DTType = ADDR.Substring(0, 1);
-                if (DTType == "I" || DTType == "Q" || DTType == "M" || DTType == "D")
+                if (DTType == "X" || DTType == "Y" || DTType == "M" || DTType == "D")
                 {
                     RDAD = "GET-DT," + DTType + "," + ADDR.Substring(1, ADDR.Length - 1) + "," + VAL.ToString();
                     DCON.SLADD(pid, "", "RDTs", RDAD, "");

@@ -115,10 +115,10 @@ namespace GARSATEC
                 }
                 else if (FUN == 15)
                 {
-                    // Fields from index 3 on are words of four hex digits each. They give LEN2*16
-                    // coils and LEN2*2 data bytes after the byte count.
+                    // CMDS[3] is one hex string with four digits per word, as for function 16.
+                    // LEN2 words give LEN2*16 coils and LEN2*2 data bytes after the byte count.
                     ADDR2 = Convert.ToUInt16(CMDS[2]);
-                    LEN = (UInt16)(CMDS.Length - 3);
+                    LEN = (UInt16)(CMDS[3].Length / 4);
                     UInt16 LEN2 = LEN;
                     int OFFSET = (CMDS[1] == "Q") ? MRTU.Yoffset : MRTU.Roffset;
                     ADDR2 = (UInt16)(ADDR2 * 8);
@@ -131,16 +131,15 @@ namespace GARSATEC
                     TXD[4] = (Byte)(LEN >> 8);
                     TXD[5] = (Byte)(LEN & 0xFF);
                     TXD[6] = (Byte)(LEN2 * 2);
-                    int K = 3;
+                    int K = 0;
                     for (int I = 7; I < TXD.Length; I += 2)
                     {
-                        String DATA = CMDS[K];
+                        String DATA = CMDS[3].Substring(K, 4);
                         // The second hex pair goes first in the frame. Value 0x1234, built as
-                        // "3412" by SEND_SET_WD, is sent as 0x12, 0x34. A field shorter than four
-                        // characters throws.
+                        // "3412" by SEND_SET_WD, is sent as 0x12, 0x34.
                         TXD[I + 1] = (Byte)(Convert.ToByte(DATA.Substring(0, 2), 16));
                         TXD[I] = (Byte)(Convert.ToByte(DATA.Substring(2, 2), 16));
-                        K++;
+                        K += 4;
                     }
                     return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
                 }
@@ -405,17 +404,23 @@ namespace GARSATEC
 
         /// <summary>
         /// Queues a bit write for a Q, M or V address ending in a two-character suffix such as
-        /// ".3". The suffix and the area letter are cut from the number. Any nonzero VAL sends 1.
+        /// ".3": "Q2.3" gives "SET-BIT,Q,0002,3,1". A V bit is set or reset in its word, as
+        /// Send_Control does. Any nonzero VAL sends 1.
         /// </summary>
         public void SEND_WBit(int pid, String ADDR, UInt16 VAL)
         {
             try
             {
                 String APS = ADDR.Substring(0, 1);
-                if ((APS == "Q") || (APS == "M") || (APS == "V"))
+                if (APS == "V")
+                {
+                    Send_Control(pid, ADDR, (VAL == 0) ? "复位" : "置位", "");
+                    return;
+                }
+                if ((APS == "Q") || (APS == "M"))
                 {
                     String VD = (VAL == 0) ? "0" : "1";
-                    String CMD = "SET-BIT," + APS + "," + ADDR.Substring(1, ADDR.Length - 3).PadLeft(4, '0') + "," + VD;
+                    String CMD = "SET-BIT," + APS + "," + ADDR.Substring(1, ADDR.Length - 3).PadLeft(4, '0') + "," + ADDR.Substring(ADDR.Length - 1, 1) + "," + VD;
                     DCON.SLADD(pid, CMD, "PT", "", "");
                 }
             }
@@ -647,8 +652,8 @@ namespace GARSATEC
 
         /// <summary>
         /// Builds the address list for one value at ADDR, dropping any bit suffix. It has one
-        /// entry, or two for UINT32 and INT32. Example: pid 1, "M10", "UINT16" gives "1:M0010;". U,
-        /// other areas and errors give an empty string.
+        /// entry, or two for UINT32 and INT32: "V100" gives "1:V00100;1:V00102;". Example: pid 1,
+        /// "M10", "UINT16" gives "1:M0010;". U, other areas and errors give an empty string.
         /// </summary>
         public String GET_ERR_TYPE_OF_WORD(int pid, String ADDR, String DType)
         {
@@ -669,7 +674,7 @@ namespace GARSATEC
                         }
                         for (int I = 0; I < ADD; I++)
                         {
-                            CMD += pid + ":" + ADDR.Substring(0, 1) + ADDR.Substring(1, ADDR.Length - 1).PadLeft(ALEN, '0') + ";";
+                            CMD += pid + ":" + ADDR.Substring(0, 1) + (Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1)) + I * 2).ToString().PadLeft(ALEN, '0') + ";";
                         }
                         return CMD;
                     }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using GARSATEC;
 using Xunit;
@@ -136,6 +137,43 @@ namespace GARSATEC.Tests
             Assert.True(HMI.Until(() => REG.GET_BYTE(P, "M60") == 0x5A));
             DCON.Send_Control(P, "M61", "字写入", "258");
             Assert.True(HMI.Until(() => 十六进制(读(M, 0, 61, 2)) == "0102"));
+        }
+
+        /// <summary>
+        /// SIEMENS over Modbus TCP (an S7-200: V byte n in register n / 2, Q byte n in coils 8n…8n+7)
+        /// against the Modbus stand-in: PLC 1, an RTU station not driven here, is made such a
+        /// channel, and its queue is sent request by request.
+        /// </summary>
+        [Fact]
+        public void S7_200经Modbus的位_多字_双字减到达PLC()
+        {
+            var form = HMI.Form;
+            const int pid = 1;
+            string 原 = CONFIG.MOD_IP_PORT_COM[pid], 名 = PControl.PNA[pid];
+            try
+            {
+                CONFIG.MOD_IP_PORT_COM[pid] = "SIEMENS_MODBUS_TCP;127.0.0.1;" + HMI.MODBUS;
+                PControl.PNA[pid] = "SIEMENS_MODBUS_TCP";
+                PClass.SystemRun = false;                                   // the constructor then starts no thread
+                var C = new COM(pid);
+                PClass.SystemRun = true;
+                HMI.写字(150, 1); HMI.写字(151, 0); HMI.写字(152, 0);         // VD300 = 0x00010000, VW304 = 0
+                REG.SEND_WBit(pid, "Q90.5", 1);                             // coil 725
+                REG.SEND_WBit(pid, "V304.3", 1);                            // bit 3 of byte V304, the high byte
+                REG.SEND_WDs(pid, "Q120", new ushort[] { 0x1234, 0x5678 });  // coils 960…991
+                DCON.Send_Control(pid, "V300", "双字减", "1");
+                var 发 = typeof(COM).GetMethod("IFRW", BindingFlags.NonPublic | BindingFlags.Instance);
+                for (int i = 0; i < 8 && DCON.Count(pid) > 0; i++) 发.Invoke(C, new object[] { pid });
+                Assert.Equal(1, HMI.读位(725));
+                Assert.Equal(0x0800, HMI.读字(152));
+                Assert.Equal("12345678", 十六进制(HMI.Modbus(HMI.MODBUS, 1, 960, 32).Skip(9).ToArray()));
+                Assert.Equal(new[] { 0, 0xFFFF }, new int[] { HMI.读字(150), HMI.读字(151) });
+            }
+            finally
+            {
+                while (DCON.Count(pid) > 0) DCON.RemoveAt(pid);
+                CONFIG.MOD_IP_PORT_COM[pid] = 原; PControl.PNA[pid] = 名; PClass.SystemRun = true;
+            }
         }
     }
 }
