@@ -67,7 +67,7 @@ namespace GARSATEC
         {
             PID = pid; PORT = port;
             start = new ThreadStart(startListen);
-            listenThread = new Thread(start);
+            listenThread = new Thread(start); listenThread.IsBackground = true;
             listenThread.Start();
         }
         private void startListen()
@@ -86,7 +86,7 @@ namespace GARSATEC
                         tmpSocket = tcpListener.Accept();
                         tempSocket = tmpSocket;
                         //开启子线程处理这个连接的Socket
-                        Thread thread = new Thread(new ThreadStart(ServiceClient)); thread.IsBackground = true; thread.Start();
+                        Thread thread = new Thread(new ParameterizedThreadStart(ServiceClient)); thread.IsBackground = true; thread.Start(tmpSocket);
                     }
                 }
                 catch
@@ -99,24 +99,31 @@ namespace GARSATEC
                 }
             }
         }
-        public void ServiceClient()
+        public void ServiceClient(object client)
         {
-            System.Net.IPEndPoint ipe = (IPEndPoint)tempSocket.RemoteEndPoint;
-            NetworkStream sw = new NetworkStream(tempSocket);
+            Socket tmpSocket = (Socket)client;
+            System.Net.IPEndPoint ipe = (IPEndPoint)tmpSocket.RemoteEndPoint;
+            NetworkStream sw = new NetworkStream(tmpSocket, true);
             byte[] recvBytes = new byte[1024];
+            int have = 0;//已收到未处理的字节数
             while (true)
             {
                 try
                 {
-                    int dtLen = sw.Read(recvBytes, 0, recvBytes.Length);
+                    int dtLen = sw.Read(recvBytes, have, recvBytes.Length - have);
                     if (dtLen > 0)
                     {
-                        byte[] tmpTCPData = new byte[dtLen];
-                        for (int i = 0; i < dtLen; i++)
+                        have += dtLen;
+                        while (have >= 6 && have >= (dtLen = 6 + (recvBytes[4] << 8) + recvBytes[5]))//每帧长度见MBAP头
                         {
-                            tmpTCPData[i] = recvBytes[i];
+                            byte[] tmpTCPData = new byte[dtLen];
+                            for (int i = 0; i < dtLen; i++)
+                            {
+                                tmpTCPData[i] = recvBytes[i];
+                            }
+                            RECV(sw, tmpTCPData, dtLen);
+                            have -= dtLen; Array.Copy(recvBytes, dtLen, recvBytes, 0, have);
                         }
-                        RECV(sw, tmpTCPData, dtLen);
                     }
                     else
                     {
@@ -200,6 +207,7 @@ namespace GARSATEC
                             try { PControl.FindAddr(tmpStr); }
                             catch (Exception e) { MessageBox.Show(e.ToString()); }
                             tmpD = REG.GET_WORD(PID,tmpStr);
+                            tmpD = (tmpD | (uint)REG.GET_WORD(PID, mldz + (beginAddr / 16 + 1).ToString().PadLeft(4, '0')) << 16) >> (int)(beginAddr % 16);//起始地址在字内的位
                             Bs[i] = Convert.ToByte(tmpD & 0xff); if (i + 1 < Bs.Length) { Bs[i + 1] = Convert.ToByte((tmpD >> 8) & 0xff); }
                             beginAddr += 16;
                         }
@@ -266,6 +274,7 @@ namespace GARSATEC
                             for (int i = 0; i < tmpBYtes.Length; i = i + 2) { int ddd = i / 2; Data[ddd] = tmpBYtes[i + 1]; Data[ddd] = (ushort)(Data[ddd] << 8); if (i + 1 < tmpBYtes.Length) { Data[ddd] += tmpBYtes[i]; } }
                             REG.SEND_WDs(PID, tmpBh + (wAddr / 16).ToString().PadLeft(4, '0'), Data);
                         }
+                        else { Bs = new byte[] { Bs[0], Bs[1], 0, 0, 0, 3, Bs[6], 0x8F, 2 }; }//只写整字:异常应答
                     }
                     if (recvBytes[7] == 0x10 && ReadQuantity(recvBytes) >= 1 && ReadQuantity(recvBytes) <= 123 && HasPayload(recvBytes, dtlen, ReadQuantity(recvBytes) * 2))//写寄存器
                     {
@@ -292,8 +301,10 @@ namespace GARSATEC
                     sw.Write(Bs, 0, Bs.Length);
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                new PClass().WErrTxt("ModbusTCP RECV:" + e.Message);
+                sw.Write(new byte[] { recvBytes[0], recvBytes[1], 0, 0, 0, 3, recvBytes[6], (byte)(recvBytes[7] | 0x80), 4 }, 0, 9);//异常应答:从站设备故障
             }
         }
         private static int ReadQuantity(byte[] frame)

@@ -152,6 +152,7 @@ namespace GARSATEC.Tests
 
             Assert.Equal(帧(0x12, 0x34, 0, 0, 0, 6, 1, 0x10, 0, 71, 0, 2), 请求(port, 0x10, 0, 71, 0, 2, 4, 0, 9, 0, 10));
             Assert.Equal(帧(0x12, 0x34, 0, 0, 0, 6, 1, 5, 0, 2, 0xFF, 0), 请求(port, 5, 0, 2, 0xFF, 0));      // coil 2: Y2
+            Assert.Equal(帧(0x12, 0x34, 0, 0, 0, 3, 1, 0x8F, 2), 请求(port, 0x0F, 0, 3, 0, 1, 1, 1));         // coil 3 alone is not written: no success reply
             Assert.True(HMI.Until(() => (r = 请求(port, 3, 0, 71, 0, 2)).Length == 13 && r[10] == 9 && r[12] == 10), BitConverter.ToString(r));
             Assert.True(HMI.Until(() => (r = 请求(port, 1, 0, 0, 0, 16)).Length == 11 && r[9] == 4 && r[10] == 0), BitConverter.ToString(r));
             Assert.Equal("9 10", 基恩士松下Tests.字(基恩士松下Tests.MEW("RDD0007100072")));
@@ -159,6 +160,18 @@ namespace GARSATEC.Tests
             r = 请求(port, 1, 0, 0, 0, 8);                                      // 8 coils: one data byte
             Assert.Equal(帧(0x12, 0x34, 0, 0, 0, 4, 1, 1, 1), r.Take(9).ToArray());
             Assert.Equal(10, r.Length);
+            r = 请求(port, 1, 0, 2, 0, 8);                                      // coils 2..9: Y2 is the first
+            Assert.Equal(1, r.Length == 10 ? r[9] & 1 : -1);
+
+            for (int k = 0; k < 10; k++)                                       // clients connecting together: each is served and closed
+            {
+                var 多 = Enumerable.Range(0, 8).Select(n => new TcpClient("127.0.0.1", port)).ToArray();
+                foreach (var c in 多) c.GetStream().Write(帧(0x12, 0x34, 0, 0, 0, 6, 1, 3, 0, 70, 0, 1), 0, 12);
+                foreach (var c in 多) c.Client.Shutdown(SocketShutdown.Send);
+                Assert.All(多, c => Assert.Equal(11, c.Client.Poll(3000000, SelectMode.SelectRead) ? c.GetStream().Read(new byte[260], 0, 260) : 0));
+                Assert.All(多, c => Assert.True(c.Client.Poll(3000000, SelectMode.SelectRead) && c.Client.Receive(new byte[1]) == 0));
+                foreach (var c in 多) c.Close();
+            }
         }
     }
 }
