@@ -33,9 +33,9 @@ namespace GARSATEC.Example
             config.画面 = new PAGE_CONFIG[] { new PAGE_CONFIG { 画面名称 = typeof(画面1).FullName, 显示位置 = new Point(320, 340), PLC = 0, 监控地址 = "D0", 画面显示监控值 = 0 } };
             config.PC时间保存地址 = new PC_DATETIME_ADDR[] { new PC_DATETIME_ADDR { PLC = 0, 地址 = "D40" } };
             config.随机数保存地址 = new PC_RANDOM_ADDR[] { new PC_RANDOM_ADDR { PLC = 0, 地址 = "D50" } };
-            // START opens the Modbus TCP server only for an address longer than 10 characters; it
+            // START opens the Modbus TCP server when an address is set; it
             // binds to the address in UDTA/THIS_IP_ADDR.TXT (127.0.0.1) and serves PLC 9 (Mewtocol: DT registers, WY/WR/WX coils) on port 5502.
-            config.MODBUS_TCP服务器设置 = new MODBUS_TCP_SERVER { 服务器IP地址 = "127.000.000.001", 设置端口对应的PLC = new[] { new MODBUS_TCP_SERVER.PORT_PLC { PLC = 9, 端口号 = 5502 } } };
+            config.MODBUS_TCP服务器设置 = new MODBUS_TCP_SERVER { 服务器IP地址 = "127.0.0.1", 设置端口对应的PLC = new[] { new MODBUS_TCP_SERVER.PORT_PLC { PLC = 9, 端口号 = 5502 } } };
 
             // 按钮：M0.0 的状态，按下时反转 M0.0
             按钮1.Name = "按钮1"; 按钮1.Text = "M0.0"; 按钮1.Location = new Point(10, 10); 按钮1.Size = new Size(120, 40);

@@ -128,7 +128,7 @@ namespace GARSATEC
                     new Cryptos(运行限制);
             }
 
-            if (MODBUS_TCP服务器设置 != null && MODBUS_TCP服务器设置.服务器IP地址.Length > 10 && MODBUS_TCP服务器设置.设置端口对应的PLC != null)
+            if (MODBUS_TCP服务器设置 != null && !string.IsNullOrEmpty(MODBUS_TCP服务器设置.服务器IP地址) && MODBUS_TCP服务器设置.设置端口对应的PLC != null)
             {
                 for (int i = 0; i < MODBUS_TCP服务器设置.设置端口对应的PLC.Length; i++ )
                 {
