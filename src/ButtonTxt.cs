@@ -17,9 +17,9 @@ namespace GARSATEC
         }
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            // Types are matched by full name; a value that is not an Employee is handed back
-            // unchanged and no dialog opens.
-            if (value.GetType().ToString() == typeof(Employee).ToString())
+            // Types are matched by full name; a value that is not an Employee, or null, is handed
+            // back unchanged and no dialog opens.
+            if (value != null && value.GetType().ToString() == typeof(Employee).ToString())
             {
                 IWindowsFormsEditorService editorService = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
                 if (editorService != null)

@@ -50,6 +50,8 @@ namespace GARSATEC
                     CMenuStrip.Items.Add(item_string);
                 }
                 CMenuStrip.Show(P);//弹出式菜单，快捷菜单
+                // Released once closed, after a click has been handled.
+                CMenuStrip.Closed += (s, e) => CMenuStrip.BeginInvoke(new MethodInvoker(CMenuStrip.Dispose));
 
             }
         }

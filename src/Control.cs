@@ -195,7 +195,7 @@ namespace GARSATEC
                 // 30 ticks of 100 ms keep a tip on screen for about 3 s.
                 if (ToolTipTime > 30)
                 {
-                    PClass.Tip.RemoveAll(); //超时后删除掉所有显示框
+                    PClass.CTRL.BeginInvoke(new MethodInvoker(PClass.Tip.RemoveAll)); //超时后删除掉所有显示框
                     ToolTipTime = 0;
                     PClass.TipState = false;
                 }
@@ -225,7 +225,9 @@ namespace GARSATEC
                         // Random.Next treats Max as exclusive, so the defaults 0 and 65535 give 0
                         // to 65534. If Min is greater than Max, Next throws
                         // ArgumentOutOfRangeException, which escapes this timer handler.
-                        Int32 RM = new Random().Next(随机数保存地址[i].Min, 随机数保存地址[i].Max);
+                        // One generator for all addresses (new ones made in one tick share a seed);
+                        // ticks can overlap, so it is locked.
+                        Int32 RM; lock (RND) RM = RND.Next(随机数保存地址[i].Min, 随机数保存地址[i].Max);
                         // The casts keep only the low bits. For example, 70000 becomes 4464 as
                         // UInt16, and -1 becomes 65535 as UInt16 and 4294967295 as UInt32.
                         UInt16 WD = (UInt16)RM;
@@ -363,6 +365,7 @@ namespace GARSATEC
             set { dbcon = value; }
         }
         int JMPCT = 0;
+        Random RND = new Random();
         private static PC_RANDOM_ADDR[] random;
         [Category("CONFIG")] //定义属性的名称
         [Description("系统会实时将随机数写入当前地址")]
@@ -480,7 +483,7 @@ namespace GARSATEC
         }
         /// <summary>
         /// A screen is visible only while its monitored word equals 画面显示监控值. Visible is only
-        /// assigned when it actually changes.
+        /// changed when it actually changes, on the UI thread (this runs on the timer's thread).
         /// </summary>
         private void SHOWCTR() //控制显示的界面块
         {
@@ -492,11 +495,11 @@ namespace GARSATEC
                     {
                         if ((int)REG.GET_WORD((int)pconfig[i].PLC, pconfig[i].监控地址) == pconfig[i].画面显示监控值)
                         {
-                            if (!pconfig[i].OBJ.Visible)pconfig[i].OBJ.Visible = true;
+                            if (!pconfig[i].OBJ.Visible)pconfig[i].OBJ.BeginInvoke(new MethodInvoker(pconfig[i].OBJ.Show));
                         }
                         else
                         {
-                            if (pconfig[i].OBJ.Visible) pconfig[i].OBJ.Visible = false;
+                            if (pconfig[i].OBJ.Visible) pconfig[i].OBJ.BeginInvoke(new MethodInvoker(pconfig[i].OBJ.Hide));
                         }
                     }
                 }

@@ -130,7 +130,7 @@ namespace GARSATEC
             // is never replaced.
             if (!System.IO.File.Exists(filepath)) //判断是否存在该字体文果件
             {
-                System.IO.File.Copy(System.Windows.Forms.Application.StartupPath + "\\msyh.ttf/", filepath);//复制字体到fonts文件夹下
+                System.IO.File.Copy(System.Windows.Forms.Application.StartupPath + "\\msyh.ttf", filepath);//复制字体到fonts文件夹下
                 AddFontResource(filepath);//引用新安装的字体
                 // 0xffff broadcasts the message to all top-level windows.
                 SendMessage(0xffff, 0x001d, 0, 0);//与windows发送信息，告诉Windows有新的字体安装了

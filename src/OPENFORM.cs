@@ -14,19 +14,19 @@ namespace GARSATEC
 
                 if (showForm != null)
                 {
-                    // Centre the form on the pointer, then clamp it inside the working area. A
-                    // 400-wide form with the pointer at x=100 gives -100, clamped to 0.
+                    // Centre the form on the pointer, then clamp it inside the working area of the
+                    // pointer's screen. A 400-wide form with the pointer at x=100 gives -100,
+                    // clamped to the area's left edge.
                     Rectangle rect = new Rectangle();
-                    rect = Screen.GetWorkingArea(showForm);
+                    rect = Screen.GetWorkingArea(System.Windows.Forms.Cursor.Position);
                     Point p = System.Windows.Forms.Cursor.Position;
                     int xx = p.X - showForm.Width / 2;
                     int yy = p.Y - showForm.Height / 2;
-                    if (xx < 0) { xx = 0; }
-                    if (yy < 0) { yy = 0; }
-                    // The upper clamp runs last, so a form wider than the area ends at a negative
-                    // position.
-                    if (xx > rect.Width - showForm.Width) { xx = rect.Width - showForm.Width; }
-                    if (yy > rect.Height - showForm.Height) { yy = rect.Height - showForm.Height; }
+                    if (xx < rect.Left) { xx = rect.Left; }
+                    if (yy < rect.Top) { yy = rect.Top; }
+                    // The upper clamp runs last, so a form wider than the area starts left of it.
+                    if (xx > rect.Right - showForm.Width) { xx = rect.Right - showForm.Width; }
+                    if (yy > rect.Bottom - showForm.Height) { yy = rect.Bottom - showForm.Height; }
                     showForm.Left = xx;
                     showForm.Top = yy;
 
@@ -39,7 +39,7 @@ namespace GARSATEC
                     else { showForm.Show(); }
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { MessageBox.Show(ex.ToString(), "OPENFORM"); }
         }
         public void OPEN(string NA, Point p)
         {
@@ -54,7 +54,7 @@ namespace GARSATEC
 
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { MessageBox.Show(ex.ToString(), "OPENFORM"); }
         }
     }
 

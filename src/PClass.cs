@@ -119,7 +119,7 @@ namespace GARSATEC
            
             try
             {
-                System.Speech.Synthesis.SpeechSynthesizer speech = new System.Speech.Synthesis.SpeechSynthesizer();
+                using (System.Speech.Synthesis.SpeechSynthesizer speech = new System.Speech.Synthesis.SpeechSynthesizer())
                 speech.Speak(txt2);
             }
             catch (Exception ERRYY)
@@ -336,7 +336,7 @@ namespace GARSATEC
 
         public void WBIN(string path, byte[] dat)
         {
-            FileStream ts = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream ts = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
 
             BinaryWriter bw = new BinaryWriter(ts);
             bw.Write(dat);
@@ -482,13 +482,13 @@ namespace GARSATEC
             {
                 if ((uint)Val > IN_Max)
                 {
-                    REG.SEND_WDs(pid, Addr, new ushort[] { (ushort)IN_Max });
+                    REG.SEND_DWord(pid, Addr, (uint)IN_Max);
                 }
                 else
                 {
                     if ((uint)Val < IN_Min)
                     {
-                        REG.SEND_WDs(pid, Addr, new ushort[] { (ushort)IN_Min });
+                        REG.SEND_DWord(pid, Addr, (uint)IN_Min);
                     }
                 }
             }
@@ -496,13 +496,13 @@ namespace GARSATEC
             {
                 if ((int)Val > IN_Max)
                 {
-                    REG.SEND_WDs(pid, Addr, new ushort[] { (ushort)IN_Max });
+                    REG.SEND_DWord(pid, Addr, (uint)IN_Max);
                 }
                 else
                 {
                     if ((int)Val < IN_Min)
                     {
-                        REG.SEND_WDs(pid, Addr, new ushort[] { (ushort)IN_Min });
+                        REG.SEND_DWord(pid, Addr, (uint)IN_Min);
                     }
                 }
             }
@@ -941,7 +941,8 @@ namespace GARSATEC
                    OleDbDataAdapter da = new OleDbDataAdapter();
                    // Excel 8.0 reads .xls workbooks through OLE DB; the provider part comes from
                    // CONFIG.Is64Str.
-                   OleDbConnection conn = new OleDbConnection(CONFIG.Is64Str() + "Data Source=" + PATH + ";Extended Properties=Excel 8.0;");
+                   using (OleDbConnection conn = new OleDbConnection(CONFIG.Is64Str() + "Data Source=" + PATH + ";Extended Properties=Excel 8.0;"))
+                   {
                    conn.Open();
                    OleDbCommand cmd = new OleDbCommand("SELECT * FROM [报警列表$]" + WHERE, conn);
                    da.SelectCommand = cmd;
@@ -952,6 +953,7 @@ namespace GARSATEC
 
                    da.Fill(ErrTable);
                    conn.Close();
+                   }
 
                    if (ErrTable != null)
                    {

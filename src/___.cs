@@ -19,13 +19,16 @@ namespace GARSATEC
             t.Elapsed += new System.Timers.ElapsedEventHandler(TIM);
             t.Enabled = true;
         }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) t.Dispose();
+            base.Dispose(disposing);
+        }
         /// <summary>
         /// Last bit value seen per entry. Actions run only when a bit changes to 1, not while it
         /// stays 1.
         /// </summary>
         private int[] oldcq;
-        private string  MY_ACT="";
-        private string RMY_ACT = "";
         System.Timers.Timer t = new System.Timers.Timer(1 * 100);
         [Category("CONFIG"), Description("监控一个PLC的位地址,当值为1时去完成一些功能操作,比如:打印、保存文件等一些操作")]
         public GARSATEC.CQ[] 触发功能
@@ -35,8 +38,6 @@ namespace GARSATEC
             }
             set
             {
-                // cq is static, so every 触发器 instance shares one action list and the last
-                // assignment wins.
                 cq = value;
 
             }
@@ -53,9 +54,9 @@ namespace GARSATEC
                   return;
              }
 
-            // Allocated once, at the first tick after actions exist. Entries start at 0, so a bit
-            // already on at startup fires once.
-            if (oldcq == null && 触发功能 != null)
+            // Allocated at the first tick after actions exist, and again when a list of another
+            // length is assigned. Entries start at 0, so a bit already on at startup fires once.
+            if (触发功能 != null && (oldcq == null || oldcq.Length != 触发功能.Length))
             {
                 oldcq = new int[触发功能.Length];
             }
@@ -65,7 +66,7 @@ namespace GARSATEC
             }
             for (int ii = 0; ii < 触发功能.Length; ii++)
             {
-                MY_ACT = 触发功能[ii].ACT;
+                string MY_ACT = 触发功能[ii].ACT;
                 // Entries whose address is shorter than two characters are skipped.
                 if (MY_ACT.Length  > 1)
                 {
@@ -75,9 +76,10 @@ namespace GARSATEC
                     int CQ = REG.GET_BIT((int)触发功能[ii].PLC, MY_ACT);
 
 
-                    if (oldcq[ii] != CQ)
+                    // Ticks overlap when one takes longer than 100 ms: only the tick that
+                    // stores the change runs the actions.
+                    if (Interlocked.Exchange(ref oldcq[ii], CQ) != CQ)
                     {
-                        oldcq[ii] = CQ;
 
                         if (CQ == 1)
                         {
@@ -92,7 +94,7 @@ namespace GARSATEC
                             }
                             if (GN.ToString() == "最小化")
                             {
-                                ((Form)PClass.CTRL).WindowState = FormWindowState.Minimized;
+                                PClass.CTRL.BeginInvoke(new Action(() => ((Form)PClass.CTRL).WindowState = FormWindowState.Minimized));
                             }
                             if (GN.ToString() == "配方调用")
                             {
@@ -179,7 +181,7 @@ namespace GARSATEC
                             }
                             // After the actions run, a confirmation goes to 触发确认's address, if one
                             // is set, using its configured method.
-                            RMY_ACT = 触发功能[ii].触发确认.ACT;
+                            string RMY_ACT = 触发功能[ii].触发确认.ACT;
                             if (RMY_ACT.Length >1)
                             {
 
@@ -208,11 +210,11 @@ namespace GARSATEC
             }
             // Set while printing so a later tick cannot start a second print over the first.
             ISP = true;
-           new 打印机().Printk(CS,SW);
-            ISP = false;
+            try { new 打印机().Printk(CS,SW); }
+            finally { ISP = false; }
         }
 
-        private static CQ[] cq;
+        private CQ[] cq;
     }
 
 

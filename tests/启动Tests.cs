@@ -32,10 +32,13 @@ namespace GARSATEC.Tests
             Assert.True(HMI.Until(() => HMI.读字(40) + HMI.读字(41) + HMI.读字(42) + HMI.读字(43) > 0));
 
             var 画面 = form.config.画面[0].OBJ;
+            bool 线程外 = false;                                            // shown and hidden on the UI thread
+            画面.VisibleChanged += (s, e) => 线程外 |= 画面.InvokeRequired;
             HMI.写字(0, 0);
             Assert.True(HMI.Until(() => 画面.Visible));
             HMI.写字(0, 1);
             Assert.True(HMI.Until(() => !画面.Visible));
+            Assert.False(线程外);
             HMI.写字(0, 0);
 
             int ticks = form.刷新次数;

@@ -149,8 +149,17 @@ namespace GARSATEC.Tests
 
             Assert.True((DateTime.Now - DateTime.Parse(f.日期时间1.Text)).TotalSeconds < 3);
 
-            写位(3, true);                                   // 触发器: M0.3 rising edge, confirmed by 复位
-            Assert.True(HMI.Until(() => HMI.读位(3) == 0));
+            // 触发器: M0.3 rising edge, confirmed by 复位; a second one keeps its own list (M0.4) and
+            // stops once disposed
+            var t2 = new 触发器 { 触发功能 = new[] { new CQ { PLC = 0, 地址 = "M0.4", 触发确认 = new CQ.CONFIRM { 地址 = "M0.4" } } } };
+            写位(3, true); 写位(4, true);
+            Assert.True(HMI.Until(() => HMI.读位(3) == 0 && HMI.读位(4) == 0 && REG.GET_BIT(0, "M0.4") == 0));
+            System.Threading.Thread.Sleep(300);
+            t2.Dispose();
+            写位(4, true);
+            System.Threading.Thread.Sleep(1500);
+            Assert.Equal(1, HMI.读位(4));
+            写位(4, false);
         }
 
         [Fact]
@@ -183,6 +192,7 @@ namespace GARSATEC.Tests
             Assert.Equal(9UL, r.状态文本[0].MaxVal);
             Assert.Equal("On", r.状态文本[1].Txt1);
             Assert.Equal(10UL, r.状态文本[1].MinVal);
+            Assert.Null(new ButtonTxt().EditValue(null, null, null));    // no value yet: handed back, no dialog
         }
     }
 }
