@@ -816,21 +816,20 @@ namespace GARSATEC
         private static object LockRemoveAt = new object();
         public static void SLADD_CMD(int pid, string STR)
         {
-            // Shares its lock with RemoveAt, so an add and a remove never overlap.
+            // Shares its lock with Read, Count and RemoveAt, so no two of them overlap.
             lock (LockRemoveAt)
             {
                 SENDList[pid].Add(STR);
             }
         }
 
-        private static object LockRead = new object();
         /// <summary>
         /// Returns the oldest command without removing it, and RemoveAt drops it. Returns "" when
         /// the queue is empty or pid has no queue.
         /// </summary>
         public static string Read(int pid)
         {
-            lock (LockRead)
+            lock (LockRemoveAt)
             {
                 try
                 {
@@ -846,10 +845,9 @@ namespace GARSATEC
                 return "";
             }
         }
-        private static object LockCount = new object();
         public static int Count(int pid)
         {
-            lock (LockCount)
+            lock (LockRemoveAt)
             {
                 try
                 {

@@ -78,7 +78,7 @@ namespace GARSATEC
         }
         /// <summary>
         /// Bit form: one dot, a bit number below 16, and before the dot either a plain integer or
-        /// W, D or U followed by a digit. "D100.3" parses only the "1". Word form: a plain integer,
+        /// W, D or U followed by an integer ("D100.3"). Word form: a plain integer,
         /// or W, D or U followed by an unsigned integer.
         /// </summary>
         public bool IS_OMRON_ADDR(bool IsBit, string addrstr)
@@ -98,7 +98,7 @@ namespace GARSATEC
                 {
                     if (addrstr_arr.Length == 2 && Int32.TryParse(addrstr_arr[1], out bit) && bit < 16
                        && (Int32.TryParse(addrstr_arr[0], out temp) || ((startAddrPre == "W" || startAddrPre == "D" || startAddrPre == "U") && addrstr_arr[0].Length > 1 &&
-                       Int32.TryParse(addrstr_arr[0].Substring(1, 1), out temp))))
+                       Int32.TryParse(addrstr_arr[0].Substring(1, addrstr_arr[0].Length - 1), out temp))))
                     {
                         isOMRON_ADDR = true;
                         return isOMRON_ADDR;
@@ -146,11 +146,11 @@ namespace GARSATEC
                 }
                 if (ADDR.Substring(0, 2) == "DM" && addrstr[0].Length > 2 && addrstr.Length == 2 &&
                     System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(2, addrstr[0].Length - 2), "^[0-9]+$")
-                    && Convert.ToInt32(addrstr[1]) < 16) return true;
+                    && int.TryParse(addrstr[1], out int dmBit) && dmBit < 16) return true;
 
                 if (ADDR.Substring(0, 1) == "U" && addrstr[0].Length > 2 && addrstr.Length == 2 &&
                     System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(1, addrstr[0].Length - 1), "^[0-9]+$")
-                    && Convert.ToInt32(addrstr[1]) < 16) return true;
+                    && int.TryParse(addrstr[1], out int uBit) && uBit < 16) return true;
             }
             else
             {

@@ -32,11 +32,11 @@ namespace GARSATEC
                     }
                     // The add and subtract modes write nothing unless both the current value and
                     // VSTR parse as unsigned 16-bit, or as unsigned 32-bit for the double word
-                    // modes.
+                    // modes. The result wraps within that width, so 2 minus 3 as a word is 65535.
                     if (MOD == "字加"&&ushort.TryParse(PControl.MQTTC[pid].GET_VAL(ADDR),out ushort val0)&&ushort.TryParse(VSTR,out ushort vstr0))
-                    { PControl.MQTTC[pid].SET_VAL(ADDR, (val0 + vstr0).ToString()); }
+                    { PControl.MQTTC[pid].SET_VAL(ADDR, ((ushort)(val0 + vstr0)).ToString()); }
                     if (MOD == "字减" && ushort.TryParse(PControl.MQTTC[pid].GET_VAL(ADDR), out ushort val1) && ushort.TryParse(VSTR, out ushort vstr1))
-                    { PControl.MQTTC[pid].SET_VAL(ADDR, (val1 - vstr1).ToString()); }
+                    { PControl.MQTTC[pid].SET_VAL(ADDR, ((ushort)(val1 - vstr1)).ToString()); }
                     if (MOD == "双字加" && uint.TryParse(PControl.MQTTC[pid].GET_VAL(ADDR), out uint val2) && uint.TryParse(VSTR, out uint vstr2))
                     { PControl.MQTTC[pid].SET_VAL(ADDR, (val2 + vstr2).ToString()); }
                     if (MOD == "双字减" && uint.TryParse(PControl.MQTTC[pid].GET_VAL(ADDR), out uint val3) && uint.TryParse(VSTR, out uint vstr3))

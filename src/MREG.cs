@@ -50,7 +50,7 @@ namespace GARSATEC
                     return i>0?Encoding.Default.GetString(retAry):"";
                 }
                 }
-            catch (Exception e) { }
+            catch (Exception e) { new PClass().WErrTxt("MREG.GET_String:PLC" + pid + "=" + ADDR); }
             return "";
         }
         /// <summary>
@@ -397,7 +397,7 @@ namespace GARSATEC
                     }
                 }
             }
-            catch (Exception e) { }
+            catch (Exception e) { new PClass().WErrTxt("MREG.SET_MWds:PLC" + pid + "=" + ADDR); }
         }
         public void SET_Wd(int pid, string ADDR, ushort VAL)
         {
@@ -406,7 +406,7 @@ namespace GARSATEC
         }
         /// <summary>
         /// Bit-area writes are read-modify-write over two stored words, because a word that starts
-        /// mid-word straddles them.
+        /// mid-word straddles them. A word that starts on a stored word touches that word alone.
         /// </summary>
         public void SET_MWd(int pid, string CMD, string ADDR, ushort VAL)
         {
@@ -457,17 +457,17 @@ namespace GARSATEC
                             if (CMD == "X")
                             {
                                 REG.WX[pid, bit] = (ushort)(bitv & 0xFFFF);
-                                REG.WX[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
+                                if (nbit != 0) REG.WX[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
                             }
                             if (CMD == "Y")
                             {
                                 REG.WY[pid, bit] = (ushort)(bitv & 0xFFFF);
-                                REG.WY[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
+                                if (nbit != 0) REG.WY[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
                             }
                             if (CMD == "M")
                             {
                                 REG.WR[pid, bit] = (ushort)(bitv & 0xFFFF);
-                                REG.WR[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
+                                if (nbit != 0) REG.WR[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
                             }
                         }
                         else
@@ -482,17 +482,17 @@ namespace GARSATEC
                             if (CMD == "X")
                             {
                                 REG.WX[pid, bit] = (ushort)(bitv & 0xFFFF);
-                                REG.WX[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
+                                if (nbit != 0) REG.WX[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
                             }
                             if (CMD == "Y")
                             {
                                 REG.WY[pid, bit] = (ushort)(bitv & 0xFFFF);
-                                REG.WY[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
+                                if (nbit != 0) REG.WY[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
                             }
                             if (CMD == "M")
                             {
                                 REG.WR[pid, bit] = (ushort)(bitv & 0xFFFF);
-                                REG.WR[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
+                                if (nbit != 0) REG.WR[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
                             }
                         }
                     }
@@ -524,13 +524,14 @@ namespace GARSATEC
                             // VB has every bit set except ndx, for the clear case. For example,
                             // ndx 3 gives 0xFFF7.
                             ushort VB = (ushort)(((1 << ndx) ^ 0xFFFF));
-                            // When the D address has a dot suffix that passes Is16Hex, the suffix
-                            // is a hex bit number inside register iad itself.
-                            if (Caddr[0] == "D" && STR.Length == 2 && new MARP().Is16Hex(STR[1]))
+                            // When the D or A address has a dot suffix that passes Is16Hex, the
+                            // suffix is a hex bit number inside register iad itself.
+                            if ((Caddr[0] == "D" || Caddr[0] == "A") && STR.Length == 2 && new MARP().Is16Hex(STR[1]))
                             {
                                 ndx = Convert.ToByte(STR[1], 16);
                                 VB = (ushort)(((1 << ndx) ^ 0xFFFF));
-                                REG.DT[pid, iad] = VAL == 0 ? (ushort)(REG.GD(pid, iad) & VB) : (ushort)(REG.GD(pid, iad) | (1 << ndx));
+                                if (Caddr[0] == "D") REG.DT[pid, iad] = VAL == 0 ? (ushort)(REG.GD(pid, iad) & VB) : (ushort)(REG.GD(pid, iad) | (1 << ndx));
+                                else REG.AD[pid, iad] = VAL == 0 ? (ushort)(REG.GA(pid, iad) & VB) : (ushort)(REG.GA(pid, iad) | (1 << ndx));
                             }
                             if (Caddr[0] == "X") REG.WX[pid, bit] = VAL == 0 ? (ushort)(REG.GX(pid, bit) & VB) : (ushort)(REG.GX(pid, bit) | (1 << ndx));
                             if (Caddr[0] == "Y") REG.WY[pid, bit] = VAL == 0 ? (ushort)(REG.GY(pid, bit) & VB) : (ushort)(REG.GY(pid, bit) | (1 << ndx));
@@ -540,11 +541,12 @@ namespace GARSATEC
                         {
                             int ndx = iad % 16, bit= iad / 16;
                             ushort VB = (ushort)((1 << ndx) ^ 0xFFFF);
-                            if (Caddr[0] == "D" && STR.Length == 2 && new MARP().Is16Hex(STR[1]))
+                            if ((Caddr[0] == "D" || Caddr[0] == "A") && STR.Length == 2 && new MARP().Is16Hex(STR[1]))
                             {
                                 ndx = Convert.ToByte(STR[1], 16);
                                 VB =(ushort)((1 << ndx) ^ 0xFFFF);
-                                REG.DT[pid, iad] = VAL == 0 ? (ushort)(REG.GD(pid, iad) & VB) : (ushort)(REG.GD(pid, iad) | (1 << ndx));
+                                if (Caddr[0] == "D") REG.DT[pid, iad] = VAL == 0 ? (ushort)(REG.GD(pid, iad) & VB) : (ushort)(REG.GD(pid, iad) | (1 << ndx));
+                                else REG.AD[pid, iad] = VAL == 0 ? (ushort)(REG.GA(pid, iad) & VB) : (ushort)(REG.GA(pid, iad) | (1 << ndx));
                             }
                             if (Caddr[0] == "X") REG.WX[pid, bit] = VAL == 0 ? (ushort)(REG.GX(pid, bit) & VB) : (ushort)(REG.GX(pid, bit) | (1 << ndx));
                             if (Caddr[0] == "Y") REG.WY[pid, bit] = VAL == 0 ? (ushort)(REG.GY(pid, bit) & VB) : (ushort)(REG.GY(pid, bit) | (1 << ndx));

@@ -32,12 +32,14 @@ namespace GARSATEC
                     OleDbDataAdapter da = new OleDbDataAdapter();
                     // Extended Properties "Excel 8.0" reads the .xls format. The query reads only
                     // the sheet named TAB.
-                    OleDbConnection conn = new OleDbConnection(CONFIG.Is64Str() + "Data Source=" + EXCEL + ";Extended Properties=Excel 8.0;");
-                    conn.Open();
-                    OleDbCommand cmd = new OleDbCommand("SELECT * FROM [TAB$]", conn);
-                    da.SelectCommand = cmd;
-                    da.Fill(dt);
-                    conn.Close();
+                    using (OleDbConnection conn = new OleDbConnection(CONFIG.Is64Str() + "Data Source=" + EXCEL + ";Extended Properties=Excel 8.0;"))
+                    {
+                        conn.Open();
+                        OleDbCommand cmd = new OleDbCommand("SELECT * FROM [TAB$]", conn);
+                        da.SelectCommand = cmd;
+                        da.Fill(dt);
+                        conn.Close();
+                    }
 
                     String[] QID = new String[128 * 100];
 
@@ -117,10 +119,7 @@ namespace GARSATEC
         public float GET_F32(Int32 pid, String ADDR) { return REG.GET_F32(pid, GADDR(pid, ADDR)); }
         public float[] GET_F32s(Int32 pid, String ADDR, Int32 LEN) { return REG.GET_F32s(pid, GADDR(pid, ADDR), LEN); }
         public String GET_STRING(Int32 pid, String ADDR, Int32 LEN) { return REG.GET_STRING(pid, GADDR(pid, ADDR), LEN); }
-        /// <summary>
-        /// ADDR is forwarded as it is, without GADDR, so a "U:" name is not resolved here.
-        /// </summary>
-        public String GET_SIEMENS_STRING(Int32 pid, String ADDR, Int32 LEN) { return REG.GET_SIEMENS_STRING(pid, ADDR, LEN); }
+        public String GET_SIEMENS_STRING(Int32 pid, String ADDR, Int32 LEN) { return REG.GET_SIEMENS_STRING(pid, GADDR(pid, ADDR), LEN); }
         public Int16[] GET_INT16s(Int32 pid, String ADDR, Int32 LEN) { return REG.GET_INT16s(pid, GADDR(pid, ADDR), LEN); }
         public Int32[] GET_INT32s(Int32 pid, String ADDR, Int32 LEN) { return REG.GET_INT32s(pid, GADDR(pid, ADDR), LEN); }
         public UInt16[] GET_UINT16s(Int32 pid, String ADDR, Int32 LEN) { return REG.GET_UINT16s(pid, GADDR(pid, ADDR), LEN); }

@@ -40,6 +40,20 @@ namespace GARSATEC.Tests
             Assert.Equal(new[] { "M", "35" }, new MARP().UNIFY(0, "M2.3"));
             Assert.Equal(new[] { "A", "12" }, new MARP().UNIFY(0, "A12"));
             Assert.False(new MREG().IS7BIT(0, "D"));
+
+            REG.WR[0, 201] = 0x1234;                      // M200 is bit 3200, the start of word 200
+            REG.SET_WORD(0, "M200", 5);
+            Assert.Equal(0x1234, REG.WR[0, 201]);         // was cleared
+            REG.AD[0, 12] = 0;
+            REG.SET_BIT(0, "A12.3", 1);                   // was not written
+            Assert.Equal(8, REG.AD[0, 12]);
+        }
+
+        [Fact]
+        public void 键入中的地址_不合格式而不抛出()
+        {
+            Assert.False(new IS_ADDR().IF(true, "DM10.A"));      // threw FormatException
+            Assert.False(new IS_ADDR().IF(true, "U10."));
         }
     }
 }

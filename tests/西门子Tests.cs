@@ -123,6 +123,9 @@ namespace GARSATEC.Tests
             写(DB, 3, 40, 0xFE, 2, (byte)'O', (byte)'K', (byte)'X');
             写(M, 0, 50, (byte)'S', (byte)'7', 0);
             Assert.True(HMI.Until(() => REG.GET_SIEMENS_STRING(P, "DB3.40", 10) == "OK"));
+            VAR.V = new[,] { { "6", "TEXT", "DB3.40", "" } };               // a tag table as VAR.LOAD fills it
+            VAR.INDEXS[P * 256 + 3, 1] = 1;
+            Assert.Equal("OK", new VAR().GET_SIEMENS_STRING(P, "U:TEXT", 10));   // was read at "U:TEXT"
             Assert.True(HMI.Until(() => REG.GET_STRING(P, "M50", 10) == "S7"));
         }
 
