@@ -470,16 +470,17 @@ namespace GARSATEC
                 try
                 {
                     C.serialPort.Write(TDC, 0, TDC.Length);
+                    return System.Text.Encoding.Default.GetBytes("COM_SEND_OK");
                 }
                 catch (Exception e)
                 {
                     // After one failed write, the port stays marked closed and later frames are
-                    // skipped without notice.
+                    // not sent.
                     C.PortIsOpen = false;
                 }
             }
-            // This text is returned whether or not the write happened.
-            return System.Text.Encoding.Default.GetBytes("COM_SEND_OK");
+            // A closed port or a failed write returns null: nothing was sent.
+            return null;
         }
 
         /// <summary>
@@ -517,10 +518,10 @@ namespace GARSATEC
                         W = "SET-DT," + AD[0] + "," + AD[1] + ",????";
                         R = "GET-DT," + AD[0] + "," + ADD[0] + ",1";
 
-                        // The last character of ADDR is taken as the bit selector inside the D
-                        // word. W keeps "????" for DCON to fill in once the word has been read
-                        // back through R.
-                        string ss = ADDR.Substring(ADDR.Length - 1, 1);
+                        // The bit after the dot, in hex as UNIFY gives it, selects the bit inside
+                        // the D word. W keeps "????" for DCON to fill in once the word has been
+                        // read back through R.
+                        string ss = ADD[1];
                         if (MOD == "瞬动")
                         {
                             // A momentary action queues two entries in a row, first for 1 and then
@@ -698,7 +699,13 @@ namespace GARSATEC
                         // Any nonzero value is sent as 1.
                         string s = VAL == 0 ? "0" : "1";
                         string W = "SET-BIT," + AD[0] + "," + AD[1] + "," + s;
-                        DCON.SLADD(pid, W, "PT", "", "");
+                        string[] ADD = AD[1].Split(new char[] { '.' });
+                        // TXD has no single-bit write for D: the word is read, the bit (hex)
+                        // changed and the word written back, as Send_Control does.
+                        if (AD[0] == "D")
+                            DCON.SLADD(pid, "SET-DT,D," + AD[1] + ",????", "DPT" + ADD[1] + "-" + s, "GET-DT,D," + ADD[0] + ",1", "");
+                        else
+                            DCON.SLADD(pid, W, "PT", "", "");
                     }
                 }
             }
@@ -852,8 +859,8 @@ namespace GARSATEC
             }
         }
         /// <summary>
-        /// Splits a read into requests of at most 16 words. Each block start is the numeric part of
-        /// ADDR plus the word index, for example D0, D16, D32.
+        /// Splits a read into requests of at most 16 words. Each block starts 16 words on, in the
+        /// address steps that RXD_Hand stores: D0, D16, D32, or M0, M256, M512 in bits.
         /// </summary>
         public void SEND_RDs(int pid, string ADDR, int len)
         {
@@ -865,6 +872,8 @@ namespace GARSATEC
                     if (AD[0] == "X" || AD[0] == "Y" || AD[0] == "M" || AD[0] == "D" || AD[0] == "A")
                     {
                         int CHK_W = 0;
+                        int ST = Convert.ToInt32(AD[1].Split('.')[0]);
+                        int MT = AD[0] == "D" || AD[0] == "A" ? (new MREG().IS7BIT(pid, "D") ? 2 : 1) : 16;
                         for (int s = 0; s < len - 16; s += 16)
                         {
                             if (AD[0] == "D")
@@ -874,7 +883,7 @@ namespace GARSATEC
                                     //如果是367的话，一个地址就是一个doouble
                                 }
                             }
-                            SEND_SET_RD(pid, ADDR.Substring(0, 1) + (Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1)) + s).ToString(), 16);
+                            SEND_SET_RD(pid, AD[0] + (ST + s * MT).ToString(), 16);
                             CHK_W = s + 16;
                         }
                         if (AD[0] == "D")
@@ -886,7 +895,7 @@ namespace GARSATEC
                         }
                         if (CHK_W < len)
                         {
-                            SEND_SET_RD(pid, ADDR.Substring(0, 1) + (Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1)) + CHK_W).ToString(), len - CHK_W);
+                            SEND_SET_RD(pid, AD[0] + (ST + CHK_W * MT).ToString(), len - CHK_W);
                         }
                     }
                 }
@@ -907,9 +916,9 @@ namespace GARSATEC
                 }
                 string R = "";
                 string s = ADDR.Substring(0, 1);
-                // Only addresses starting with I, Q, M, D or A are queued. Any other prefix
+                // Only addresses starting with X, Y, M, D or A are queued. Any other prefix
                 // produces no request.
-                if (s == "I" || s == "Q" || s == "M" || s == "D" || s == "A")
+                if (s == "X" || s == "Y" || s == "M" || s == "D" || s == "A")
                 {
                     R = "GET-DT," + ADDR.Substring(0, 1) + "," + ADDR.Substring(1, ADDR.Length - 1) + "," + VAL.ToString();
                     DCON.SLADD(pid, "", "RDTs", R, "");

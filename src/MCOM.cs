@@ -126,9 +126,9 @@ namespace GARSATEC
                             RxData = null;
                             OTIM = 0;
                             // Clearing SENDSW and OTIM lets the send loop move on at its next pass
-                            // instead of waiting for the timeout.
-                            SENDSW = false;
+                            // instead of waiting for the timeout, so the reply is stored first.
                             RDT[PLC] = DA.TrimEnd(',');
+                            SENDSW = false;
                         }
                     }
                 }
@@ -161,13 +161,14 @@ namespace GARSATEC
                         continue;
                     }
                 }
-                SENDSW = true;
                 RxData = null;
-                // Reached only when no reply arrived in time, because a good reply resets OTIM.
-                if (OTIM > ITIM)
+                // SENDSW still set here means the request sent got no reply in time, because a
+                // good reply clears it. It is set again only when a request is framed to go out.
+                if (SENDSW)
                 {
                     RDT[PLC] = "OUTTIME!";
                 }
+                SENDSW = false;
 
                 string WR = "";
                 // Queued writes always go before polling reads.
@@ -218,6 +219,7 @@ namespace GARSATEC
                             continue;
                         }
                         DX = CRC16(DX);
+                        SENDSW = true;
                         if (ISOPEN)
                         {
                             try

@@ -357,8 +357,8 @@ namespace GARSATEC
                     if (RW[0] == "SET-BIT")
                         SysBytes = new FX_SERIAL().SR_BIT(RW[1], RW[2], System.Convert.ToUInt32(RW[3]), out RetFlag);
 
-                    // COM_SEND_OK is returned whenever FX_SERIAL built a frame, even when the port
-                    // is closed or the write throws. A failed write only marks the port closed.
+                    // COM_SEND_OK is returned once the frame FX_SERIAL built is written. A closed
+                    // port or a failed write (which marks the port closed) sends nothing: null.
                     if (RetFlag)
                     {
                         if (C.PortIsOpen)
@@ -366,13 +366,14 @@ namespace GARSATEC
                             try
                             {
                                 C.serialPort.Write(SysBytes, 0, SysBytes.Length);
+                                return System.Text.Encoding.Default.GetBytes("COM_SEND_OK");
                             }
                             catch (Exception ex)
                             {
                                 C.PortIsOpen = false;
                             }
                         }
-                        return System.Text.Encoding.Default.GetBytes("COM_SEND_OK");
+                        return null;
                     }
                 }
             }

@@ -44,13 +44,17 @@ namespace GARSATEC
                 if (OutTime == true)
                 {
                     OutTime = false;
+                    socket.Dispose();
                     socket = new TimeOutSocket().Connect(IP, Port, 1000);//连接远程服务器           
                     socket.SendTimeout = 1000; socket.ReceiveTimeout = 1000;    //超时为1秒
                 }
                 socket.BeginSend(WDT, 0, WDT.Length, SocketFlags.None, null, null);//发送数据
 
-                // The reply is taken from this one Receive, which waits at most 1 s.
+                // Each Receive waits at most 1 s. A 3E reply (D0) gives in bytes 7-8 the length of
+                // what follows them, so a reply split over segments is read to its end.
                 int Rxd = socket.Receive(GetData);
+                for (int n = 1; n > 0 && Rxd >= 9 && GetData[0] == 0xD0 && Rxd < 9 + GetData[7] + GetData[8] * 256; Rxd += n)
+                    n = socket.Receive(GetData, Rxd, GetData.Length - Rxd, SocketFlags.None);
                 byte[] data = new byte[Rxd]; Array.Copy(GetData, 0, data, 0, data.Length);//从指定位置拷贝指定长度到另一数组
                 IsRun = false; return data;//返回接收到的数据
             }

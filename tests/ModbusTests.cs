@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using GARSATEC;
 using Xunit;
 
@@ -36,6 +37,8 @@ namespace GARSATEC.Tests
                 DCON.Send_Control(0, "D30.3", 字位[i], "");
                 Assert.True(HMI.Until(() => HMI.读字(30) == 字位后[i]), "D30.3 " + 字位[i]);
             }
+            DCON.Send_Control(14, "D30.12", "置位", "");                      // PLC 14 (DELTA_AS): bits in decimal
+            Assert.True(HMI.Until(() => HMI.读字(30) == 0x1108));
 
             HMI.写字(31, 10); HMI.写字(32, 0xFFFF); HMI.写字(33, 1);
             var 字 = new[]
@@ -75,6 +78,14 @@ namespace GARSATEC.Tests
             HMI.写字(62, 777);
             REG.SEND_RDs(0, "D62", 1);
             Assert.True(HMI.Until(() => REG.DT[0, 62] == 777));
+            HMI.Modbus(HMI.MODBUS, 5, 70 * 16 + 3, 0xFF00);                    // PLC 0 reads X and M words as coils
+            HMI.Modbus(HMI.MODBUS, 5, 116 * 16 + 1, 0xFF00);
+            REG.SEND_RDs(0, "X70", 1);
+            REG.SEND_RDs(0, "M100", 17);                                       // 16 words, then M116
+            Assert.True(HMI.Until(() => REG.WX[0, 70] == 8 && REG.WR[0, 116] == 2));
+            HMI.写字(63, 0x0100);
+            REG.SEND_WBit(0, "D63.2", 1);
+            Assert.True(HMI.Until(() => HMI.读字(63) == 0x0104));
 
             HMI.写字(2012, 555);                                               // PLC 13: D at 2000, M coils at 1000
             Assert.True(HMI.Until(() => REG.GET_WORD(13, "D12") == 555));
@@ -116,6 +127,21 @@ namespace GARSATEC.Tests
             M.RxData = null;
             Assert.Equal("%01$WD**\r", M.RXD(C, 线.CRC16(帧(2, 0x10, 0, 5, 0, 2))));
             Assert.Equal("%01$RC0F00**\r", M.RXD(C, 线.CRC16(帧(2, 1, 2, 0x0F, 0))));
+
+            var 空线 = new MCOM("COM=99");                                     // no such port: its loop runs here
+            var 环 = new Thread(空线.runwhile) { IsBackground = true };
+            环.Start();
+            try
+            {
+                空线.WTXD.Add("0;GET-DT,D,10,2");
+                Assert.True(HMI.Until(() => 空线.WTXD.Count == 0));
+                byte[] 答0 = 线.CRC16(帧(COM.SN[0], 3, 4, 0, 10, 0, 20));
+                空线.RXD(答0);
+                Thread.Sleep(2000);                                             // then idle, past the time limit
+                Assert.Equal(string.Join(",", 答0), MCOM.RDT[0]);
+                Assert.DoesNotContain("OUTTIME!", MCOM.RDT);
+            }
+            finally { 环.Abort(); }
         }
 
         /// <summary>One request with transaction id 0x1234 to the example's Modbus TCP server; empty when it does not answer.</summary>
