@@ -37,8 +37,7 @@ namespace GARSATEC
         public MCOM(string COMNBR)
         {
             serialPort = new SerialPort();
-            // The defaults are COM1, 115200 baud, parity 0 (None) and 8 data bits. A fifth field
-            // is parsed but not used, and stop bits are fixed at one.
+            // The defaults are COM1, 115200 baud, parity 0 (None), 8 data bits and 1 stop bit.
             int[] PMTS = new int[5] { 1, 115200, 0, 8, 1 };
             string[] WD = COMNBR.Split(new char[] {','});
             for (int t = 0; t < WD.Length && t < 5; t++)
@@ -47,7 +46,7 @@ namespace GARSATEC
                 // non-numeric field throws from the constructor.
                 PMTS[t] = Convert.ToInt32(WD[t].Replace("COM=", ""));
             }
-            serialPort = SET(PMTS[0], PMTS[1], PMTS[2], PMTS[3]);
+            serialPort = SET(PMTS[0], PMTS[1], PMTS[2], PMTS[3], PMTS[4]);
             if (serialPort != null)
             {
                 ISOPEN = true;
@@ -64,7 +63,7 @@ namespace GARSATEC
                 RTXD[i] = "";
             }
         }
-        public SerialPort SET(int ComNumber,int Baud, int ParityBit, int dataBit)
+        public SerialPort SET(int ComNumber,int Baud, int ParityBit, int dataBit, int stopBit)
         {
             SerialPort ComObj = new SerialPort();
             try
@@ -74,7 +73,7 @@ namespace GARSATEC
                     ComObj.Close();
                 }
 
-                ComObj = new System.IO.Ports.SerialPort("COM" + ComNumber, Baud, (Parity)ParityBit, dataBit, StopBits.One); 
+                ComObj = new System.IO.Ports.SerialPort("COM" + ComNumber, Baud, (Parity)ParityBit, dataBit, (StopBits)stopBit); 
 
                 // The handler is attached before Open, so no early bytes are missed.
                 ComObj.DataReceived += new SerialDataReceivedEventHandler(OnDataReceived);

@@ -628,6 +628,8 @@ namespace GARSATEC
                 try
                 {
                     C.serialPort.Write(Buf, 0, Buf.Length);
+                    // The reply itself comes back later through RXD.
+                    return System.Text.Encoding.Default.GetBytes("COM_SEND_OK");
                 }
                 catch (Exception)
                 {
@@ -635,9 +637,8 @@ namespace GARSATEC
                     C.PortIsOpen = false;
                 }
             }
-            // Returns the same marker whether or not the port was open or the write failed. The
-            // reply itself comes back later through RXD.
-            return System.Text.Encoding.Default.GetBytes("COM_SEND_OK");
+            // A closed port or a failed write sends nothing: null.
+            return null;
         }
 
         public void Send_Control(int pid, string ADDR, string MOD, string VSTR)

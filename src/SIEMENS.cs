@@ -179,8 +179,8 @@ namespace GARSATEC
         }
         /// <summary>
         /// Writes the frame returned by MRTU.CRC16 for TD to the serial port. Returns "COM_SEND_OK"
-        /// whether or not the port was open or the write succeeded. A failed write only marks the
-        /// port closed.
+        /// once it is written; a closed port or a failed write (which marks the port closed)
+        /// returns null.
         /// </summary>
         public Byte[] MRTUTXD(ALL_MODBUS MRTU, COM C, Byte[] TD)
         {
@@ -190,13 +190,14 @@ namespace GARSATEC
                 try
                 {
                     C.serialPort.Write(TXD, 0, TXD.Length);
+                    return Encoding.Default.GetBytes("COM_SEND_OK"); ;
                 }
                 catch (Exception)
                 {
                     C.PortIsOpen = false;
                 }
             }
-            return Encoding.Default.GetBytes("COM_SEND_OK"); ;
+            return null;
         }
 
         /// <summary>
