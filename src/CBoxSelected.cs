@@ -54,6 +54,7 @@ namespace GARSATEC
                 CMenuStrip.Closed += (s, e) => CMenuStrip.BeginInvoke(new MethodInvoker(CMenuStrip.Dispose));
 
             }
+            else CMenuStrip.Dispose();
         }
         private void CMenuStrip_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
         {

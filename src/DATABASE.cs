@@ -407,7 +407,7 @@ namespace GARSATEC
                             if (列[i].类型 == 字段.DatType.F32 && Decimal.TryParse(columnval, out db))
                             {
                                 uival = (uint)(new PClass()).FloatFormatInt32(((ulong)(Int32)(db * (UInt16)Math.Pow(10, 列[i].小数位数))), (uint)列[i].小数位数);
-                                if (REG.GET_F32((int)列[i].PLC, 列[i].ACT) != (float)uival)
+                                if (REG.GET_F32((int)列[i].PLC, 列[i].ACT) != BitConverter.ToSingle(BitConverter.GetBytes(uival), 0))
                                 {
                                     REG.SEND_DWord((int)列[i].PLC, 列[i].ACT, uival);
                                 }

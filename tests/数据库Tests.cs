@@ -66,6 +66,12 @@ namespace GARSATEC.Tests
             db.SQL_EXECUTE(0, "UPDATE 记录 SET 温度=-1.5 WHERE 编号=7");    // a negative value passes as signed, as INT32's does
             db.Select(0, 读);
             Assert.True(HMI.Until(() => REG.GET_F32(0, "D130") == -1.5f));
+            读.列[1] = 列("温度", "U130", 字段.DatType.F32);                  // a U double word is written at once and flags the U file
+            读.列[1].小数位数 = 2;
+            db.Select(0, 读);
+            Assert.True(HMI.Until(() => REG.GET_F32(0, "U130") == -1.5f && !REG.IS_UR_UP[0]));
+            db.Select(0, 读);                                               // the same value is not written again
+            Assert.False(REG.IS_UR_UP[0]);
         }
 
         [Fact]
