@@ -2,7 +2,6 @@
 # encapsulation RegisterSession / UnRegisterSession / SendRRData, with CIP Unconnected Send
 # carrying Read Tag (0x4C) and Write Tag (0x4D) on the tags of a small program kept in memory.
 # Usage: cip_plc.py PORT
-import socket
 import socketserver
 import struct
 import sys

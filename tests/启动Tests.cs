@@ -1,4 +1,3 @@
-using System;
 using GARSATEC;
 using Xunit;
 
