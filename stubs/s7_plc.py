@@ -23,7 +23,7 @@ def read_item(item):
     if mem is None:
         return 0x0A, b""
     if ts == 1:                                   # one bit
-        start, n = addr >> 3, 1
+        start = addr >> 3
         if start >= len(mem):
             return 0x05, b""
         return 0xFF, bytes([(mem[start] >> (addr & 7)) & 1])
