@@ -19,13 +19,13 @@ namespace GARSATEC.Tests
         static readonly List<Process> stubs = new List<Process>();
         public const int MODBUS = 5020;
         static 主窗体 form;
-        static readonly object started = new object();
+        static readonly object startLock = new object();
 
         public static 主窗体 Form
         {
             get
             {
-                lock (started)
+                lock (startLock)
                 {
                     if (form == null)
                     {
