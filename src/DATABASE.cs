@@ -25,7 +25,7 @@ namespace GARSATEC
                 plcha = "";
                 for (i = 0; i < 替换字符串.Length; i++)
                 {
-                    plcha = (string)(替换字符串[i].ACT);
+                    plcha = 替换字符串[i].ACT;
                     if (plcha.Length > 1)
                     {
                         newstr = GET_FNA.GET(替换字符串[i].PLC, plcha, (替换字符串[i].类型).ToString(), 替换字符串[i].字符串长度, 替换字符串[i].日期时间格式化);
@@ -55,7 +55,7 @@ namespace GARSATEC
                 
                 for (i = 0; i < 替换字符串.Length; i++)
                 {
-                    plcha = (string)(替换字符串[i].ACT);
+                    plcha = 替换字符串[i].ACT;
                     if (plcha.Length > 1)
                     {
                         newstr = GET_FNA.GET(替换字符串[i].PLC, plcha, (替换字符串[i].类型).ToString(), 替换字符串[i].字符串长度, 替换字符串[i].日期时间格式化);
@@ -75,11 +75,9 @@ namespace GARSATEC
         }
         public void CreateExcelFile(int ID, string 数据库链接, REPLACE[] 替换字符串, string 表名称, 字段[] 列)
         {
-            string sql;
             string dburl;
-            sql = 表名称;
             dburl = UPURL(数据库链接, 替换字符串);
-            if (sql.Length == 0)
+            if (表名称.Length == 0)
             {
                 return;
             }
@@ -106,22 +104,20 @@ namespace GARSATEC
                 {
                     Directory.CreateDirectory(myDir);
                 }
-                string con = dburl;
                 string cmdText = " CREATE TABLE ";
-                cmdText = cmdText + sql + " (";
+                cmdText = cmdText + 表名称 + " (";
                 for (int i = 0; i < 列.Length; i++)
                 {
                     if (列[i].名称.Length == 0) { return; }
                     string rt = (列[i].类型==字段.DatType.String || 列[i].类型==字段.DatType.SIEMENS_String || 列[i].类型==字段.DatType.DateTime )? " VARCHAR" : " INTEGER";
                     rt += (i < 列.Length - 1 ? "," : ")");
-                    string n1 = 列[i].名称 + " " + rt;
                     
-                    cmdText = cmdText + n1;
+                    cmdText = cmdText + 列[i].名称 + " " + rt;
                 }
                 OleDbConnection con2;
                 OleDbCommand cmd;
                 con2 = new OleDbConnection();
-                con2.ConnectionString = con;
+                con2.ConnectionString = dburl;
                 cmd = new OleDbCommand();
                 cmd.Connection = con2;
                 cmd.CommandText = cmdText;
@@ -305,7 +301,7 @@ namespace GARSATEC
 
         public void SQLIU(string DTYPE, string CONTXT, string CMDTXT)
         {
-            new RTSQL().CTRDT(new string[]{0.ToString(), DTYPE, CONTXT, CMDTXT});
+            new RTSQL().CTRDT(new string[]{"0", DTYPE, CONTXT, CMDTXT});
         }
         public DataTable SQLSELECT(string DTYPE, string CONTXT, string CMDTXT)
         {
@@ -314,7 +310,7 @@ namespace GARSATEC
             for (int i=0; i < 20; i++) {
                 Thread.Sleep(100);
                 DataTable table;
-                if (new RTSQL().CDBS(mark,(DataTable)null,out table)) {
+                if (new RTSQL().CDBS(mark,null,out table)) {
                     return table;
                 }
             }
@@ -417,7 +413,7 @@ namespace GARSATEC
                                 UInt16 uival16 = (UInt16)((Int16)(db * (UInt16)Math.Pow(10, 列[i].小数位数)));
                                 if (REG.GET_UINT16((int)列[i].PLC, 列[i].ACT) != uival16)
                                 {
-                                    REG.SEND_WDs((int)列[i].PLC, 列[i].ACT, new UInt16[] { (UInt16)(uival16) });
+                                    REG.SEND_WDs((int)列[i].PLC, 列[i].ACT, new UInt16[] { uival16 });
                                 }
                             }
                             if (列[i].类型 == 字段.DatType.INT32 && Decimal.TryParse(columnval, out db))
@@ -434,7 +430,7 @@ namespace GARSATEC
                                 UInt16 uival16 = (UInt16)(db * (UInt16)Math.Pow(10, 列[i].小数位数));
                                 if (REG.GET_UINT16((int)列[i].PLC, 列[i].ACT) != uival16)
                                 {
-                                    REG.SEND_WDs((int)列[i].PLC, 列[i].ACT, new UInt16[] { (UInt16)(uival16) });
+                                    REG.SEND_WDs((int)列[i].PLC, 列[i].ACT, new UInt16[] { uival16 });
                                 }
                             }
                             if (列[i].类型 == 字段.DatType.UINT32 && Decimal.TryParse(columnval, out db))
@@ -458,7 +454,7 @@ namespace GARSATEC
                                 DateTime dt;
                                 if (DateTime.TryParse(columnval, out dt))
                                 {
-                                    UInt64 val64 = (UInt64)((DateTime)(dt)).Ticks;
+                                    UInt64 val64 = (UInt64)dt.Ticks;
                                     if (REG.GET_LWORD((int)列[i].PLC, 列[i].ACT) != val64)
                                     {
                                         REG.SEND_LWord((int)列[i].PLC, 列[i].ACT, val64);
