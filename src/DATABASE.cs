@@ -19,16 +19,16 @@ namespace GARSATEC
             string dburl = 数据库链接;
             if (替换字符串 != null)
             {
-                string plcha;
+                string addr;
                 string newstr;
                 int i;
-                plcha = "";
+                addr = "";
                 for (i = 0; i < 替换字符串.Length; i++)
                 {
-                    plcha = 替换字符串[i].ACT;
-                    if (plcha.Length > 1)
+                    addr = 替换字符串[i].ACT;
+                    if (addr.Length > 1)
                     {
-                        newstr = GET_FNA.GET(替换字符串[i].PLC, plcha, (替换字符串[i].类型).ToString(), 替换字符串[i].字符串长度, 替换字符串[i].日期时间格式化);
+                        newstr = GET_FNA.GET(替换字符串[i].PLC, addr, (替换字符串[i].类型).ToString(), 替换字符串[i].字符串长度, 替换字符串[i].日期时间格式化);
                         if (替换字符串[i].替换内容.Length == 0)
                         {
                             替换字符串[i].替换内容 = "[" + VAR.GVAR(替换字符串[i].地址) + "]";
@@ -45,31 +45,31 @@ namespace GARSATEC
         }
         public string UPWHERE(string 条件, REPLACE[] 替换字符串)
         {
-            string dburl = 条件;
+            string where = 条件;
             if (替换字符串 != null)
             {
-                string plcha;
+                string addr;
                 string newstr;
                 int i;
-                plcha = "";
+                addr = "";
                 
                 for (i = 0; i < 替换字符串.Length; i++)
                 {
-                    plcha = 替换字符串[i].ACT;
-                    if (plcha.Length > 1)
+                    addr = 替换字符串[i].ACT;
+                    if (addr.Length > 1)
                     {
-                        newstr = GET_FNA.GET(替换字符串[i].PLC, plcha, (替换字符串[i].类型).ToString(), 替换字符串[i].字符串长度, 替换字符串[i].日期时间格式化);
+                        newstr = GET_FNA.GET(替换字符串[i].PLC, addr, (替换字符串[i].类型).ToString(), 替换字符串[i].字符串长度, 替换字符串[i].日期时间格式化);
                         if (替换字符串[i].替换内容.Length == 0)
                         {
                             替换字符串[i].替换内容 = "[" + VAR.GVAR(替换字符串[i].地址) + "]";
                         }
                         if (newstr.Length > 0)
                         {
-                            dburl = dburl.Replace(替换字符串[i].替换内容, newstr);
+                            where = where.Replace(替换字符串[i].替换内容, newstr);
                         }
                     }
                 }
-                return dburl;
+                return where;
             }
             return 条件;
         }
@@ -82,17 +82,17 @@ namespace GARSATEC
                 return;
             }
             URL[ID] = "";
-            string[] cmdsl;
-            cmdsl = dburl.Split(';');
-            for (int i = 0; i < cmdsl.Length; i++)
+            string[] parts;
+            parts = dburl.Split(';');
+            for (int i = 0; i < parts.Length; i++)
             {
-                if (cmdsl[i].IndexOf("Data Source") > -1)
+                if (parts[i].IndexOf("Data Source") > -1)
                 {
-                    string[] div;
-                    div = cmdsl[i].Split('=');
-                    if (div.Length > 1)
+                    string[] pair;
+                    pair = parts[i].Split('=');
+                    if (pair.Length > 1)
                     {
-                        URL[ID] = div[1].Trim();
+                        URL[ID] = pair[1].Trim();
                     }
                 }
             }
@@ -109,24 +109,24 @@ namespace GARSATEC
                 for (int i = 0; i < 列.Length; i++)
                 {
                     if (列[i].名称.Length == 0) { return; }
-                    string rt = (列[i].类型==字段.DatType.String || 列[i].类型==字段.DatType.SIEMENS_String || 列[i].类型==字段.DatType.DateTime )? " VARCHAR" : " INTEGER";
-                    rt += (i < 列.Length - 1 ? "," : ")");
+                    string colType = (列[i].类型==字段.DatType.String || 列[i].类型==字段.DatType.SIEMENS_String || 列[i].类型==字段.DatType.DateTime )? " VARCHAR" : " INTEGER";
+                    colType += (i < 列.Length - 1 ? "," : ")");
                     
-                    cmdText = cmdText + 列[i].名称 + " " + rt;
+                    cmdText = cmdText + 列[i].名称 + " " + colType;
                 }
-                OleDbConnection con2;
+                OleDbConnection con;
                 OleDbCommand cmd;
-                con2 = new OleDbConnection();
-                con2.ConnectionString = dburl;
+                con = new OleDbConnection();
+                con.ConnectionString = dburl;
                 cmd = new OleDbCommand();
-                cmd.Connection = con2;
+                cmd.Connection = con;
                 cmd.CommandText = cmdText;
-                using (con2)
+                using (con)
                 using (cmd)
                 {
-                    con2.Open();
+                    con.Open();
                     cmd.ExecuteNonQuery();
-                    con2.Close();
+                    con.Close();
                 }
             }
         }
@@ -146,11 +146,11 @@ namespace GARSATEC
                 GETDBCON(DATA.数据库编号, DATA);
                 
                 string database_type = (DATA.数据库类型).ToString();
-                string sqlname;
+                string tableName;
                 string dburl;
                 string cmdText;
-                sqlname = DATA.表名称;
-                if (sqlname == null || sqlname.Length < 1)
+                tableName = DATA.表名称;
+                if (tableName == null || tableName.Length < 1)
                 {
                     return null;
                 }
@@ -159,7 +159,7 @@ namespace GARSATEC
                     CreateExcelFile(ID, DATA.数据库链接, DATA.替换字符串, DATA.表名称, DATA.列);
                 }
                 dburl = UPURL(DATA.数据库链接, DATA.替换字符串);
-                string TableN = (database_type == "EXCEL") ? ("[" + sqlname + "$]") : sqlname;
+                string TableN = (database_type == "EXCEL") ? ("[" + tableName + "$]") : tableName;
                 cmdText = "INSERT INTO " + TableN + " VALUES(";
                 for (int i = 0; i < DATA.列.Length; i++)
                 {
@@ -232,8 +232,8 @@ namespace GARSATEC
             {
                 GETDBCON(DATA.数据库编号, DATA);
                 
-                string sqlname = DATA.表名称;
-                if (sqlname == null || sqlname.Length < 1)
+                string tableName = DATA.表名称;
+                if (tableName == null || tableName.Length < 1)
                 {
                     return;
                 }
@@ -244,7 +244,7 @@ namespace GARSATEC
                 }
                 string dburl = UPURL(DATA.数据库链接, DATA.替换字符串);
                 
-                string TableN = (DATA.数据库类型.ToString() == "EXCEL") ? ("[" + sqlname + "$]") : sqlname;
+                string TableN = (DATA.数据库类型.ToString() == "EXCEL") ? ("[" + tableName + "$]") : tableName;
                 string cmdText = "UPDATE  " + TableN + "  SET " + UpdateTxt(DATA);
                 if (DATA.条件.Length > 0)
                 {
@@ -336,8 +336,8 @@ namespace GARSATEC
             {
                 GETDBCON(DATA.数据库编号, DATA);
                 
-                string sqlname = DATA.表名称;
-                if (sqlname == null || sqlname.Length < 1)
+                string tableName = DATA.表名称;
+                if (tableName == null || tableName.Length < 1)
                 {
                     return;
                 }
@@ -358,7 +358,7 @@ namespace GARSATEC
                         cmdText += ",";
                     }
                 }
-                string TableN = (DATA.数据库类型.ToString() == "EXCEL") ? ("[" + sqlname + "$]") : sqlname;
+                string TableN = (DATA.数据库类型.ToString() == "EXCEL") ? ("[" + tableName + "$]") : tableName;
                 cmdText += " FROM  " + TableN;
                 if (DATA.条件.Length > 0)
                 {
@@ -389,53 +389,53 @@ namespace GARSATEC
                             string columnval = Table.Rows[0][i].ToString();
                             
 
-                            UInt32 uival;
-                            UInt16 uival2;
-                            decimal db;
-                            if (列[i].类型 == 字段.DatType.Bool && UInt16.TryParse(columnval, out uival2))
+                            UInt32 f32bits;
+                            UInt16 bitval;
+                            decimal num;
+                            if (列[i].类型 == 字段.DatType.Bool && UInt16.TryParse(columnval, out bitval))
                             {
-                                if (REG.GET_BIT((int)列[i].PLC, 列[i].ACT) != uival2)
+                                if (REG.GET_BIT((int)列[i].PLC, 列[i].ACT) != bitval)
                                 {
-                                    REG.SEND_WBit((int)列[i].PLC, 列[i].ACT, uival2);
+                                    REG.SEND_WBit((int)列[i].PLC, 列[i].ACT, bitval);
                                 }
                             }
 
-                            if (列[i].类型 == 字段.DatType.F32 && Decimal.TryParse(columnval, out db))
+                            if (列[i].类型 == 字段.DatType.F32 && Decimal.TryParse(columnval, out num))
                             {
-                                uival = (uint)(new PClass()).FloatFormatInt32(((ulong)(Int32)(db * (UInt16)Math.Pow(10, 列[i].小数位数))), (uint)列[i].小数位数);
-                                if (REG.GET_F32((int)列[i].PLC, 列[i].ACT) != BitConverter.ToSingle(BitConverter.GetBytes(uival), 0))
+                                f32bits = (uint)(new PClass()).FloatFormatInt32(((ulong)(Int32)(num * (UInt16)Math.Pow(10, 列[i].小数位数))), (uint)列[i].小数位数);
+                                if (REG.GET_F32((int)列[i].PLC, 列[i].ACT) != BitConverter.ToSingle(BitConverter.GetBytes(f32bits), 0))
                                 {
-                                    REG.SEND_DWord((int)列[i].PLC, 列[i].ACT, uival);
+                                    REG.SEND_DWord((int)列[i].PLC, 列[i].ACT, f32bits);
                                 }
                             }
-                            if (列[i].类型 == 字段.DatType.INT16 && Decimal.TryParse(columnval, out db))
+                            if (列[i].类型 == 字段.DatType.INT16 && Decimal.TryParse(columnval, out num))
                             {
-                                UInt16 uival16 = (UInt16)((Int16)(db * (UInt16)Math.Pow(10, 列[i].小数位数)));
+                                UInt16 uival16 = (UInt16)((Int16)(num * (UInt16)Math.Pow(10, 列[i].小数位数)));
                                 if (REG.GET_UINT16((int)列[i].PLC, 列[i].ACT) != uival16)
                                 {
                                     REG.SEND_WDs((int)列[i].PLC, 列[i].ACT, new UInt16[] { uival16 });
                                 }
                             }
-                            if (列[i].类型 == 字段.DatType.INT32 && Decimal.TryParse(columnval, out db))
+                            if (列[i].类型 == 字段.DatType.INT32 && Decimal.TryParse(columnval, out num))
                             {
-                                uint uival32 = (uint)((Int32)(db * (UInt16)Math.Pow(10, 列[i].小数位数)));
+                                uint uival32 = (uint)((Int32)(num * (UInt16)Math.Pow(10, 列[i].小数位数)));
                                 if (REG.GET_UINT32((int)列[i].PLC, 列[i].ACT) != uival32)
                                 {
                                     REG.SEND_DWord((int)列[i].PLC, 列[i].ACT, uival32);
                                 }
                             }
 
-                            if (列[i].类型 == 字段.DatType.UINT16 && Decimal.TryParse(columnval, out db))
+                            if (列[i].类型 == 字段.DatType.UINT16 && Decimal.TryParse(columnval, out num))
                             {
-                                UInt16 uival16 = (UInt16)(db * (UInt16)Math.Pow(10, 列[i].小数位数));
+                                UInt16 uival16 = (UInt16)(num * (UInt16)Math.Pow(10, 列[i].小数位数));
                                 if (REG.GET_UINT16((int)列[i].PLC, 列[i].ACT) != uival16)
                                 {
                                     REG.SEND_WDs((int)列[i].PLC, 列[i].ACT, new UInt16[] { uival16 });
                                 }
                             }
-                            if (列[i].类型 == 字段.DatType.UINT32 && Decimal.TryParse(columnval, out db))
+                            if (列[i].类型 == 字段.DatType.UINT32 && Decimal.TryParse(columnval, out num))
                             {
-                                uint uival32 = (uint)(db * (UInt16)Math.Pow(10, 列[i].小数位数));
+                                uint uival32 = (uint)(num * (UInt16)Math.Pow(10, 列[i].小数位数));
                                 if (REG.GET_UINT32((int)列[i].PLC, 列[i].ACT)!= uival32)
                                 {
                                     REG.SEND_DWord((int)列[i].PLC, 列[i].ACT, uival32);
