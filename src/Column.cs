@@ -22,12 +22,12 @@ namespace GARSATEC
     			else return ACTADDR;
     		}
     	}
-    	string txt1="";
+    	string name="";
     	string Addr="";
     	uint plc;
-    	字段.DatType txt0;
-    	int txt3;
-    	int txt4=20;
+    	字段.DatType type;
+    	int decimals;
+    	int strLen=20;
     	int W=100;
     	Font F;
     	Color TC=Color.Black;
@@ -52,12 +52,12 @@ namespace GARSATEC
     	}
     	
        	public 字段.DatType 类型{
-    		get{ return txt0;}
-    		set{ txt0=value;}
+    		get{ return type;}
+    		set{ type=value;}
     	}
     	public string 名称{
-    		get{ return txt1;}
-    		set{ txt1=value;}
+    		get{ return name;}
+    		set{ name=value;}
     	}
     	public string 地址{
     		get{ return Addr;}
@@ -68,12 +68,12 @@ namespace GARSATEC
     		}
     	}
     	public int 小数位数{
-    		get{ return txt3;}
-    		set{ txt3=value;}
+    		get{ return decimals;}
+    		set{ decimals=value;}
     	}
     	public int 字符串长度{
-    		get{ return txt4;}
-    		set{ txt4=value;}
+    		get{ return strLen;}
+    		set{ strLen=value;}
     	}
     	public int 显示宽度{
     		get{ return W;}
@@ -105,11 +105,11 @@ namespace GARSATEC
 			不显示=2,
 		};
 
-		string[] _employee;
+		string[] texts;
 		public string[] 指示文本
 		{
-			get { return _employee; }
-			set { _employee = value; }
+			get { return texts; }
+			set { texts = value; }
 		}
 
     	public Column(){

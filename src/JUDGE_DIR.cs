@@ -21,23 +21,23 @@ namespace GARSATEC
         public void TECH()
         {
 
-            string ZSkstName = System.Windows.Forms.Application.StartupPath + "/TECH";
-            if (!Directory.Exists(ZSkstName))
+            string dir = System.Windows.Forms.Application.StartupPath + "/TECH";
+            if (!Directory.Exists(dir))
             {
-                Directory.CreateDirectory(ZSkstName);
+                Directory.CreateDirectory(dir);
             }
         }
         public void DATA()
         {
-            string ZSkstName = System.Windows.Forms.Application.StartupPath + "\\DATA";
-            if (!Directory.Exists(ZSkstName))
+            string dir = System.Windows.Forms.Application.StartupPath + "\\DATA";
+            if (!Directory.Exists(dir))
             {
-                Directory.CreateDirectory(ZSkstName);
+                Directory.CreateDirectory(dir);
             }
         }
         public void EDIT_DATA()
         {
-            string ZSkstName = System.Windows.Forms.Application.StartupPath + "\\DATA";
+            string dir = System.Windows.Forms.Application.StartupPath + "\\DATA";
         }
         public void	报警()
 		{
@@ -61,12 +61,12 @@ namespace GARSATEC
         {
             try
             {
-                string ADDRdir = Path.GetDirectoryName(文件路径);
+                string dir = Path.GetDirectoryName(文件路径);
                 // A path with no folder part gives an empty folder name, and folder creation is
                 // skipped.
-                if (!Directory.Exists(ADDRdir) && ADDRdir.Length > 0)
+                if (!Directory.Exists(dir) && dir.Length > 0)
                 {
-                    Directory.CreateDirectory(ADDRdir);
+                    Directory.CreateDirectory(dir);
                 }
                 string strCon = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + 文件路径 + "; Extended Properties=Excel 8.0;";
                 string strCom = " CREATE TABLE ";

@@ -12,35 +12,35 @@ public class XML_SELECT_WHERE
     /// <summary>
     /// Strings start empty, not null, until a caller assigns them.
     /// </summary>
-    private string txt1="";
-    private string txt2="";
-    private string txt3="";
-    private string txt4="";
-    private bool txt5=false;
+    private string nodeName="";
+    private string whereAttr="";
+    private string whereValue="";
+    private string returnAttr="";
+    private bool matched=false;
     public string 节点名   
     {
-        get{ return txt1;}
-        set{ txt1=value;}
+        get{ return nodeName;}
+        set{ nodeName=value;}
     }
      public string 条件属性名   
     {
-        get{ return txt2;}
-        set{ txt2=value;}
+        get{ return whereAttr;}
+        set{ whereAttr=value;}
     }
     public string 条件属性值   
     {
-        get{ return txt3;}
-        set{ txt3=value;}
+        get{ return whereValue;}
+        set{ whereValue=value;}
     }
     public string 返回属性名   
     {
-        get{ return txt4;}
-        set{ txt4=value;}
+        get{ return returnAttr;}
+        set{ returnAttr=value;}
     }
     public bool 匹配结果
     {
-        get{ return txt5;}
-        set{ txt5=value;}
+        get{ return matched;}
+        set{ matched=value;}
     }
 }
 }
