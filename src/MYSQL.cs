@@ -12,17 +12,17 @@ namespace GARSATEC
     /// </summary>
     class MYSQL
     {
-        public void RTIM(List<string[]> GTESM, string CIP)
+        public void RTIM(List<string[]> BATCH, string CIP)
         {
             MySqlDataAdapter SDA = new MySqlDataAdapter();
             MySqlConnection SLCN = new MySqlConnection(CIP);
             try
             {
                 SLCN.Open();
-                for (int K = 0; K < GTESM.Count; K++)
+                for (int K = 0; K < BATCH.Count; K++)
                 {
-                    MySqlCommand SLCD = new MySqlCommand(GTESM[K][3], SLCN);
-                    if (GTESM[K][0] == "0")
+                    MySqlCommand SLCD = new MySqlCommand(BATCH[K][3], SLCN);
+                    if (BATCH[K][0] == "0")
                     {
                         SLCD.ExecuteNonQuery();
                     }
@@ -32,7 +32,7 @@ namespace GARSATEC
                         SDA.SelectCommand = SLCD;
                         SDA.Fill(DT);
                         DataTable BDT;
-                        new RTSQL().CDBS(Convert.ToUInt64(GTESM[K][0]), DT, out BDT);
+                        new RTSQL().CDBS(Convert.ToUInt64(BATCH[K][0]), DT, out BDT);
                     }
                 }
                 SLCN.Close();

@@ -119,19 +119,19 @@ namespace GARSATEC
                     {
                         if (DB.Count > 0)
                         {
-                            List<List<string[]>> GTESM = new List<List<string[]>>();
+                            List<List<string[]>> BATCHES = new List<List<string[]>>();
                             for (int I = 0; I < DB.Count; I++)
                             {
-                                GTESM.Add(new List<string[]>());
+                                BATCHES.Add(new List<string[]>());
                                 for (int K = 0; K < DB[I].Count; K++)
                                 {
-                                    GTESM[I].Add(DB[I][K]);
+                                    BATCHES[I].Add(DB[I][K]);
                                 }
                             }
                             // From here on the drained rows exist only in the returned copy. A
                             // batch that fails in RTIM is not queued again.
                             DB = new List<List<string[]>>();
-                            return GTESM;
+                            return BATCHES;
                         }
                     }
                 }
@@ -158,33 +158,33 @@ namespace GARSATEC
                 }
                 Thread.Sleep(100);
 
-                List<List<string[]>> GTESM = CTRDT(null);
-                if (GTESM != null)
+                List<List<string[]>> BATCHES = CTRDT(null);
+                if (BATCHES != null)
                 {
-                    if (GTESM.Count > 0)
+                    if (BATCHES.Count > 0)
                     {
-                        for (int I = 0; I < GTESM.Count; I++)
+                        for (int I = 0; I < BATCHES.Count; I++)
                         {
-                            String CIP = GTESM[I][0][2];
-                            if (GTESM[I][0][1] == "MYSQL")
+                            String CIP = BATCHES[I][0][2];
+                            if (BATCHES[I][0][1] == "MYSQL")
                             {
                                 MYSQL CM = new MYSQL();
-                                CM.RTIM(GTESM[I], CIP);
+                                CM.RTIM(BATCHES[I], CIP);
                             }
-                            else if (GTESM[I][0][1] == "SQLSERVER")
+                            else if (BATCHES[I][0][1] == "SQLSERVER")
                             {
                                 SqlDataAdapter SDA = new SqlDataAdapter();
                                 SqlConnection SLCN = new SqlConnection(CIP);
                                 try
                                 {
                                     SLCN.Open();
-                                    for (int K = 0; K < GTESM[I].Count; K++)
+                                    for (int K = 0; K < BATCHES[I].Count; K++)
                                     {
-                                        SqlCommand SLCD = new SqlCommand(GTESM[I][K][3], SLCN);
+                                        SqlCommand SLCD = new SqlCommand(BATCHES[I][K][3], SLCN);
                                         // ID "0" runs the text as a non-query. Any other value
                                         // must parse as ulong and becomes the key the result is
                                         // kept under.
-                                        if (GTESM[I][K][0] == "0")
+                                        if (BATCHES[I][K][0] == "0")
                                         {
                                             SLCD.ExecuteNonQuery();
                                         }
@@ -194,7 +194,7 @@ namespace GARSATEC
                                             SDA.SelectCommand = SLCD;
                                             SDA.Fill(DT);
                                             DataTable BDT;
-                                            CDBS(Convert.ToUInt64(GTESM[I][K][0]), DT, out BDT);
+                                            CDBS(Convert.ToUInt64(BATCHES[I][K][0]), DT, out BDT);
                                         }
                                     }
                                     SLCN.Close();
@@ -237,10 +237,10 @@ namespace GARSATEC
 
                                 try
                                 {
-                                    for (int K = 0; K < GTESM[I].Count; K++)
+                                    for (int K = 0; K < BATCHES[I].Count; K++)
                                     {
-                                        OleDbCommand SLCD = new OleDbCommand(GTESM[I][K][3], APODLCN);
-                                        if (GTESM[I][K][0] == "0")
+                                        OleDbCommand SLCD = new OleDbCommand(BATCHES[I][K][3], APODLCN);
+                                        if (BATCHES[I][K][0] == "0")
                                         {
                                             SLCD.ExecuteNonQuery();
                                         }
@@ -250,7 +250,7 @@ namespace GARSATEC
                                             ODDA.SelectCommand = SLCD;
                                             ODDA.Fill(DT);
                                             DataTable BDT;
-                                            CDBS(Convert.ToUInt64(GTESM[I][K][0]), DT, out BDT);
+                                            CDBS(Convert.ToUInt64(BATCHES[I][K][0]), DT, out BDT);
                                         }
                                     }
                                     APODLCN.Close();
