@@ -22,7 +22,7 @@ namespace GARSATEC
                     byte[] TD = new byte[] { 0x50, 0x00, 0x00, 0xFF, 0xFF, 0x03, 0x00, 0x0C, 0x00, 0x10, 0x00, 0x01, 0x04, 0x00, 0x00, 0x64, 0x00, 0x00, 0xA8, 0x14, 0x00 };
                     // The address is the device number as REG writes it: X and Y in hex
                     // ("1F0"), M by bit and D by word in decimal.
-                    int ADR = Convert.ToInt32(TxTXT[2], B); int Nums = Convert.ToInt32(TxTXT[3]);
+                    int ADR = Convert.ToInt32(TxTXT[2], B); int PointCount = Convert.ToInt32(TxTXT[3]);
 
                     if (TxTXT[1] == "X")
                     {
@@ -43,8 +43,8 @@ namespace GARSATEC
 
                     // Count and address go low byte first. The address takes three bytes, so only
                     // its lower 24 bits are sent.
-                    TD[19] = (byte)(Nums & 0xFF);
-                    TD[20] = (byte)((Nums >> 8) & 0xFF);
+                    TD[19] = (byte)(PointCount & 0xFF);
+                    TD[20] = (byte)((PointCount >> 8) & 0xFF);
                     TD[15] = (byte)(ADR & 0xFF);
                     TD[16] = (byte)((ADR >> 8) & 0xFF);
                     TD[17] = (byte)((ADR >> 16) & 0xFF);
@@ -54,7 +54,7 @@ namespace GARSATEC
                 else if (TxTXT.Length == 4 && TxTXT[0].Substring(0, 3) == "SET")
                 {
                     byte[] TD = new byte[] { 0x50, 0x00, 0x00, 0xFF, 0xFF, 0x03, 0x00, 0x12, 0x00, 0x10, 0x00, 0x01, 0x14, 0x00, 0x00, 0x64, 0x00, 0x00, 0xA8, 0x03, 0x00 };
-                    int ADR = 0; int nums = 0;
+                    int ADR = 0; int ByteCount = 0;
                     if (TxTXT[1] == "X") { TD[18] = 0x9C; }
                     if (TxTXT[1] == "Y") { TD[18] = 0x9D; }
                     if (TxTXT[1] == "M") { TD[18] = 0x90; }
@@ -77,22 +77,22 @@ namespace GARSATEC
 
                     // The length field is the data bytes plus 12. Two words give 2*2+12 = 16, and
                     // the frame is 21+4 = 25 bytes.
-                    nums = Len * 2 + 12;
-                    TD[7] = (byte)(nums & 0xFF);
-                    TD[8] = (byte)(nums >> 8);
+                    ByteCount = Len * 2 + 12;
+                    TD[7] = (byte)(ByteCount & 0xFF);
+                    TD[8] = (byte)(ByteCount >> 8);
                     TD[19] = (byte)(Len);
                     TD[20] = (byte)(Len >> 8);
                     TD[15] = (byte)(ADR & 0xFF);
                     TD[16] = (byte)(ADR >> 8);
                     TD[17] = (byte)(ADR >> 16);
-                    byte[] RxData = new byte[TD.Length + Len * 2];
+                    byte[] FRAME = new byte[TD.Length + Len * 2];
                     int n = 0;
                     if (TxTXT[0] == "SET-DT")
                     {
-                        for (int i = 21; i < RxData.Length; i++)
+                        for (int i = 21; i < FRAME.Length; i++)
                         {
                             // Hex pairs fill the frame after the 21 header bytes, in text order.
-                            RxData[i] = Convert.ToByte(TxTXT[3].Substring(n, 2), 16);
+                            FRAME[i] = Convert.ToByte(TxTXT[3].Substring(n, 2), 16);
                             n = n + 2;
                         }
                     }
@@ -101,25 +101,25 @@ namespace GARSATEC
                     {
                         // A bit write carries one data byte, so the length is 13 and the buffer is
                         // rebuilt. Any non-zero value writes 0x1F.
-                        nums = Len + 12;
-                        TD[7] = (byte)(nums & 0xFF); TD[8] = (byte)(nums >> 8);
-                        RxData = new byte[TD.Length + Len];
-                        RxData[21] = (byte)((Convert.ToByte(TxTXT[3], 16) == 0) ? 0x00 : 0x1F);
+                        ByteCount = Len + 12;
+                        TD[7] = (byte)(ByteCount & 0xFF); TD[8] = (byte)(ByteCount >> 8);
+                        FRAME = new byte[TD.Length + Len];
+                        FRAME[21] = (byte)((Convert.ToByte(TxTXT[3], 16) == 0) ? 0x00 : 0x1F);
                     }
 
                     // The header is copied last so it also lands in the buffer rebuilt for
                     // SET-BIT.
                     for (int i = 0; i < 21; i++)
                     {
-                        RxData[i] = TD[i];
+                        FRAME[i] = TD[i];
                     }
-                    return MC.TSEND(RxData);
+                    return MC.TSEND(FRAME);
                 }
 
             }
-            catch (Exception a)
+            catch (Exception ex)
             {
-                MessageBox.Show(a.ToString() + "MC_QNA_3E Byte[] TXD");
+                MessageBox.Show(ex.ToString() + "MC_QNA_3E Byte[] TXD");
             }
 
 

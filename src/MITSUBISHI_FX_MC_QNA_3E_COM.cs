@@ -120,9 +120,9 @@ namespace GARSATEC
                         }
                     }
                 }
-                catch (Exception a)
+                catch (Exception ex)
                 {
-                    new PClass().WErrTxt("MITSUBISHI_FX_MC_QNA_3E_COM-RXD():" + a.ToString());
+                    new PClass().WErrTxt("MITSUBISHI_FX_MC_QNA_3E_COM-RXD():" + ex.ToString());
                 }
                 return RxTXT;
             }

@@ -17,7 +17,7 @@ namespace GARSATEC
         public MITSUBISHI_Q_MC_QNA_3E_COM(int pid, COM C)
         {
             PID = pid;
-            string ComType = C.ComType[0]; IP = C.ComType[1]; Port = Convert.ToInt32(C.ComType[2]);
+            IP = C.ComType[1]; Port = Convert.ToInt32(C.ComType[2]);
         }
 
         public byte[] TXD(COM C, byte[] TxData)
@@ -63,7 +63,7 @@ namespace GARSATEC
                 // The socket is dropped and IsRun cleared, so the next call reconnects instead of
                 // being refused. SendCount[2 + PID] counts failures.
                 socket.Dispose(); OutTime = true; IsRun = false; COM.SendCount[2 + PID]++;
-                COM.ErrTxt += DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss") + " : " + IsRun + ex.Message.ToString() + "\r\n";
+                COM.ErrTxt += DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss") + " : " + IsRun + ex.Message + "\r\n";
                 // The caller holds LockTXD here, so queued commands wait out this pause too.
                 Thread.Sleep(2000);//通讯失败，等待2秒
             }
@@ -108,9 +108,9 @@ namespace GARSATEC
                         }
                     }
                 }
-                catch (Exception a)
+                catch (Exception ex)
                 {
-                    MessageBox.Show(a.ToString(), "MC_QNA_3E-RXD()"); new PClass().WErrTxt("MC_QNA_3E-RXD():" + a.ToString());
+                    MessageBox.Show(ex.ToString(), "MC_QNA_3E-RXD()"); new PClass().WErrTxt("MC_QNA_3E-RXD():" + ex.ToString());
                 }
                 return RxTXT;
             }
