@@ -34,11 +34,10 @@ namespace GARSATEC
             
             try
             {
-                int AOLs = RW.Length;                
                 // Padding keeps the X/Y split below from getting an empty leading part: "7"
                 // becomes "07", giving 0 * 8 + 7.
                 RW[2] = RW[2].PadLeft(2, '0');
-                if (AOLs == 4)
+                if (RW.Length == 4)
                 {
                     if (RW[0].Substring(0, 3) == "GET")
                     {
@@ -126,15 +125,15 @@ namespace GARSATEC
                         SysBytes[17] = (byte)(SysStartaddress >> 16);
 
                         byte[] BYS = new byte[SysBytes.Length + PN * 2];
-                        int Idex = 0;
+                        int Index = 0;
                         if (RW[0] == "SET-DT")
                         {
                             // Hex pairs are copied in text order, so the text must already hold
                             // each word low byte first, as SEND_SET_WD builds it.
                             for (int i = 21; i < BYS.Length; i++)
                             {
-                                BYS[i] = System.Convert.ToByte(RW[3].Substring(Idex, 2), 16);
-                                Idex += 2;
+                                BYS[i] = System.Convert.ToByte(RW[3].Substring(Index, 2), 16);
+                                Index += 2;
                             }
                         }
                         if (RW[0] == "SET-BIT")
@@ -268,15 +267,15 @@ namespace GARSATEC
                         SysBytes[6] = (byte)(SysStartaddress >> 16);
 
                         byte[] BYS = new byte[SysBytes.Length + PointCount * 2];
-                        int Idex = 0;
+                        int Index = 0;
                         if (RW[0] == "SET-DT")
                         {
                             if (RW[1] == "D")
                             {
                                 for (int i = 12; i < BYS.Length; i++)
                                 {
-                                    BYS[i] = System.Convert.ToByte(RW[3].Substring(Idex, 2), 16);
-                                    Idex += 2;
+                                    BYS[i] = System.Convert.ToByte(RW[3].Substring(Index, 2), 16);
+                                    Index += 2;
                                 }
                             }
 
@@ -286,12 +285,12 @@ namespace GARSATEC
                                 // low byte is kept, so 16 words or more wrap: 16 words are 256
                                 // points and go out as 0.
                                 SysBytes[10] = (byte)(RW[3].Length / 4 * 16);
-                                Idex = 0;
+                                Index = 0;
 
                                 for (int i = 0; i < RW[3].Length / 2; i++)
                                 {
-                                    byte a = System.Convert.ToByte(RW[3].Substring(Idex, 2), 16);
-                                    string b = System.Convert.ToString(a, 2).PadLeft(8, '0');
+                                    byte DAT = System.Convert.ToByte(RW[3].Substring(Index, 2), 16);
+                                    string BIN = System.Convert.ToString(DAT, 2).PadLeft(8, '0');
 
                                     // Each data byte becomes four frame bytes of two points each,
                                     // one point per nibble, with the lower-numbered point in the
@@ -299,13 +298,13 @@ namespace GARSATEC
                                     // first, then cut into pairs and each pair is read as hex.
                                     // 0x05 gives "00000101", reversed "10100000", giving 0x10,
                                     // 0x10, 0x00, 0x00, so points 0 and 2 are on.
-                                    string[] bs = RECVERSE(b).Insert(2, ",").Insert(5, ",").Insert(8, ",").Split(',');
+                                    string[] bs = RECVERSE(BIN).Insert(2, ",").Insert(5, ",").Insert(8, ",").Split(',');
                                     BYS[12 + i * 4 + 0] = System.Convert.ToByte(bs[0], 16);
                                     BYS[12 + i * 4 + 1] = System.Convert.ToByte(bs[1], 16);
                                     BYS[12 + i * 4 + 2] = System.Convert.ToByte(bs[2], 16);
                                     BYS[12 + i * 4 + 3] = System.Convert.ToByte(bs[3], 16);
 
-                                    Idex += 2;
+                                    Index += 2;
                                 }
                             }
                         }
@@ -624,12 +623,12 @@ namespace GARSATEC
         {
             try
             {
-                string MOD = ADDR.Substring(0, 1);
-                if (MOD == "Y" || MOD == "M" || MOD == "D")
+                string DEV = ADDR.Substring(0, 1);
+                if (DEV == "Y" || DEV == "M" || DEV == "D")
                 {
                     // Any nonzero VAL is sent as "1".
                     string VSTR = VAL == 0? "0" : "1";
-                    string SEND = "SET-BIT," + MOD + "," + ADDR.Substring(1, ADDR.Length - 1) + "," + VSTR;
+                    string SEND = "SET-BIT," + DEV + "," + ADDR.Substring(1, ADDR.Length - 1) + "," + VSTR;
                                         
                     DCON.SLADD(pid, SEND, "PT", "", "");                                                                                      
                 }
@@ -644,13 +643,13 @@ namespace GARSATEC
             try
             {
                 int ArrLen = VAL.Length;
-                string MOD = ADDR.Substring(0, 1);
-                if (MOD == "M" || MOD == "D")
+                string DEV = ADDR.Substring(0, 1);
+                if (DEV == "M" || DEV == "D")
                 {
                     int Index = 0;
                     // Each word moves an M address by 16 bits and a D address by one. M0 with 20
                     // words sends M0 and M256, and D100 sends D100 and D116.
-                    int B = MOD == "M" ? 16 : 1;
+                    int B = DEV == "M" ? 16 : 1;
                     // The address must fit in 0 to 65535, or the parse throws and nothing is sent.
                     int DatIndex = System.Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
 
@@ -662,7 +661,7 @@ namespace GARSATEC
                         for (int j = 0; j < 16; j++)
                             vst[j] = VAL[i + j];
 
-                        SEND_SET_WD(pid, MOD + (DatIndex + (i * B)).ToString(), vst);
+                        SEND_SET_WD(pid, DEV + (DatIndex + (i * B)).ToString(), vst);
                         Index = i + 16;
                     }
 
@@ -672,7 +671,7 @@ namespace GARSATEC
                         for (int j = 0; j < (ArrLen - Index); j++)
                             vst[j] = VAL[Index + j];
 
-                        SEND_SET_WD(pid, MOD + (DatIndex + (Index * B)).ToString(), vst);
+                        SEND_SET_WD(pid, DEV + (DatIndex + (Index * B)).ToString(), vst);
                     }
                 }
                 else if (new MARP().Is8Hex(ADDR.Substring(1, ADDR.Length - 2)) && new MARP().Is8Hex(ADDR.Substring(ADDR.Length - 1, 1)))
@@ -692,7 +691,7 @@ namespace GARSATEC
                         for (int j = 0; j < 16; j++)
                             vst[j] = VAL[i + j];
 
-                        SEND_SET_WD(pid, MOD + System.Convert.ToString((DatIndex + (i * 2)), 8) + N, vst);
+                        SEND_SET_WD(pid, DEV + System.Convert.ToString((DatIndex + (i * 2)), 8) + N, vst);
                         Index = i + 16;
                     }
 
@@ -702,7 +701,7 @@ namespace GARSATEC
                         for (int j = 0; j < (ArrLen - Index); j++)
                             vst[j] = VAL[Index + j];
 
-                        SEND_SET_WD(pid, MOD + System.Convert.ToString((DatIndex + (Index * 2)), 8) + N, vst);
+                        SEND_SET_WD(pid, DEV + System.Convert.ToString((DatIndex + (Index * 2)), 8) + N, vst);
                     }
                 }
             }
@@ -727,8 +726,8 @@ namespace GARSATEC
                 string SEND = "";
                 string SendHex = "";
 
-                string MOD = ADDR.Substring(0, 1);
-                if (MOD == "Y" || MOD == "M" || MOD == "D")
+                string DEV = ADDR.Substring(0, 1);
+                if (DEV == "Y" || DEV == "M" || DEV == "D")
                 {
                     // The address is padded to five digits: D100 becomes "00100".
                     SEND = "SET-DT," + ADDR.Substring(0, 1) + "," + ADDR.Substring(1, ADDR.Length - 1).PadLeft(5, '0') + ",";
@@ -753,25 +752,25 @@ namespace GARSATEC
         {
             try
             {
-                string MOD = ADDR.Substring(0, 1);
-                if (MOD == "X" || MOD == "Y" || MOD == "M" || MOD == "D")
+                string DEV = ADDR.Substring(0, 1);
+                if (DEV == "X" || DEV == "Y" || DEV == "M" || DEV == "D")
                 {
-                    if (MOD == "M" || MOD == "D")
+                    if (DEV == "M" || DEV == "D")
                     {
                         int Index = 0;
-                        int B = MOD == "M" ? 16 : 1;
+                        int B = DEV == "M" ? 16 : 1;
                         int DatIndex = System.Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
 
                         // This uses the same 16-word chunks and address steps as SEND_WDs.
                         for (int i = 0; i < len - 16; i += 16)
                         {
-                            SEND_SET_RD(pid, MOD + (DatIndex + (i * B)).ToString(), 16);
+                            SEND_SET_RD(pid, DEV + (DatIndex + (i * B)).ToString(), 16);
                             Index = i + 16;
                         }
 
                         if (Index < len)
                         {
-                            SEND_SET_RD(pid, MOD + (DatIndex + (Index * B)).ToString(), len - Index);
+                            SEND_SET_RD(pid, DEV + (DatIndex + (Index * B)).ToString(), len - Index);
                         }
                     }
                     else if (new MARP().Is8Hex(ADDR.Substring(1, ADDR.Length - 2)) && new MARP().Is8Hex(ADDR.Substring(ADDR.Length - 1, 1)))
@@ -782,13 +781,13 @@ namespace GARSATEC
 
                         for (int i = 0; i < len - 16; i += 16)
                         {                            
-                            SEND_SET_RD(pid, MOD + System.Convert.ToString((DatIndex + (i * 2)), 8) + N, 16);
+                            SEND_SET_RD(pid, DEV + System.Convert.ToString((DatIndex + (i * 2)), 8) + N, 16);
                             Index = i + 16;
                         }
 
                         if (Index < len)
                         {
-                            SEND_SET_RD(pid, MOD + System.Convert.ToString((DatIndex + (Index * 2)), 8) + N, len - Index);                            
+                            SEND_SET_RD(pid, DEV + System.Convert.ToString((DatIndex + (Index * 2)), 8) + N, len - Index);                            
                         }
                     }                  
                 }
@@ -807,8 +806,8 @@ namespace GARSATEC
                     VAL = 1;
                 string SEND = "";
 
-                string MOD = ADDR.Substring(0, 1);
-                if (MOD == "X" || MOD == "Y" || MOD == "M" || MOD == "D")
+                string DEV = ADDR.Substring(0, 1);
+                if (DEV == "X" || DEV == "Y" || DEV == "M" || DEV == "D")
                 {
                     SEND = "GET-DT," + ADDR.Substring(0, 1) + "," + ADDR.Substring(1, ADDR.Length - 1) + "," + VAL.ToString();
                     // The GET text goes in the read slot with "RDTs", the command RXD_Hand matches
@@ -838,7 +837,6 @@ namespace GARSATEC
                         // shorter than 9 characters throws and is logged.
                         txt = Txt.Substring(6, Txt.Length - 9);
                         int L = System.Convert.ToInt32(RW[2]);
-                        int l = txt.Length;
 
                         List<ushort> L1 = new List<ushort>();
                         for (int i = 0; i * 4 < txt.Length; i++)
