@@ -131,7 +131,7 @@ namespace GARSATEC
                     }
                     else
                     {
-                        return MRTU.TSEND(D); ;
+                        return MRTU.TSEND(D);
                     }
                 }
                 else if (FUN == 0x3 || FUN == 0x4)
@@ -161,7 +161,7 @@ namespace GARSATEC
                     }
                     else
                     {
-                        return MRTU.TSEND(D); ;
+                        return MRTU.TSEND(D);
                     }
                 }
                 else if (FUN == 0x05)
@@ -175,14 +175,14 @@ namespace GARSATEC
                     D[3] = (byte)((REGAD + OS) & 0xFF);
                     // Only the value 1 sends ON (0xFF00). Any other value sends OFF (0x0000).
                     D[4] = DATA == 1 ? (byte)0xFF : (byte)0x00;
-                    D[5] = (byte)0x00;
+                    D[5] = 0x00;
                     if (C.ComType[0].IndexOf("_MODBUS_TCP") == -1)
                     {
                         return MRTUTXD(MRTU, C, D);
                     }
                     else
                     {
-                        return MRTU.TSEND(D); ;
+                        return MRTU.TSEND(D);
                     }
                 }
 
@@ -194,16 +194,16 @@ namespace GARSATEC
                     // multiple of 4 are ignored. For example, "00FF" gives 16 bits and 2 data
                     // bytes.
                     REGC = (ushort)(RDTs[3].Length / 4);
-                    ushort l = REGC; REGC *= 16;
+                    ushort WCNT = REGC; REGC *= 16;
 
-                    D = new byte[7 + l * 2];
+                    D = new byte[7 + WCNT * 2];
                     D[0] = SN;
                     D[1] = FUN;
                     D[2] = (byte)((REGAD + OS) >> 8);
                     D[3] = (byte)((REGAD + OS) & 0xFF);
                     D[4] = (byte)((REGC) >> 8);
                     D[5] = (byte)((REGC) & 0xFF);
-                    D[6] = (byte)(l * 2);
+                    D[6] = (byte)(WCNT * 2);
 
                     int d = 0;
                     for (int i = 7; i < D.Length; i += 2)
@@ -221,7 +221,7 @@ namespace GARSATEC
                     }
                     else
                     {
-                        return MRTU.TSEND(D); ;
+                        return MRTU.TSEND(D);
                     }
                 }
                 else if (FUN == 0x10)
@@ -263,7 +263,7 @@ namespace GARSATEC
                     }
                     else
                     {
-                        return MRTU.TSEND(D); ;
+                        return MRTU.TSEND(D);
                     }
                 }
             }
@@ -390,7 +390,7 @@ namespace GARSATEC
                     D[2] = (byte)((REGAD + OS) >> 8);
                     D[3] = (byte)((REGAD + OS) & 0xFF);
                     D[4] = DATA == 1 ? (byte)0xFF : (byte)0x00;
-                    D[5] = (byte)0x00;
+                    D[5] = 0x00;
                     return D;
                 }
 
@@ -399,16 +399,16 @@ namespace GARSATEC
                     //多个Y、M写入位
                     REGAD = Convert.ToUInt16(RDTs[2]);
                     REGC = (ushort)(RDTs[3].Length / 4);
-                    ushort l = REGC; REGC *= 16;
+                    ushort WCNT = REGC; REGC *= 16;
 
-                    D = new byte[7 + l * 2];
+                    D = new byte[7 + WCNT * 2];
                     D[0] = SN;
                     D[1] = FUN;
                     D[2] = (byte)((REGAD + OS) >> 8);
                     D[3] = (byte)((REGAD + OS) & 0xFF);
                     D[4] = (byte)((REGC) >> 8);
                     D[5] = (byte)((REGC) & 0xFF);
-                    D[6] = (byte)(l * 2);
+                    D[6] = (byte)(WCNT * 2);
 
                     int d = 0;
                     for (int i = 7; i < D.Length; i += 2)
@@ -717,7 +717,7 @@ namespace GARSATEC
         static object LockSEND_DWord = new object();
         public static void SEND_LWord(int pid, string ADDR, UInt64 VAL)
         {
-            bool ISD = ADDR.Substring(0, 1) == "D" ? true : false;
+            bool ISD = ADDR.Substring(0, 1) == "D";
             // With IS_DW_MAXEND set, D addresses get the high word first. 0x11223344 goes out as
             // {0x1122, 0x3344}; otherwise it goes out as {0x3344, 0x1122}.
             if (COM.IS_DW_MAXEND[pid] && ISD)
@@ -731,7 +731,7 @@ namespace GARSATEC
         }
         public static void SEND_DWord(int pid, string ADDR, UInt32 VAL)
         {
-            bool ISD = ADDR.Substring(0, 1) == "D" ? true : false;
+            bool ISD = ADDR.Substring(0, 1) == "D";
             // Same word order rule as SEND_LWord. 0x12345678 becomes {0x1234, 0x5678} with
             // IS_DW_MAXEND set on a D address, otherwise {0x5678, 0x1234}.
             if (COM.IS_DW_MAXEND[pid] && ISD)

@@ -273,7 +273,7 @@ namespace GARSATEC
             {
                 return null;
             }
-            byte[] buf2 = new byte[data.Length + 2];
+            byte[] FRAME = new byte[data.Length + 2];
             UInt32 i, j;
             UInt16 cw = 0xFFFF;
             uint n = (uint)data.Length;
@@ -298,13 +298,13 @@ namespace GARSATEC
             byte L = (byte)(cw);
             for (int y = 0; y < data.Length; y++)
             {
-                buf2[y] = data[y];
+                FRAME[y] = data[y];
             }
             // The CRC goes low byte first. For "123456789" the CRC is 0x4B37, so 0x37 and then
             // 0x4B are appended.
-            buf2[buf2.Length - 2] = L;
-            buf2[buf2.Length - 1] = H;
-            return buf2;
+            FRAME[FRAME.Length - 2] = L;
+            FRAME[FRAME.Length - 1] = H;
+            return FRAME;
         }
     }
 }

@@ -67,23 +67,23 @@ namespace GARSATEC
             {
                 string RootNamespace = "";
                 string FrameworkVersion = "";
-                string PRJFIle = new FILE().GetCsproj(ReleaseDir);
+                string PRJFile = new FILE().GetCsproj(ReleaseDir);
                 // ".csproj" alone is 7 characters, so this requires a file name before the
                 // extension.
-                if (PRJFIle.Length > 7)
+                if (PRJFile.Length > 7)
                 {
-                    List<string> STRs1 = new List<string>(File.ReadAllLines(PRJFIle));
-                    string TXTStr1 = "";
+                    List<string> LINES = new List<string>(File.ReadAllLines(PRJFile));
+                    string TAGTXT = "";
                     // Only the first 30 lines of the project file are scanned for the two tags.
-                    for (int N = 0; N < STRs1.Count && N < 30; N++)
+                    for (int N = 0; N < LINES.Count && N < 30; N++)
                     {
-                        if (FINDLAB(STRs1[N], "<RootNamespace>", "</RootNamespace>", out TXTStr1))
+                        if (FINDLAB(LINES[N], "<RootNamespace>", "</RootNamespace>", out TAGTXT))
                         {
-                            RootNamespace = TXTStr1;
+                            RootNamespace = TAGTXT;
                         }
-                        if (FINDLAB(STRs1[N], "<TargetFrameworkVersion>", "</TargetFrameworkVersion>", out TXTStr1))
+                        if (FINDLAB(LINES[N], "<TargetFrameworkVersion>", "</TargetFrameworkVersion>", out TAGTXT))
                         {
-                            FrameworkVersion = TXTStr1;
+                            FrameworkVersion = TAGTXT;
                         }
                     }
                     STR += "名称空间: " + RootNamespace + "\r\n";
@@ -371,7 +371,7 @@ namespace GARSATEC
             // waiting.
             if (!IsRun)
             {
-                byte[] Intime = new byte[500];
+                byte[] GetData = new byte[500];
                 IsRun = true;
                 try
                 {
@@ -388,20 +388,20 @@ namespace GARSATEC
                     // The Modbus TCP header is 6 bytes. Transaction and protocol ids stay zero,
                     // and byte 5 holds the length of what follows. The length is one byte, so only
                     // its low 8 bits are kept. The unit id is the channel's slave, not WDT[0].
-                    byte[] zs = new byte[6 + WDT.Length];
-                    zs[5] = (byte)(WDT.Length);
-                    zs[6] = Convert.ToByte(Slave);
+                    byte[] ADU = new byte[6 + WDT.Length];
+                    ADU[5] = (byte)(WDT.Length);
+                    ADU[6] = Convert.ToByte(Slave);
                     for (int I = 1; I < WDT.Length; I++)
                     {
-                        zs[6 + I] = WDT[I];
+                        ADU[6 + I] = WDT[I];
                     }
-                    socket.BeginSend(zs, 0, zs.Length, SocketFlags.None, null, null);
-                    socket.Receive(Intime);
+                    socket.BeginSend(ADU, 0, ADU.Length, SocketFlags.None, null, null);
+                    socket.Receive(GetData);
                     // Reply byte 5 gives the length after the header. The copied array therefore
                     // starts at the unit id byte, which matches the layout RXD expects at
                     // RxData[0].
-                    byte[] MT = new byte[(int)Intime[5]];
-                    Array.Copy(Intime, 6, MT, 0, MT.Length);
+                    byte[] MT = new byte[GetData[5]];
+                    Array.Copy(GetData, 6, MT, 0, MT.Length);
                     IsRun = false;
                     return MT;
                 }
@@ -526,7 +526,7 @@ namespace GARSATEC
                     // Modbus single-coil write: 0xFF00 switches the coil on, and 0x0000 switches
                     // it off.
                     Buf[4] = ON_OFF == 1 ? (byte)0xFF : (byte)0x00;
-                    Buf[5] = (byte)0x00;
+                    Buf[5] = 0x00;
                     return C.ComType[0].IndexOf("_MODBUS_TCP") == -1 ? MRTUTXD(MRTU, C, Buf) : MRTU.TSEND(Buf);
                 }
                 //当为强制多个线圈时执行
@@ -602,7 +602,7 @@ namespace GARSATEC
                     {
                         Buf = new byte[6];
                         Buf[0] = AD;  //节点地址
-                        Buf[1] = (byte)6;  //功能码
+                        Buf[1] = 6;  //功能码
                         Buf[2] = (byte)((NADDR + MRTU.Doffset) >> 8);  //高位地址
                         Buf[3] = (byte)((NADDR + MRTU.Doffset) & 0xFF);  //低位地址 寄存器
                         Buf[4] = Convert.ToByte(voc[3].Substring(0, 2), 16);
