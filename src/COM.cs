@@ -442,7 +442,7 @@ namespace GARSATEC
                                 // A value of "0" in field 4 appends the frame to the controller's
                                 // WTXD list. Any other value puts it in this PLC's RTXD slot,
                                 // replacing whatever was there.
-                                if (SList.Length > 4 && SList[4].ToString() == "0")
+                                if (SList.Length > 4 && SList[4] == "0")
                                 {
                                     MCOMCTR.WTXD.Add(pids + ";" + Encoding.Default.GetString(TxData));
                                 }
@@ -751,7 +751,7 @@ namespace GARSATEC
                     if (RTxt.Length >= 10 && RTxt.Substring(0, 5) == "%01$R")
                     {
                         //后面每个读写指令分析方式不同，要不然一切介绍了
-                        String RT = SList[1].ToString();
+                        String RT = SList[1];
                         // A "DP" kind is a bit write done as read, modify, write. The whole word
                         // is read, one bit is changed, and the word is written back. Character 3
                         // of the kind is the bit number in hex (0–F). Character 5 is the
@@ -762,20 +762,20 @@ namespace GARSATEC
                             // By default the data bytes arrive low byte first, so chars 8–9 become
                             // the high byte. For example, reply data "3412" gives val 0x1234.
                             val = Convert.ToUInt32(RTxt.Substring(8, 2) + RTxt.Substring(6, 2), 16);
-                            uint b = 1;
+                            uint MASK = 1;
                             if (GARSATEC.PControl.PNA[pid].IndexOf("SIEMENS") > -1)
                             {
                                 // If the third comma field of the write frame (the address) is
                                 // even, the bit sits in the high byte, so 8 is added. For example,
                                 // bit 3 at an even address gives mask 1 << 11 = 0x0800. At an odd
                                 // address the same bit gives 0x0008.
-                                if (Convert.ToInt32(SList[0].ToString().Split(',')[2]) % 2 == 0)
+                                if (Convert.ToInt32(SList[0].Split(',')[2]) % 2 == 0)
                                 {
-                                    b <<= Convert.ToInt32(RT.Substring(3, 1), 16) + 8;
+                                    MASK <<= Convert.ToInt32(RT.Substring(3, 1), 16) + 8;
                                 }
                                 else
                                 {
-                                    b <<= Convert.ToInt32(RT.Substring(3, 1), 16);
+                                    MASK <<= Convert.ToInt32(RT.Substring(3, 1), 16);
                                 }
                                 if (GARSATEC.PControl.PNA[pid].IndexOf("MODBUS") > -1)
                                 {
@@ -787,37 +787,37 @@ namespace GARSATEC
                             else if (GARSATEC.PControl.PNA[pid].IndexOf("PANASONIC_MODBUS") > -1 || GARSATEC.PControl.PNA[pid].IndexOf("KEYENCE") > -1 || GARSATEC.PControl.PNA[pid].IndexOf("OMRON") > -1 || GARSATEC.PControl.PNA[pid].IndexOf("ANY_MODBUS") > -1)
                             {
                                 val = Convert.ToUInt32(RTxt.Substring(6, 4), 16);
-                                b <<= Convert.ToInt32(RT.Substring(3, 1), 16);
+                                MASK <<= Convert.ToInt32(RT.Substring(3, 1), 16);
                             }
                             else
                             {
-                                b <<= Convert.ToInt32(RT.Substring(3, 1), 16);
+                                MASK <<= Convert.ToInt32(RT.Substring(3, 1), 16);
                             }
                             if (Bit == "X")
                             {
-                                val ^= b;
+                                val ^= MASK;
                             }
                             if (Bit == "1")
                             {
-                                val |= b;
+                                val |= MASK;
                             }
                             if (Bit == "0")
                             {
-                                val &= ~b;
+                                val &= ~MASK;
                             }
-                            StringBuilder WT = new StringBuilder(SList[0].ToString());
+                            StringBuilder WT = new StringBuilder(SList[0]);
                             // The new word goes into the "????" placeholder as four hex digits,
                             // low byte first. For example, val 0x1234 becomes "3412". The tags
                             // tested below keep the order as written, giving "1234".
-                            String RT10 = val.ToString("x").PadLeft(4, '0');
+                            String VHEX = val.ToString("x").PadLeft(4, '0');
                             //SIMENS的MODBUS需要高低对调
-                            RT10 = RT10.Substring(2, 2) + RT10.Substring(0, 2);
+                            VHEX = VHEX.Substring(2, 2) + VHEX.Substring(0, 2);
                             if (GARSATEC.PControl.PNA[pid].IndexOf("PANASONIC_MODBUS") > -1 || GARSATEC.PControl.PNA[pid].IndexOf("KEYENCE") > -1 || GARSATEC.PControl.PNA[pid].IndexOf("OMRON") > -1 || GARSATEC.PControl.PNA[pid].IndexOf("ANY_MODBUS") > -1)
                             {
-                                RT10 = val.ToString("x").PadLeft(4, '0');
+                                VHEX = val.ToString("x").PadLeft(4, '0');
                             }
-                            RT10 = RT10.ToUpper();
-                            WT.Replace("????", RT10, 0, WT.Length);
+                            VHEX = VHEX.ToUpper();
+                            WT.Replace("????", VHEX, 0, WT.Length);
                             WriteData(pid, Encoding.Default.GetBytes(WT.ToString()));
                         }
                         else
@@ -837,9 +837,9 @@ namespace GARSATEC
                                         {
                                             if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "_S7", "PANASONIC" }))
                                             {
-                                                String[] RT10 = SList[0].Split(',');
+                                                String[] WFIELDS = SList[0].Split(',');
                                                 //位读取用DEC，因为5和F是16进制的，十进制正好是5对应的14和F对应的15，所以要用16进制读取数据，再转十进制对比
-                                                Int32 RTXT10 = Convert.ToInt32(RT10[2].Substring(RT10[2].Length - 1, 1), 16);
+                                                Int32 BITNO = Convert.ToInt32(WFIELDS[2].Substring(WFIELDS[2].Length - 1, 1), 16);
                                                 // A reply longer than 11 chars carries a full word
                                                 // (4 hex digits). A shorter one carries only one
                                                 // byte (chars 6–7).
@@ -847,7 +847,7 @@ namespace GARSATEC
                                                 {
                                                     if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "_S7", "PANASONIC" }))
                                                     {
-                                                        if ((Convert.ToUInt32(RTxt.Substring(6, 2) + RTxt.Substring(8, 2), 16) & (int)1 << RTXT10) != 0)
+                                                        if ((Convert.ToUInt32(RTxt.Substring(6, 2) + RTxt.Substring(8, 2), 16) & 1 << BITNO) != 0)
                                                         {
                                                             Text = "0";
                                                         }
@@ -859,9 +859,9 @@ namespace GARSATEC
                                                         {
                                                             // For M and Y addresses on this tag, the word is
                                                             // byte-swapped before the bit is tested.
-                                                            if (new REG().IndexOfs(RT10[1], new string[] { "M", "Y" }))
+                                                            if (new REG().IndexOfs(WFIELDS[1], new string[] { "M", "Y" }))
                                                             {
-                                                                if ((Convert.ToUInt32(RTxt.Substring(8, 2) + RTxt.Substring(6, 2), 16) & (int)1 << RTXT10) != 0)
+                                                                if ((Convert.ToUInt32(RTxt.Substring(8, 2) + RTxt.Substring(6, 2), 16) & 1 << BITNO) != 0)
                                                                 {
                                                                     Text = "0";
                                                                 }
@@ -874,7 +874,7 @@ namespace GARSATEC
                                                     }
                                                     else
                                                     {
-                                                        if ((Convert.ToUInt32(RTxt.Substring(8, 2) + RTxt.Substring(6, 2), 16) & (int)1 << RTXT10) != 0)
+                                                        if ((Convert.ToUInt32(RTxt.Substring(8, 2) + RTxt.Substring(6, 2), 16) & 1 << BITNO) != 0)
                                                         {
                                                             Text = "0";
                                                         }
@@ -886,7 +886,7 @@ namespace GARSATEC
                                                 }
                                                 else
                                                 {
-                                                    if ((Convert.ToUInt32(RTxt.Substring(6, 2), 16) & (int)1 << RTXT10) != 0)
+                                                    if ((Convert.ToUInt32(RTxt.Substring(6, 2), 16) & 1 << BITNO) != 0)
                                                     {
                                                         Text = "0";
                                                     }
@@ -898,12 +898,12 @@ namespace GARSATEC
                                             }
                                             if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "OMRON" }))
                                             {
-                                                String[] RT20 = SList[0].Split(',');
+                                                String[] WFIELDS = SList[0].Split(',');
                                                 //位读取用DEC，因为5和F是16进制的，十进制正好是5对应的14和F对应的15，所以要用16进制读取数据，再转十进制对比
-                                                Int32 RTXT10 = Convert.ToInt32(RT20[2].Substring(RT20[2].Length - 1, 1), 16);
+                                                Int32 BITNO = Convert.ToInt32(WFIELDS[2].Substring(WFIELDS[2].Length - 1, 1), 16);
                                                 if (RL > 11)
                                                 {
-                                                    if ((Convert.ToUInt32(RTxt.Substring(6, 4), 16) & (int)1 << RTXT10) != 0)
+                                                    if ((Convert.ToUInt32(RTxt.Substring(6, 4), 16) & 1 << BITNO) != 0)
                                                     {
                                                         Text = "0";
                                                     }
@@ -918,21 +918,21 @@ namespace GARSATEC
                                         {
                                             if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "FX_SERIAL" }))
                                             {
-                                                String[] RT20 = SList[0].Split(',');
+                                                String[] WFIELDS = SList[0].Split(',');
                                                 int off = 0;
-                                                if (new REG().IndexOfs(RT20[1], new string[] { "Y" }))
+                                                if (new REG().IndexOfs(WFIELDS[1], new string[] { "Y" }))
                                                 {
                                                     // For Y addresses the last digit is octal, so it
                                                     // gives bit 0–7. For example, "17" gives bit 7. For
                                                     // M addresses the bit is the address mod 8. For
                                                     // example, 13 gives bit 5.
-                                                    off= Convert.ToInt32(RT20[2].Substring(RT20[2].Length - 1, 1), 8);
+                                                    off= Convert.ToInt32(WFIELDS[2].Substring(WFIELDS[2].Length - 1, 1), 8);
                                                 }
-                                                if (new REG().IndexOfs(RT20[1], new string[] { "M" }))
+                                                if (new REG().IndexOfs(WFIELDS[1], new string[] { "M" }))
                                                 {
-                                                    off = Convert.ToInt32(RT20[2]) % 8;
+                                                    off = Convert.ToInt32(WFIELDS[2]) % 8;
                                                 }
-                                                if ((Convert.ToUInt32(RTxt.Substring(8, 2) + RTxt.Substring(6, 2), 16) & (int)1 << off) != 0)
+                                                if ((Convert.ToUInt32(RTxt.Substring(8, 2) + RTxt.Substring(6, 2), 16) & 1 << off) != 0)
                                                 {
                                                     Text = "0";
                                                 }
@@ -947,8 +947,8 @@ namespace GARSATEC
                                                 // These tags test bit 0 of the word. The others test
                                                 // bit 8 (mask 256). For example, data "0100" gives d
                                                 // = 256.
-                                                int fa = (new REG().IndexOfs(PControl.PNA[pid], new string[] { "SIEMENS", "KEYENCE" }) ? (int)1 : 256);
-                                                if ((d & fa) != 0)
+                                                int MASK = (new REG().IndexOfs(PControl.PNA[pid], new string[] { "SIEMENS", "KEYENCE" }) ? 1 : 256);
+                                                if ((d & MASK) != 0)
                                                 {
                                                     Text = "0";
                                                 }
@@ -971,7 +971,7 @@ namespace GARSATEC
                                             }
                                         }
                                     }
-                                    StringBuilder WT = new StringBuilder(SList[0].ToString());
+                                    StringBuilder WT = new StringBuilder(SList[0]);
                                     WT.Replace("?", Text, 0, WT.Length);
                                     WriteData(pid, Encoding.Default.GetBytes(WT.ToString()));
                                     break;
@@ -986,13 +986,13 @@ namespace GARSATEC
                                         break;
                                     }
                                     //地址累加值，数据再处理里面决定的
-                                    if (SList[3].ToString() != "")
+                                    if (SList[3] != "")
                                     {
                                         // SList[3] is the step, in decimal. If it is empty, val
                                         // stays 0 and the current value is written back unchanged.
-                                        val = Convert.ToUInt32(SList[3].ToString());
+                                        val = Convert.ToUInt32(SList[3]);
                                     }
-                                    StringBuilder WD = new StringBuilder(SList[0].ToString());
+                                    StringBuilder WD = new StringBuilder(SList[0]);
                                     //专门为ANY_MODBUS设计
                                     if (GARSATEC.PControl.PNA[pid].IndexOf("ANY_MODBUS") > -1 && new REG().IndexOfs(SList[0], new string[] { "M", "Y" }) && IS_DB_MAXEND[pid] == true)
                                     {
@@ -1040,11 +1040,11 @@ namespace GARSATEC
                                         break;
                                     }
                                     //地址累加值，数据再处理里面决定的
-                                    if (SList[3].ToString() != "")
+                                    if (SList[3] != "")
                                     {
-                                        val = Convert.ToUInt32(SList[3].ToString());
+                                        val = Convert.ToUInt32(SList[3]);
                                     }
-                                    StringBuilder WD2 = new StringBuilder(SList[0].ToString());
+                                    StringBuilder WD2 = new StringBuilder(SList[0]);
                                     //专门为ANY_MODBUS设计
                                     if (GARSATEC.PControl.PNA[pid].IndexOf("ANY_MODBUS") > -1 && new REG().IndexOfs(SList[0], new string[] { "M", "Y" }) && IS_DB_MAXEND[pid] == true)
                                     {
@@ -1089,11 +1089,11 @@ namespace GARSATEC
                                         break;
                                     }
                                     //地址累加值，数据再处理里面决定的
-                                    if (SList[3].ToString() != "")
+                                    if (SList[3] != "")
                                     {
-                                        val = Convert.ToUInt32(SList[3].ToString());
+                                        val = Convert.ToUInt32(SList[3]);
                                     }
-                                    StringBuilder WD3 = new StringBuilder(SList[0].ToString());
+                                    StringBuilder WD3 = new StringBuilder(SList[0]);
                                     //专门为ANY_MODBUS设计
                                     if (GARSATEC.PControl.PNA[pid].IndexOf("ANY_MODBUS") > -1 && new REG().IndexOfs(SList[0], new string[] { "M", "Y" }) && IS_DB_MAXEND[pid] == true)
                                     {
@@ -1210,11 +1210,11 @@ namespace GARSATEC
                                         break;
                                     }
                                     //地址累加值，数据再处理里面决定的
-                                    if (SList[3].ToString() != "")
+                                    if (SList[3] != "")
                                     {
-                                        val = Convert.ToUInt32(SList[3].ToString());
+                                        val = Convert.ToUInt32(SList[3]);
                                     }
-                                    StringBuilder WD4 = new StringBuilder(SList[0].ToString());
+                                    StringBuilder WD4 = new StringBuilder(SList[0]);
                                     // This is the same decode and encode as "DD+", except that the
                                     // step is subtracted. There is no separate path for M and Y
                                     // addresses here.
@@ -1310,16 +1310,16 @@ namespace GARSATEC
                                 // request goes out.
                                 case "RBit":
                                     //读取单点读PLC状态反馈。正常时返回：%01$RCXXXX\r;错误时返回：%01$RCEE**\r
-                                    CList = SList[1].ToString();
-                                    RList = SList[2].ToString();
+                                    CList = SList[1];
+                                    RList = SList[2];
                                     DCON.RemoveAt(pid);
                                     REG.RXD_Hand(pid, RTxt, CList, RList);
                                     RecvEvent(pid);
                                     break;
                                 case "RDTs":
                                     //读取PLC状态反馈。正常时返回：%01$RDSS\r;错误时返回：%01$RDEE**\r
-                                    CList = SList[1].ToString();
-                                    RList = SList[2].ToString();
+                                    CList = SList[1];
+                                    RList = SList[2];
                                     DCON.RemoveAt(pid);
                                     REG.RXD_Hand(pid, RTxt, CList, RList);
                                     RecvEvent(pid);
@@ -1445,18 +1445,18 @@ namespace GARSATEC
                     // handles its reply, so after a timeout the same request is sent again.
                     string S = DCON.Read(pid);
                     SList = S.Split('_');
-                    if (SList[1].ToString() != "")
+                    if (SList[1] != "")
                     {
                         // These kinds send the ready-made write frame in SList[0]. Every other
                         // kind sends the read frame in SList[2], and the reply to that read drives
                         // the follow-up write in COM_Priority.
-                        if (SList[1].ToString() == "PT" || SList[1].ToString() == "WBit" || SList[1].ToString() == "WDTs")
+                        if (SList[1] == "PT" || SList[1] == "WBit" || SList[1] == "WDTs")
                         {
-                            WriteData(pid, Encoding.Default.GetBytes(SList[0].ToString()));
+                            WriteData(pid, Encoding.Default.GetBytes(SList[0]));
                         }
                         else
                         {
-                            WriteData(pid, Encoding.Default.GetBytes(SList[2].ToString()));
+                            WriteData(pid, Encoding.Default.GetBytes(SList[2]));
                         }
                     }
                 }
