@@ -8,7 +8,6 @@ namespace GARSATEC
 {
     class DELTA_DVP
     {
-        private string A8W_8B = "";
         //（2）控制命令发送
         public void Send_Control(int pid, string ADDR, string MOD, string VSTR)
         {
