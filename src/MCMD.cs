@@ -646,34 +646,34 @@ namespace GARSATEC
                     }
                     if (MOD == "多字写入")
                     {
-                        string[] sB = VSTR.Split(new char[] { ',' });
-                        ushort[] cB = new ushort[sB.Length];
-                        for (int i = 0; i < sB.Length; i++)
+                        string[] vals = VSTR.Split(new char[] { ',' });
+                        ushort[] vst = new ushort[vals.Length];
+                        for (int i = 0; i < vals.Length; i++)
                         {
                             // Each comma-separated item must lie in the range 0 to 65535.
-                            cB[i] = Convert.ToUInt16(sB[i]);
+                            vst[i] = Convert.ToUInt16(vals[i]);
                         }
-                        REG.SEND_WDs(pid, ADDR, cB);
+                        REG.SEND_WDs(pid, ADDR, vst);
                     }
                     if (MOD == "字符串写入")
                     {
-                        byte[] cB = System.Text.Encoding.Default.GetBytes(VSTR);
+                        byte[] vals = System.Text.Encoding.Default.GetBytes(VSTR);
                         // Two bytes go into each register, with the first byte in the low half.
                         // "AB" becomes 0x4241. With an odd length, the last register holds only a
                         // low byte.
-                        ushort[] sB = new ushort[cB.Length / 2 + cB.Length % 2];
-                        for (int i = 0; i < cB.Length; i++)
+                        ushort[] vst = new ushort[vals.Length / 2 + vals.Length % 2];
+                        for (int i = 0; i < vals.Length; i++)
                         {
                             if (i % 2 == 0)
                             {
-                                sB[i / 2] = Convert.ToUInt16(cB[i]);
+                                vst[i / 2] = Convert.ToUInt16(vals[i]);
                             }
                             else
                             {
-                                sB[i / 2] += Convert.ToUInt16(cB[i] << 8);
+                                vst[i / 2] += Convert.ToUInt16(vals[i] << 8);
                             }
                         }
-                        REG.SEND_WDs(pid, ADDR, sB);
+                        REG.SEND_WDs(pid, ADDR, vst);
                     }
                     // Every mode except the direct-write modes and 无效 is handed to DCON with VSTR.
                     if (MOD != "无效" && MOD != "字写入" && MOD != "双字写入" && MOD != "多字写入" && MOD != "字符串写入")
