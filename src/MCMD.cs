@@ -131,7 +131,7 @@ namespace GARSATEC
                     }
                     else
                     {
-                        return MRTU.TSEND(D); ;
+                        return MRTU.TSEND(D);
                     }
                 }
                 else if (FUN == 0x3 || FUN == 0x4)
@@ -161,7 +161,7 @@ namespace GARSATEC
                     }
                     else
                     {
-                        return MRTU.TSEND(D); ;
+                        return MRTU.TSEND(D);
                     }
                 }
                 else if (FUN == 0x05)
@@ -175,14 +175,14 @@ namespace GARSATEC
                     D[3] = (byte)((REGAD + OS) & 0xFF);
                     // Only the value 1 sends ON (0xFF00). Any other value sends OFF (0x0000).
                     D[4] = DATA == 1 ? (byte)0xFF : (byte)0x00;
-                    D[5] = (byte)0x00;
+                    D[5] = 0x00;
                     if (C.ComType[0].IndexOf("_MODBUS_TCP") == -1)
                     {
                         return MRTUTXD(MRTU, C, D);
                     }
                     else
                     {
-                        return MRTU.TSEND(D); ;
+                        return MRTU.TSEND(D);
                     }
                 }
 
@@ -194,16 +194,16 @@ namespace GARSATEC
                     // multiple of 4 are ignored. For example, "00FF" gives 16 bits and 2 data
                     // bytes.
                     REGC = (ushort)(RDTs[3].Length / 4);
-                    ushort l = REGC; REGC *= 16;
+                    ushort WCNT = REGC; REGC *= 16;
 
-                    D = new byte[7 + l * 2];
+                    D = new byte[7 + WCNT * 2];
                     D[0] = SN;
                     D[1] = FUN;
                     D[2] = (byte)((REGAD + OS) >> 8);
                     D[3] = (byte)((REGAD + OS) & 0xFF);
                     D[4] = (byte)((REGC) >> 8);
                     D[5] = (byte)((REGC) & 0xFF);
-                    D[6] = (byte)(l * 2);
+                    D[6] = (byte)(WCNT * 2);
 
                     int d = 0;
                     for (int i = 7; i < D.Length; i += 2)
@@ -221,7 +221,7 @@ namespace GARSATEC
                     }
                     else
                     {
-                        return MRTU.TSEND(D); ;
+                        return MRTU.TSEND(D);
                     }
                 }
                 else if (FUN == 0x10)
@@ -263,7 +263,7 @@ namespace GARSATEC
                     }
                     else
                     {
-                        return MRTU.TSEND(D); ;
+                        return MRTU.TSEND(D);
                     }
                 }
             }
@@ -390,7 +390,7 @@ namespace GARSATEC
                     D[2] = (byte)((REGAD + OS) >> 8);
                     D[3] = (byte)((REGAD + OS) & 0xFF);
                     D[4] = DATA == 1 ? (byte)0xFF : (byte)0x00;
-                    D[5] = (byte)0x00;
+                    D[5] = 0x00;
                     return D;
                 }
 
@@ -399,16 +399,16 @@ namespace GARSATEC
                     //多个Y、M写入位
                     REGAD = Convert.ToUInt16(RDTs[2]);
                     REGC = (ushort)(RDTs[3].Length / 4);
-                    ushort l = REGC; REGC *= 16;
+                    ushort WCNT = REGC; REGC *= 16;
 
-                    D = new byte[7 + l * 2];
+                    D = new byte[7 + WCNT * 2];
                     D[0] = SN;
                     D[1] = FUN;
                     D[2] = (byte)((REGAD + OS) >> 8);
                     D[3] = (byte)((REGAD + OS) & 0xFF);
                     D[4] = (byte)((REGC) >> 8);
                     D[5] = (byte)((REGC) & 0xFF);
-                    D[6] = (byte)(l * 2);
+                    D[6] = (byte)(WCNT * 2);
 
                     int d = 0;
                     for (int i = 7; i < D.Length; i += 2)
@@ -646,34 +646,34 @@ namespace GARSATEC
                     }
                     if (MOD == "多字写入")
                     {
-                        string[] sB = VSTR.Split(new char[] { ',' });
-                        ushort[] cB = new ushort[sB.Length];
-                        for (int i = 0; i < sB.Length; i++)
+                        string[] vals = VSTR.Split(new char[] { ',' });
+                        ushort[] vst = new ushort[vals.Length];
+                        for (int i = 0; i < vals.Length; i++)
                         {
                             // Each comma-separated item must lie in the range 0 to 65535.
-                            cB[i] = Convert.ToUInt16(sB[i]);
+                            vst[i] = Convert.ToUInt16(vals[i]);
                         }
-                        REG.SEND_WDs(pid, ADDR, cB);
+                        REG.SEND_WDs(pid, ADDR, vst);
                     }
                     if (MOD == "字符串写入")
                     {
-                        byte[] cB = System.Text.Encoding.Default.GetBytes(VSTR);
+                        byte[] vals = System.Text.Encoding.Default.GetBytes(VSTR);
                         // Two bytes go into each register, with the first byte in the low half.
                         // "AB" becomes 0x4241. With an odd length, the last register holds only a
                         // low byte.
-                        ushort[] sB = new ushort[cB.Length / 2 + cB.Length % 2];
-                        for (int i = 0; i < cB.Length; i++)
+                        ushort[] vst = new ushort[vals.Length / 2 + vals.Length % 2];
+                        for (int i = 0; i < vals.Length; i++)
                         {
                             if (i % 2 == 0)
                             {
-                                sB[i / 2] = Convert.ToUInt16(cB[i]);
+                                vst[i / 2] = Convert.ToUInt16(vals[i]);
                             }
                             else
                             {
-                                sB[i / 2] += Convert.ToUInt16(cB[i] << 8);
+                                vst[i / 2] += Convert.ToUInt16(vals[i] << 8);
                             }
                         }
-                        REG.SEND_WDs(pid, ADDR, sB);
+                        REG.SEND_WDs(pid, ADDR, vst);
                     }
                     // Every mode except the direct-write modes and 无效 is handed to DCON with VSTR.
                     if (MOD != "无效" && MOD != "字写入" && MOD != "双字写入" && MOD != "多字写入" && MOD != "字符串写入")
@@ -717,7 +717,7 @@ namespace GARSATEC
         static object LockSEND_DWord = new object();
         public static void SEND_LWord(int pid, string ADDR, UInt64 VAL)
         {
-            bool ISD = ADDR.Substring(0, 1) == "D" ? true : false;
+            bool ISD = ADDR.Substring(0, 1) == "D";
             // With IS_DW_MAXEND set, D addresses get the high word first. 0x11223344 goes out as
             // {0x1122, 0x3344}; otherwise it goes out as {0x3344, 0x1122}.
             if (COM.IS_DW_MAXEND[pid] && ISD)
@@ -731,7 +731,7 @@ namespace GARSATEC
         }
         public static void SEND_DWord(int pid, string ADDR, UInt32 VAL)
         {
-            bool ISD = ADDR.Substring(0, 1) == "D" ? true : false;
+            bool ISD = ADDR.Substring(0, 1) == "D";
             // Same word order rule as SEND_LWord. 0x12345678 becomes {0x1234, 0x5678} with
             // IS_DW_MAXEND set on a D address, otherwise {0x5678, 0x1234}.
             if (COM.IS_DW_MAXEND[pid] && ISD)
