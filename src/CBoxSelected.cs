@@ -77,7 +77,7 @@ namespace GARSATEC
             DCON dc = new DCON();
             dc.SendValue(PID, AD, AT, v.ToString());
             // For language selection, the sent value also becomes the interface language.
-            if (BT.ToString()=="语言选择")
+            if (BT=="语言选择")
             {
                 PClass.Language = (UInt32)v;
             }

@@ -92,11 +92,11 @@ namespace GARSATEC
 
                                 Environment.Exit(0);
                             }
-                            if (GN.ToString() == "最小化")
+                            if (GN == "最小化")
                             {
                                 PClass.CTRL.BeginInvoke(new Action(() => ((Form)PClass.CTRL).WindowState = FormWindowState.Minimized));
                             }
-                            if (GN.ToString() == "配方调用")
+                            if (GN == "配方调用")
                             {
 
                                 string[] STR = CS.Split(new char[] { ',' });
@@ -115,42 +115,42 @@ namespace GARSATEC
                             
                             }
 
-                            if (GN.ToString() == "关机")
+                            if (GN == "关机")
                             {
                                 ShutDownSys.DoExitWin(8);
 
                             }
-                            if (GN.ToString() == "配方保存"&& CONFIG.ISMAIN && CS.Length > 0)
+                            if (GN == "配方保存"&& CONFIG.ISMAIN && CS.Length > 0)
                             {
                                 new 配方().SAVE_TECH(CS);
 
                             }
-                            if (GN.ToString() == "配方保存" && CONFIG.ISMAIN && CS.Length > 0)
+                            if (GN == "配方保存" && CONFIG.ISMAIN && CS.Length > 0)
                             {
                                 new 配方().SAVE_TECH(CS);
 
                             }
-                            if (GN.ToString() == "画面打印预览")
+                            if (GN == "画面打印预览")
                             {
                                 PRINT(CS,true);
 
                             }
-                            if (GN.ToString() == "画面打印")
+                            if (GN == "画面打印")
                             {
                                 PRINT(CS, false);
 
                             }
-                            if (GN.ToString() == "消息弹窗")
+                            if (GN == "消息弹窗")
                             {
                                 new OPENFORM().OPEN(CS, 0);
 
                             }
-                            if (GN.ToString() == "界面弹窗")
+                            if (GN == "界面弹窗")
                             {
                                 new OPENFORM().OPEN(CS, 0);
 
                             }
-                            if (GN.ToString() == "播放声音")
+                            if (GN == "播放声音")
                             {
 
                                 // A "<FILE/>" prefix plays the sound file named after it. Any
@@ -168,7 +168,7 @@ namespace GARSATEC
                                 }
 
                             }
-                            if (GN.ToString() == "调用程序")
+                            if (GN == "调用程序")
                             {
                                 if (CS.Length > 0) { 
                                     // A path starting with a backslash is relative to the startup
