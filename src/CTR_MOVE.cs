@@ -42,15 +42,15 @@ namespace GARSATEC
         {
             // Capture is released so the system move loop can take the mouse.
             ReleaseCapture();//释放鼠标捕获   
-            // 0xF012 is SC_MOVE | HTCAPTION. The call returns after the drag ends, so the rect
+            // The call returns after the drag ends, so the rect
             // saved next is the final position.
-            SendMessage(Handle, 0x0112, 0xF012, 0);//拖动   
-            TestGetForegroundWindowRectangle(Handle);
+            SendMessage(Handle, WM_SYSCOMMAND, SC_MOVE | HTCAPTION, 0);//拖动   
+            SAVE_CTR_MOVE(Handle);
         }
-        private static void TestGetForegroundWindowRectangle(IntPtr hForeground)
+        private static void SAVE_CTR_MOVE(IntPtr Handle)
         {
             System.Drawing.Rectangle rect = new System.Drawing.Rectangle();
-            GetWindowRect(hForeground, ref rect);
+            GetWindowRect(Handle, ref rect);
             // The setting is stored as "x,y,width,height"; loading uses only x and y.
             new PClass().WUData("THIS_POINT_X_Y", rect.X.ToString() + "," + rect.Y.ToString() + "," + (rect.Width - rect.X).ToString() + "," + (rect.Height - rect.Y).ToString());
         }
