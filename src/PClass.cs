@@ -115,18 +115,18 @@ namespace GARSATEC
 
         public void SpeechStart(object TXT)
         { 
-            string txt2 = (string)TXT;
+            string txt = (string)TXT;
            
             try
             {
                 using (System.Speech.Synthesis.SpeechSynthesizer speech = new System.Speech.Synthesis.SpeechSynthesizer())
-                speech.Speak(txt2);
+                speech.Speak(txt);
             }
-            catch (Exception ERRYY)
+            catch (Exception ERR)
             {
                 // A failure on empty text is silent; only a non-empty message reports the error.
-                if (txt2.Length > 0) {
-                  MessageBox.Show(ERRYY.ToString(), "语音提示错误！");
+                if (txt.Length > 0) {
+                  MessageBox.Show(ERR.ToString(), "语音提示错误！");
                 }
             }
         
@@ -269,22 +269,22 @@ namespace GARSATEC
                String URR = Application.StartupPath + "/UDTA/DT" + pid + ".DAT";
 
                
-               int cc = 0;
-               int mm = 0;
+               int col = 0;
+               int odd = 0;
 
                // Two bytes per register in row pid of REG.UR, so the file holds twice the column
                // count.
-               int nn = ((REG.UR.GetLength(1) * 2));
-                byte[] chars=new byte[nn];
+               int len = ((REG.UR.GetLength(1) * 2));
+                byte[] bytes=new byte[len];
 
 
-                for (int i = 0; i < nn; i++)
+                for (int i = 0; i < len; i++)
                 {
-                    cc = (i / 2);
-                    mm = i % 2;
+                    col = (i / 2);
+                    odd = i % 2;
                     // Little-endian: register 0x1234 is written as bytes 0x34 then 0x12, the order
                     // RBinFile expects.
-                    chars[i] = mm == 0 ? (byte)(REG.UR[pid, cc] & 0xff) : (byte)(REG.UR[pid, cc] >> 8);
+                    bytes[i] = odd == 0 ? (byte)(REG.UR[pid, col] & 0xff) : (byte)(REG.UR[pid, col] >> 8);
                    
                 }
     
@@ -292,7 +292,7 @@ namespace GARSATEC
                FileStream ts = new FileStream(URR, FileMode.OpenOrCreate, FileAccess.ReadWrite);
 
                BinaryWriter bw = new BinaryWriter(ts);
-               bw.Write(chars,0,chars.Length);
+               bw.Write(bytes,0,bytes.Length);
                bw.Close();
 
                ts.Close();
@@ -305,30 +305,30 @@ namespace GARSATEC
             String URR = Application.StartupPath + "/UDTA/DT" + pid + ".DAT";
 
             if (System.IO.File.Exists(URR)) { 
-                int cc = 0;
-                int mm = 0;
+                int col = 0;
+                int odd = 0;
 
-                ushort imm;
+                ushort b;
 
                 FileStream ts = new FileStream(URR, FileMode.Open);
             
-                Int64  nn = ts.Length;
+                Int64  len = ts.Length;
 
-                byte[] image = new byte[nn];
-                ts.Read(image, 0, (int)nn);
+                byte[] bytes = new byte[len];
+                ts.Read(bytes, 0, (int)len);
                 ts.Close();
 
                 // The loop follows the file length, so the file must hold no more than two bytes
                 // per REG.UR column.
-                for (int i = 0; i < nn; i++)
+                for (int i = 0; i < len; i++)
                 {
-                    cc = (i / 2);
-                    mm = i % 2;
-                    imm = image[i];
+                    col = (i / 2);
+                    odd = i % 2;
+                    b = bytes[i];
                     // The even byte replaces the register with its low half, then the odd byte
                     // adds the high half. Bytes 0x34, 0x12 restore 0x1234, so the pair must be
                     // read in this order.
-                    REG.UR[pid, cc] = (mm == 0) ? imm : (ushort)(REG.UR[pid, cc] +(imm << 8));
+                    REG.UR[pid, col] = (odd == 0) ? b : (ushort)(REG.UR[pid, col] +(b << 8));
 
                 }
             }
@@ -369,13 +369,13 @@ namespace GARSATEC
         /// </summary>
         public int FloatFormatInt32(ulong val,uint dec) {
 
-            float f =Convert.ToSingle(new PClass().UuValue(val, dec, "INT32"));
+            float f =Convert.ToSingle(UuValue(val, dec, "INT32"));
 
             byte[] b = BitConverter.GetBytes(f);
 
             // Reassembles the four bytes with b[0] as the lowest, matching BitConverter's
             // little-endian output on x86.
-            return (((((((int)b[3] << 8)) + (int)b[2]) << 8) + (int)b[1]) << 8) + (int)b[0];
+            return ((((((b[3] << 8)) + b[2]) << 8) + b[1]) << 8) + b[0];
         }
         
         /// <summary>
@@ -385,7 +385,7 @@ namespace GARSATEC
         public int Int32FormatFloat(ulong val, uint dec)
         {
 
-            return Convert.ToInt32(Math.Round(Convert.ToSingle(new PClass().UuValue(val, dec, "F32")) * Math.Pow(10, dec)));
+            return Convert.ToInt32(Math.Round(Convert.ToSingle(UuValue(val, dec, "F32")) * Math.Pow(10, dec)));
         
         }
 
@@ -760,51 +760,51 @@ namespace GARSATEC
        /// </summary>
        public static string GetAddrWordPrefix(string Txt ){
 
-           string qc = "DT";
+           string prefix = "DT";
 
            switch (Txt)
            { 
                case "I":
-                   qc = "WX";
+                   prefix = "WX";
                    break;
                case "Q":
-                   qc = "WY";
+                   prefix = "WY";
                    break;
                case "M":
-                   qc = "WR";
+                   prefix = "WR";
                    break;
                case "V":
-                   qc = "DT";
+                   prefix = "DT";
                    break;
         
            }
 
 
-           return qc;
+           return prefix;
 
         
        }
        public static string GetAddrBitPrefix(string Txt)
        {
 
-           string qc = "R";
+           string prefix = "R";
 
            switch (Txt)
            {
                case "I":
-                   qc = "X";
+                   prefix = "X";
                    break;
                case "Q":
-                   qc = "Y";
+                   prefix = "Y";
                    break;
                case "M":
-                   qc = "R";
+                   prefix = "R";
                    break;
 
            }
 
 
-           return qc;
+           return prefix;
 
 
        }
@@ -1115,9 +1115,9 @@ namespace GARSATEC
            {
                ushort N = 0;
 
-               bool TS = ADDR.Substring(ADDR.Length - 2, 1) == "." ? true : false;
+               bool ISBIT = ADDR.Substring(ADDR.Length - 2, 1) == ".";
 
-               if (TS)
+               if (ISBIT)
                {
 
                    if (ADDR.Length > 3 && ushort.TryParse((ADDR.Substring(1, ADDR.Length - 3)), out N) && new MARP().Is16Hex(ADDR.Substring(ADDR.Length - 1, 1)))
