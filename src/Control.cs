@@ -96,9 +96,8 @@ namespace GARSATEC
             new JUDGE_DIR().LOAD();  // 判断载入目录
 
             PClass.CTRL = MCTR;  //获取当前窗体的panel
-            // runone holds "allow multiple instances", so RunOne is called only when that is
-            // false.
-            if (!runone) SYS.RunOne(); //判定运行次数
+            // RunOne is called only when multiple instances are not allowed.
+            if (!multirun) SYS.RunOne(); //判定运行次数
         
 
             // This fills 256 slots, matching the PLC_OFF range. It runs before screens and
@@ -149,9 +148,9 @@ namespace GARSATEC
             logo.BringToFront(); //把它移动到顶层
 
             // This centers the logo, e.g. an 800 wide panel and a 200 wide logo give x = 300.
-            int v1 = PClass.CTRL.Width / 2 - logo.Width / 2;
-            int v2 = PClass.CTRL.Height / 2 - logo.Height / 2;
-            logo.Location = new Point(v1, v2); //调整位置到最中间
+            int x = PClass.CTRL.Width / 2 - logo.Width / 2;
+            int y = PClass.CTRL.Height / 2 - logo.Height / 2;
+            logo.Location = new Point(x, y); //调整位置到最中间
         }
 
         public static bool IsDesingMode()  //检查是否在设计模式下
@@ -375,13 +374,13 @@ namespace GARSATEC
             set { random = value; }
         }
 
-        private static Boolean runone;
+        private static Boolean multirun;
         [Category("CONFIG")] //定义属性的名称
         [Description("允许同时运行多个程序,还是只允许程序运行一次")]
         public Boolean 允许同时运行多个程序
         {
-            get { return  runone; }
-            set { runone = value; }
+            get { return  multirun; }
+            set { multirun = value; }
         }
 
         public MODBUS_TCP_SERVER MODBUS_TCP服务器设置;
@@ -463,18 +462,18 @@ namespace GARSATEC
             if (pconfig != null)
             {
                 //获取当前窗口的所有元素列表
-                foreach (Type FTP in TYPES)
+                foreach (Type tp in TYPES)
                 {
                     for (int i = 0; i < pconfig.Length; i++)
                     {
-                        if (FTP.ToString() == pconfig[i].画面名称)
+                        if (tp.ToString() == pconfig[i].画面名称)
                         {
                             //实例化类型
-                            UserControl ABC = (UserControl)Activator.CreateInstance(FTP);
-                            pconfig[i].OBJ = ABC;
-                            MAINCTR.Controls.Add(ABC);
-                            ABC.Visible = false; //初次隐藏
-                            ABC.Location = pconfig[i].显示位置;
+                            UserControl page = (UserControl)Activator.CreateInstance(tp);
+                            pconfig[i].OBJ = page;
+                            MAINCTR.Controls.Add(page);
+                            page.Visible = false; //初次隐藏
+                            page.Location = pconfig[i].显示位置;
                             break;
                         }
                     }
@@ -493,7 +492,7 @@ namespace GARSATEC
                 {
                     if (pconfig[i].OBJ != null)
                     {
-                        if ((int)REG.GET_WORD((int)pconfig[i].PLC, pconfig[i].监控地址) == pconfig[i].画面显示监控值)
+                        if (REG.GET_WORD((int)pconfig[i].PLC, pconfig[i].监控地址) == pconfig[i].画面显示监控值)
                         {
                             if (!pconfig[i].OBJ.Visible)pconfig[i].OBJ.BeginInvoke(new MethodInvoker(pconfig[i].OBJ.Show));
                         }
