@@ -57,7 +57,7 @@ namespace GARSATEC
             get { if (ACTADDR.Length <= 0) { return ACTADDR = new VAR().GADDR((int)PLC, 地址); } return ACTADDR; }
         }
         public uint PLC { get { return plc; } set { plc = value; cf.plc = value; } }
-        public String 地址 { get { return ADDR; } set { uint E; ADDR = VAREDIT.R(value, out E); if (E != 666666) PLC = E; } }
+        public String 地址 { get { return ADDR; } set { uint pid; ADDR = VAREDIT.R(value, out pid); if (pid != 666666) PLC = pid; } }
         public OPFUN 操作功能 { get { return op; } set { op = value; } }
         public CONFIRM 触发确认 { get { return cf; } set { cf = value; cf.plc = plc; } }
         public override string ToString() { return PLC + ":" + 地址; }

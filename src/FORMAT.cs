@@ -66,12 +66,12 @@ namespace GARSATEC
         {
             get {return Addr;}
             set {
-                uint y;
+                uint pid;
                 // 设置有专用变量的地址送到PLC绑定设置
-                Addr = VAREDIT.R(value, out y);
+                Addr = VAREDIT.R(value, out pid);
                 // PLC is only overwritten when R reports a number other than 666666; otherwise the
                 // earlier binding is kept.
-                if (y != 666666) { PLC = y; }
+                if (pid != 666666) { PLC = pid; }
             }
         }
         uint plc;

@@ -56,9 +56,9 @@ namespace GARSATEC
                 get { return Addr; }
                 set
                 {
-                    uint y;
-                    Addr = VAREDIT.R(value, out y);
-                    if (y != 666666) { PLC = y; }
+                    uint pid;
+                    Addr = VAREDIT.R(value, out pid);
+                    if (pid != 666666) { PLC = pid; }
                 }
             }
             [Description("互锁地址绑定的PLC或设备编号")]
@@ -114,10 +114,10 @@ namespace GARSATEC
             get { return Addr; }
             set
             {
-                uint y;
+                uint pid;
                 // 设置有专用变量的地址送到PLC绑定设置
-                Addr = VAREDIT.R(value, out y);
-                if (y != 666666) { PLC = y; }
+                Addr = VAREDIT.R(value, out pid);
+                if (pid != 666666) { PLC = pid; }
             }
         }
 

@@ -82,10 +82,10 @@ namespace GARSATEC
             get { return Addr; }
             set
             {
-                uint y;
+                uint pid;
                 // 设置有专用变量的地址送到PLC绑定设置
-                Addr = VAREDIT.R(value, out y);
-                if (y != 666666) { PLC = y; }
+                Addr = VAREDIT.R(value, out pid);
+                if (pid != 666666) { PLC = pid; }
             }
         }
 
