@@ -123,9 +123,9 @@ namespace GARSATEC
         void installFont() //安装字体
         {
             string fontsFolder = System.Environment.GetEnvironmentVariable("windir") + "\\fonts/";//获取Fonts的路径
-            string fontnma = "MSYH.TTF";//字体文件名
+            string fontfile = "MSYH.TTF";//字体文件名
             string fontname = "MSYH";//字体显示名称
-            string filepath = fontsFolder + @"\" + fontnma;//设置拷贝到fonts的路径
+            string filepath = fontsFolder + @"\" + fontfile;//设置拷贝到fonts的路径
             // Copying and registering run only when the file is absent, so an existing font file
             // is never replaced.
             if (!System.IO.File.Exists(filepath)) //判断是否存在该字体文果件
@@ -134,7 +134,7 @@ namespace GARSATEC
                 AddFontResource(filepath);//引用新安装的字体
                 // 0xffff broadcasts the message to all top-level windows.
                 SendMessage(0xffff, 0x001d, 0, 0);//与windows发送信息，告诉Windows有新的字体安装了
-                WriteProfileString("fonts", fontname + "(TrueType)", fontnma);//使用WriteProfileString方法在win.ini文件中写字体处理
+                WriteProfileString("fonts", fontname + "(TrueType)", fontfile);//使用WriteProfileString方法在win.ini文件中写字体处理
             }
         }
 

@@ -23,23 +23,23 @@ namespace GARSATEC
         {
             try
             {
-                string kv = new FILE().GETRELEASEDIR() + "\\DATA\\文本.xls";
-                string kvD = Path.GetDirectoryName(kv);
+                string url = new FILE().GETRELEASEDIR() + "\\DATA\\文本.xls";
+                string dir = Path.GetDirectoryName(url);
                 // An empty directory name is skipped, since CreateDirectory rejects it.
-                if (!Directory.Exists(kvD) && kvD.Length > 0)
+                if (!Directory.Exists(dir) && dir.Length > 0)
                 {
-                    Directory.CreateDirectory(kvD);
+                    Directory.CreateDirectory(dir);
                 }
                 // A missing table is first created with an ID column and eight language columns.
-                if (File.Exists(kv) == false)
+                if (File.Exists(url) == false)
                 {
                     //文本表文件不存在 ，创建
-                    new JUDGE_DIR().CreateExcelFile(kv, "文本列表", new string[] { "编号", "语言1", "语言2", "语言3", "语言4", "语言5", "语言6", "语言7", "语言8" });
+                    new JUDGE_DIR().CreateExcelFile(url, "文本列表", new string[] { "编号", "语言1", "语言2", "语言3", "语言4", "语言5", "语言6", "语言7", "语言8" });
                 }
                 // Opens the file with whatever program Windows associates with .xls.
                 new Process()
                 {
-                    StartInfo = { FileName = kv }
+                    StartInfo = { FileName = url }
                 }.Start();
 
 
@@ -88,22 +88,22 @@ namespace GARSATEC
         {
             try
             {
-                string kv = new FILE().GETRELEASEDIR() + "\\DATA\\VAR.xls";
-                string kvD = Path.GetDirectoryName(kv);
-                if (!Directory.Exists(kvD) && kvD.Length > 0)
+                string url = new FILE().GETRELEASEDIR() + "\\DATA\\VAR.xls";
+                string dir = Path.GetDirectoryName(url);
+                if (!Directory.Exists(dir) && dir.Length > 0)
                 {
-                    Directory.CreateDirectory(kvD);
+                    Directory.CreateDirectory(dir);
                 }
                 // A missing variable table is first created with PLC, variable, address and note
                 // columns.
-                if (File.Exists(kv) == false)
+                if (File.Exists(url) == false)
                 {
                     //VAR变量表文件不存在 ，创建
-                    new JUDGE_DIR().CreateExcelFile(kv, "TAB", new string[] { "PLC", "变量", "地址", "备注" });
+                    new JUDGE_DIR().CreateExcelFile(url, "TAB", new string[] { "PLC", "变量", "地址", "备注" });
                 }
                 new Process()
                 {
-                    StartInfo = { FileName = kv }
+                    StartInfo = { FileName = url }
                 }.Start();
 
             }

@@ -56,8 +56,8 @@ namespace GARSATEC
         string Addr = "";
         uint len = 20;
         uint dec = 0;
-        string qz = "";
-        string hz = "";
+        string prefix = "";
+        string suffix = "";
         string nulltxt = "";
         ulong val = 0;
         Employee txt = new Employee();
@@ -112,11 +112,11 @@ namespace GARSATEC
 
         [Category("GARSATEC")]
         [Description("显示在值前面的文本")]
-        public string 前缀 { get { return qz; } set { qz = value; } }
+        public string 前缀 { get { return prefix; } set { prefix = value; } }
 
         [Category("GARSATEC")]
         [Description("显示在值后面的文本")]
-        public string 后缀 { get { return hz; } set { hz = value; } }
+        public string 后缀 { get { return suffix; } set { suffix = value; } }
 
         [Category("GARSATEC")]
         [Description("字符串为空时显示的文本")]
