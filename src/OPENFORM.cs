@@ -17,8 +17,7 @@ namespace GARSATEC
                     // Centre the form on the pointer, then clamp it inside the working area of the
                     // pointer's screen. A 400-wide form with the pointer at x=100 gives -100,
                     // clamped to the area's left edge.
-                    Rectangle rect = new Rectangle();
-                    rect = Screen.GetWorkingArea(System.Windows.Forms.Cursor.Position);
+                    Rectangle rect = Screen.GetWorkingArea(System.Windows.Forms.Cursor.Position);
                     Point p = System.Windows.Forms.Cursor.Position;
                     int xx = p.X - showForm.Width / 2;
                     int yy = p.Y - showForm.Height / 2;

@@ -31,7 +31,6 @@ namespace GARSATEC
         {
             if (Environment.OSVersion.Platform != PlatformID.Win32NT)
             {
-                // 替身：这里不能关机
                 Console.WriteLine(CONFIG.GEV("ShutDownSys.DoExitWin(" + flg + ")：本系统上不关机"));
                 return;
             }
