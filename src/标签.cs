@@ -56,8 +56,8 @@ namespace GARSATEC
         string Addr = "";
         uint len = 20;
         uint dec = 0;
-        string qz = "";
-        string hz = "";
+        string prefix = "";
+        string suffix = "";
         string nulltxt = "";
         ulong val = 0;
         Employee txt = new Employee();
@@ -95,10 +95,10 @@ namespace GARSATEC
             get { return Addr; }
             set
             {
-                uint y;
+                uint pid;
                 // 设置有专用变量的地址送到PLC绑定设置
-                Addr = VAREDIT.R(value, out y);
-                if (y != 666666) { PLC = y; }
+                Addr = VAREDIT.R(value, out pid);
+                if (pid != 666666) { PLC = pid; }
             }
         }
 
@@ -112,11 +112,11 @@ namespace GARSATEC
 
         [Category("GARSATEC")]
         [Description("显示在值前面的文本")]
-        public string 前缀 { get { return qz; } set { qz = value; } }
+        public string 前缀 { get { return prefix; } set { prefix = value; } }
 
         [Category("GARSATEC")]
         [Description("显示在值后面的文本")]
-        public string 后缀 { get { return hz; } set { hz = value; } }
+        public string 后缀 { get { return suffix; } set { suffix = value; } }
 
         [Category("GARSATEC")]
         [Description("字符串为空时显示的文本")]
