@@ -27,8 +27,8 @@ namespace GARSATEC
                 if (ADDR.Length < 2) return;
 
                 string WPLCADDR = "";
-                string PLCADDR = "";
-                string PLCADDR_ASC = "";
+                string ATYPE = "";
+                string RCMD = "";
                 string[] ADDRstr = ADDR.Split('.');
                 if (MOD == "瞬动" || MOD == "置位" || MOD == "复位" || MOD == "反转")
                 {
@@ -39,29 +39,29 @@ namespace GARSATEC
                     {
                         string[] ADDRDstr = ADDR.Substring(2, ADDR.Length - 2).Split('.');
                         WPLCADDR = "SET-DT,D," + ADDRDstr[0] + ",????";
-                        PLCADDR_ASC = "GET-DT,D," + ADDRDstr[0] + ",1";
+                        RCMD = "GET-DT,D," + ADDRDstr[0] + ",1";
                         string HexStr = (Convert.ToInt32(ADDRDstr[1])).ToString("X");
 
                         // 瞬动 passes the 1 command and the 0 command back to back.
                         if (MOD == "瞬动")
                         {
-                            DCON.SLADD(pid, WPLCADDR, "DPT" + HexStr + "-1", PLCADDR_ASC, "");
-                            DCON.SLADD(pid, WPLCADDR, "DPT" + HexStr + "-0", PLCADDR_ASC, "");
+                            DCON.SLADD(pid, WPLCADDR, "DPT" + HexStr + "-1", RCMD, "");
+                            DCON.SLADD(pid, WPLCADDR, "DPT" + HexStr + "-0", RCMD, "");
                         }
                         if (MOD == "置位")
                         {
-                            PLCADDR = "DPT" + HexStr + "-1";
-                            DCON.SLADD(pid, WPLCADDR, PLCADDR, PLCADDR_ASC, "");
+                            ATYPE = "DPT" + HexStr + "-1";
+                            DCON.SLADD(pid, WPLCADDR, ATYPE, RCMD, "");
                         }
                         if (MOD == "复位")
                         {
-                            PLCADDR = "DPT" + HexStr + "-0";
-                            DCON.SLADD(pid, WPLCADDR, PLCADDR, PLCADDR_ASC, "");
+                            ATYPE = "DPT" + HexStr + "-0";
+                            DCON.SLADD(pid, WPLCADDR, ATYPE, RCMD, "");
                         }
                         if (MOD == "反转")
                         {
-                            PLCADDR = "DPT" + HexStr + "-X";
-                            DCON.SLADD(pid, WPLCADDR, PLCADDR, PLCADDR_ASC, "");
+                            ATYPE = "DPT" + HexStr + "-X";
+                            DCON.SLADD(pid, WPLCADDR, ATYPE, RCMD, "");
                         }
                         return;
                     }
@@ -93,44 +93,44 @@ namespace GARSATEC
                     {
                         // Digits are left-padded to three: "R5" gives "Y,005", and "MR1015" gives
                         // "M,1015".
-                        string abc123 = "";
+                        string DEVADDR = "";
                         if (ADDR.Substring(0, 2) == "MR")
-                            abc123 = "M," + ADDR.Substring(2, ADDR.Length - 2).PadLeft(3, '0');
+                            DEVADDR = "M," + ADDR.Substring(2, ADDR.Length - 2).PadLeft(3, '0');
                         if (ADDR.Substring(0, 1) == "R")
-                            abc123 = "Y," + ADDR.Substring(1, ADDR.Length - 1).PadLeft(3, '0');
-                        WPLCADDR = "SET-BIT," + abc123;
-                        PLCADDR_ASC = "GET-DT," + abc123 + ",1";
+                            DEVADDR = "Y," + ADDR.Substring(1, ADDR.Length - 1).PadLeft(3, '0');
+                        WPLCADDR = "SET-BIT," + DEVADDR;
+                        RCMD = "GET-DT," + DEVADDR + ",1";
                         // 瞬动, 置位 and 复位 drop the read command and use code PT. Only 反转 keeps
                         // "GET-DT,...,1", with code BF and a "?" value.
                         if (MOD == "瞬动")
                         {
-                            PLCADDR_ASC = "";
-                            PLCADDR = "PT";
-                            DCON.SLADD(pid, WPLCADDR + ",1", PLCADDR, PLCADDR_ASC, "");
-                            DCON.SLADD(pid, WPLCADDR + ",0", PLCADDR, PLCADDR_ASC, "");
+                            RCMD = "";
+                            ATYPE = "PT";
+                            DCON.SLADD(pid, WPLCADDR + ",1", ATYPE, RCMD, "");
+                            DCON.SLADD(pid, WPLCADDR + ",0", ATYPE, RCMD, "");
                         }
                         if (MOD == "置位")
                         {
                             WPLCADDR += ",1";
-                            PLCADDR_ASC = "";
-                            PLCADDR = "PT";
-                            DCON.SLADD(pid, WPLCADDR, PLCADDR, PLCADDR_ASC, "");		
+                            RCMD = "";
+                            ATYPE = "PT";
+                            DCON.SLADD(pid, WPLCADDR, ATYPE, RCMD, "");		
                             // 置位 and 复位 also set the REG bit right away, without a read-back.
                             REG.SET_BIT(pid, ADDR, 1);                          
                         }
                         if (MOD == "复位")
                         {
                             WPLCADDR += ",0";
-                            PLCADDR_ASC = "";
-                            PLCADDR = "PT";
-                            DCON.SLADD(pid, WPLCADDR, PLCADDR, PLCADDR_ASC, "");	
+                            RCMD = "";
+                            ATYPE = "PT";
+                            DCON.SLADD(pid, WPLCADDR, ATYPE, RCMD, "");	
                             REG.SET_BIT(pid, ADDR, 0);
                         }
                         if (MOD == "反转")
                         {
                             WPLCADDR += ",?";
-                            PLCADDR = "BF";
-                            DCON.SLADD(pid, WPLCADDR, PLCADDR, PLCADDR_ASC, "");
+                            ATYPE = "BF";
+                            DCON.SLADD(pid, WPLCADDR, ATYPE, RCMD, "");
                         }
                         return;
                     }
@@ -139,27 +139,27 @@ namespace GARSATEC
                 {
                     if (ADDR.Substring(0, 2) == "DM" || ADDR.Substring(0, 1) == "R" || ADDR.Substring(0, 2) == "MR")
                     {
-                        string abc123 = "";
+                        string DEVADDR = "";
                         if (ADDR.Substring(0, 2) == "DM")
-                            abc123 = "D," + ADDR.Substring(2, ADDR.Length - 2);
+                            DEVADDR = "D," + ADDR.Substring(2, ADDR.Length - 2);
                         if (ADDR.Substring(0, 2) == "MR")
-                            abc123 = "M," + ADDR.Substring(2, ADDR.Length - 2).PadLeft(3, '0');
+                            DEVADDR = "M," + ADDR.Substring(2, ADDR.Length - 2).PadLeft(3, '0');
                         if (ADDR.Substring(0, 1) == "R")
-                            abc123 = "Y," + ADDR.Substring(1, ADDR.Length - 1).PadLeft(3, '0');
+                            DEVADDR = "Y," + ADDR.Substring(1, ADDR.Length - 1).PadLeft(3, '0');
 
                         // The placeholder is four characters for one word and eight for two, with
                         // GET-DT counts of 1 and 2.
                         if (MOD == "字加" || MOD == "字减")
                         {
-                            WPLCADDR = "SET-DT," + abc123 + ",????";
-                            PLCADDR_ASC = "GET-DT," + abc123 + ",1";
-                            PLCADDR = MOD == "字加" ? "D+" : "D-";
+                            WPLCADDR = "SET-DT," + DEVADDR + ",????";
+                            RCMD = "GET-DT," + DEVADDR + ",1";
+                            ATYPE = MOD == "字加" ? "D+" : "D-";
                         }
                         if (MOD == "双字加" || MOD == "双字减")
                         {
-                            WPLCADDR = "SET-DT," + abc123 + ",????????";
-                            PLCADDR_ASC = "GET-DT," + abc123 + ",2";
-                            PLCADDR = MOD == "双字加" ? "DD+" : "DD-";
+                            WPLCADDR = "SET-DT," + DEVADDR + ",????????";
+                            RCMD = "GET-DT," + DEVADDR + ",2";
+                            ATYPE = MOD == "双字加" ? "DD+" : "DD-";
                         }
                     }
                     if (MOD == "字写入")
@@ -178,13 +178,13 @@ namespace GARSATEC
                     {
                         // Each comma-separated value must be 0 to 65535. One bad value throws
                         // before anything is sent.
-                        string[] tStrAry = VSTR.Split(',');
-                        ushort[] vbCu = new ushort[tStrAry.Length];
-                        for (int i = 0; i < tStrAry.Length; i++)
+                        string[] STRs = VSTR.Split(',');
+                        ushort[] Ws = new ushort[STRs.Length];
+                        for (int i = 0; i < STRs.Length; i++)
                         {
-                            vbCu[i] = Convert.ToUInt16(tStrAry[i]);
+                            Ws[i] = Convert.ToUInt16(STRs[i]);
                         }
-                        REG.SEND_WDs(pid, ADDR, vbCu);
+                        REG.SEND_WDs(pid, ADDR, Ws);
                     }
                     if (MOD == "字符串写入")
                     {
@@ -205,7 +205,7 @@ namespace GARSATEC
                     // The write modes above went through REG.SEND_WDs or REG.SEND_DWord. The add
                     // and subtract modes pass their strings here along with VSTR.
                     if (MOD != "无效" && MOD != "字写入" && MOD != "双字写入" && MOD != "多字写入" && MOD != "字符串写入")
-                        DCON.SLADD(pid, WPLCADDR, PLCADDR, PLCADDR_ASC, VSTR);
+                        DCON.SLADD(pid, WPLCADDR, ATYPE, RCMD, VSTR);
                 }
             }
             catch (Exception) { new PClass().WErrTxt("KEYENCE Send_Control"); }
@@ -246,41 +246,41 @@ namespace GARSATEC
                 int len = VAL.Length;
                 int i = 0;
                 int ADDRtmp = 0;
-                string ADDRtmp16 = "";
+                string ADDRBIT = "";
                 string ADDRHead = "";
                 if (ADDR.Substring(0, 1) == "R")
                 {
-                    string tmpstr = ADDR.Substring(1, ADDR.Length - 1);
-                    int temp;
-                    if (Int32.TryParse(tmpstr, out temp))
+                    string DIGITS = ADDR.Substring(1, ADDR.Length - 1);
+                    int NUM;
+                    if (Int32.TryParse(DIGITS, out NUM))
                     {
-                        tmpstr = tmpstr.PadLeft(3, '0');
-                        ADDRtmp = Convert.ToInt32(tmpstr.Substring(0, tmpstr.Length - 2));
-                        ADDRtmp16 = tmpstr.Substring(tmpstr.Length - 2, 2);
+                        DIGITS = DIGITS.PadLeft(3, '0');
+                        ADDRtmp = Convert.ToInt32(DIGITS.Substring(0, DIGITS.Length - 2));
+                        ADDRBIT = DIGITS.Substring(DIGITS.Length - 2, 2);
                         ADDRHead = "R";
                     }
                 }
                 if (ADDR.Substring(0, 2) == "MR")
                 {
-                    string tmpstr = ADDR.Substring(2, ADDR.Length - 2);
-                    int temp;
-                    if (Int32.TryParse(tmpstr, out temp))
+                    string DIGITS = ADDR.Substring(2, ADDR.Length - 2);
+                    int NUM;
+                    if (Int32.TryParse(DIGITS, out NUM))
                     {
-                        tmpstr = tmpstr.PadLeft(3, '0');
-                        ADDRtmp = Convert.ToInt32(tmpstr.Substring(0, tmpstr.Length - 2));
-                        ADDRtmp16 = tmpstr.Substring(tmpstr.Length - 2, 2);
+                        DIGITS = DIGITS.PadLeft(3, '0');
+                        ADDRtmp = Convert.ToInt32(DIGITS.Substring(0, DIGITS.Length - 2));
+                        ADDRBIT = DIGITS.Substring(DIGITS.Length - 2, 2);
                         ADDRHead = "MR";
                     }
                 }
                 if (ADDR.Substring(0, 2) == "DM")
                 {
-                    string[] tmpArray = ADDR.Split('.');
-                    int temp;
+                    string[] PARTS = ADDR.Split('.');
+                    int NUM;
                     // A DM address with a dot is not taken as a word address, and nothing is sent.
-                    if (Int32.TryParse(ADDR.Substring(2, ADDR.Length - 2), out temp) && tmpArray.Length == 1)
+                    if (Int32.TryParse(ADDR.Substring(2, ADDR.Length - 2), out NUM) && PARTS.Length == 1)
                     {
-                        ADDRtmp = temp;
-                        ADDRtmp16 = "";
+                        ADDRtmp = NUM;
+                        ADDRBIT = "";
                         ADDRHead = "DM";
                     }
                 }
@@ -290,21 +290,21 @@ namespace GARSATEC
                     // exactly 16 words go out there as one block.
                     for (i = 0; i < len - 16; i += 16)
                     {
-                        ushort[] tphCz=new ushort[16];
+                        ushort[] TD=new ushort[16];
                         for (int x = 0; x < 16; x++)
                         {
-                            tphCz[x]= VAL[i + x];
+                            TD[x]= VAL[i + x];
                         }
-                        SEND_SET_WD(pid, ADDRHead + (ADDRtmp + i).ToString() + ADDRtmp16, tphCz);
+                        SEND_SET_WD(pid, ADDRHead + (ADDRtmp + i).ToString() + ADDRBIT, TD);
                     }
                     if (i < len)
                     {
-                        ushort[] tphCz2 = new ushort[len - i];
+                        ushort[] TD = new ushort[len - i];
                         for (int x = 0; x < len - i; x++)
                         {
-                            tphCz2[x] = VAL[i + x];
+                            TD[x] = VAL[i + x];
                         }
-                        SEND_SET_WD(pid, ADDRHead + (ADDRtmp + i).ToString() + ADDRtmp16, tphCz2);
+                        SEND_SET_WD(pid, ADDRHead + (ADDRtmp + i).ToString() + ADDRBIT, TD);
                     }
                 }
             }
@@ -354,40 +354,40 @@ namespace GARSATEC
             {
 
                 int ADDRtmp = 0;                //由地址区分处理的分支
-                string ADDRtmp16 = "";
+                string ADDRBIT = "";
                 string ADDRHead = "";
                 if (ADDR.Substring(0, 1) == "R")
                 {
-                    string tmpstr = ADDR.Substring(1, ADDR.Length - 1);
-                    int temp;
-                    if (Int32.TryParse(tmpstr, out temp))
+                    string DIGITS = ADDR.Substring(1, ADDR.Length - 1);
+                    int NUM;
+                    if (Int32.TryParse(DIGITS, out NUM))
                     {
-                        tmpstr = tmpstr.PadLeft(3, '0');
-                        ADDRtmp = Convert.ToInt32(tmpstr.Substring(0, tmpstr.Length - 2));
-                        ADDRtmp16 = tmpstr.Substring(tmpstr.Length - 2, 2);
+                        DIGITS = DIGITS.PadLeft(3, '0');
+                        ADDRtmp = Convert.ToInt32(DIGITS.Substring(0, DIGITS.Length - 2));
+                        ADDRBIT = DIGITS.Substring(DIGITS.Length - 2, 2);
                         ADDRHead = "R";
                     }
                 }
                 if (ADDR.Substring(0, 2) == "MR")
                 {
-                    string tmpstr = ADDR.Substring(2, ADDR.Length - 2);
-                    int temp;
-                    if (Int32.TryParse(tmpstr, out temp))
+                    string DIGITS = ADDR.Substring(2, ADDR.Length - 2);
+                    int NUM;
+                    if (Int32.TryParse(DIGITS, out NUM))
                     {
-                        tmpstr = tmpstr.PadLeft(3, '0');
-                        ADDRtmp = Convert.ToInt32(tmpstr.Substring(0, tmpstr.Length - 2));
-                        ADDRtmp16 = tmpstr.Substring(tmpstr.Length - 2, 2);
+                        DIGITS = DIGITS.PadLeft(3, '0');
+                        ADDRtmp = Convert.ToInt32(DIGITS.Substring(0, DIGITS.Length - 2));
+                        ADDRBIT = DIGITS.Substring(DIGITS.Length - 2, 2);
                         ADDRHead = "MR";
                     }
                 }
                 if (ADDR.Substring(0, 2) == "DM")
                 {
-                    string[] tmpArray = ADDR.Split('.');
-                    int temp;
-                    if (Int32.TryParse(ADDR.Substring(2, ADDR.Length - 2), out temp) && tmpArray.Length == 1)
+                    string[] PARTS = ADDR.Split('.');
+                    int NUM;
+                    if (Int32.TryParse(ADDR.Substring(2, ADDR.Length - 2), out NUM) && PARTS.Length == 1)
                     {
-                        ADDRtmp = temp;
-                        ADDRtmp16 = "";
+                        ADDRtmp = NUM;
+                        ADDRBIT = "";
                         ADDRHead = "DM";
                     }
                 }
@@ -396,10 +396,10 @@ namespace GARSATEC
                     int i = 0;
                     for (i = 0; i < len - 16; i += 16)
                     {
-                        SEND_SET_RD(pid, ADDRHead+(ADDRtmp + i).ToString() + ADDRtmp16, 16);
+                        SEND_SET_RD(pid, ADDRHead+(ADDRtmp + i).ToString() + ADDRBIT, 16);
                     }
                     if (i < len)
-                        SEND_SET_RD(pid, ADDRHead + (ADDRtmp + i).ToString() + ADDRtmp16, (len - i));
+                        SEND_SET_RD(pid, ADDRHead + (ADDRtmp + i).ToString() + ADDRBIT, (len - i));
                 }
             }
             catch (Exception) { new PClass().WErrTxt("SIEMENS SEND_RDs"); }
@@ -413,18 +413,18 @@ namespace GARSATEC
             try
             {
                 if (VAL < 1) VAL = 1;
-                string WPLCADDR = "";
-                string ADDRtmp16 = "";
+                string RCMD = "";
+                string IPLCADDR = "";
                 if (ADDR.Substring(0, 1) == "R")
-                    ADDRtmp16 = "Y," + ADDR.Substring(1, ADDR.Length - 1);
+                    IPLCADDR = "Y," + ADDR.Substring(1, ADDR.Length - 1);
                 if (ADDR.Substring(0, 2) == "MR")
-                    ADDRtmp16 = "M," + ADDR.Substring(2, ADDR.Length - 2);
+                    IPLCADDR = "M," + ADDR.Substring(2, ADDR.Length - 2);
                 if (ADDR.Substring(0, 2) == "DM")
-                    ADDRtmp16 = "D," + ADDR.Substring(2, ADDR.Length - 2);
-                if (ADDRtmp16 != "")
+                    IPLCADDR = "D," + ADDR.Substring(2, ADDR.Length - 2);
+                if (IPLCADDR != "")
                 {
-                    WPLCADDR = "GET-DT," + ADDRtmp16 + "," + VAL.ToString();
-                    DCON.SLADD(pid, "", "RDTs", WPLCADDR, "");
+                    RCMD = "GET-DT," + IPLCADDR + "," + VAL.ToString();
+                    DCON.SLADD(pid, "", "RDTs", RCMD, "");
                 }
             }
             catch (Exception) { new PClass().WErrTxt("SIEMENS SEND_SET_RD"); }
@@ -438,39 +438,39 @@ namespace GARSATEC
             try
             {
                 int ADDRtmp = 0;                //由地址区分处理的分支
-                string ADDRtmp16 = "";
-                string ADDRsub = "";
+                string HEXWD = "";
+                string DATA = "";
                 if (C == "RDTs")
                 {
-                    string[] ADDRarr = R.Split(',');
-                    if (ADDRarr[0] == "GET-DT")
+                    string[] CMDS = R.Split(',');
+                    if (CMDS[0] == "GET-DT")
                     {
                         // For example, R "GET-DT,Y,1000,2" with words "0012" and "0034" stores 18
                         // at R1000 and 52 at R1100. For DM the number itself steps: DM100, then
                         // DM101.
-                        ADDRsub = Txt.Substring(6, Txt.Length - 9);
-                        string ADDRHead = ADDRarr[1];
+                        DATA = Txt.Substring(6, Txt.Length - 9);
+                        string ADDRHead = CMDS[1];
                         if (ADDRHead == "D") ADDRHead = "DM";
                         if (ADDRHead == "M") ADDRHead = "MR";
                         if (ADDRHead == "Y") ADDRHead = "R";
                         // The word count comes from the reply length, not from the count in R. A
                         // last group shorter than four characters throws after the earlier words
                         // have been stored.
-                        for (int i = 0; i * 4 < ADDRsub.Length; i++)
+                        for (int i = 0; i * 4 < DATA.Length; i++)
                         {
-                            ADDRtmp16 = ADDRsub.Substring(i * 4, 4);
+                            HEXWD = DATA.Substring(i * 4, 4);
                             if (ADDRHead == "DM")
                             {
-                                ADDRtmp = Convert.ToInt32(ADDRarr[2]);
+                                ADDRtmp = Convert.ToInt32(CMDS[2]);
                                 WADDR = ADDRHead + (ADDRtmp + i).ToString();
                             }
                             else
                             {
-                                ADDRtmp = Convert.ToInt32(ADDRarr[2].Substring(0, ADDRarr[2].Length - 2));
-                                string ADDRtmpE = ADDRarr[2].Substring(ADDRarr[2].Length - 2, 2);
-                                WADDR = ADDRHead + (ADDRtmp + i).ToString() + ADDRtmpE;
+                                ADDRtmp = Convert.ToInt32(CMDS[2].Substring(0, CMDS[2].Length - 2));
+                                string ADDRBIT = CMDS[2].Substring(CMDS[2].Length - 2, 2);
+                                WADDR = ADDRHead + (ADDRtmp + i).ToString() + ADDRBIT;
                             }
-                            REG.SET_WORD(pid, WADDR, Convert.ToUInt16(ADDRtmp16, 16));
+                            REG.SET_WORD(pid, WADDR, Convert.ToUInt16(HEXWD, 16));
                         }
                     }
                 }
@@ -488,40 +488,40 @@ namespace GARSATEC
             try
             {
                 int ADDRtmp = 0;                //由地址区分处理的分支
-                string ADDRtmp16 = "";
+                string ADDRBIT = "";
                 string ADDRHead = "";
                 if (ADDR.Substring(0, 1) == "R")
                 {
-                    string tmpstr = ADDR.Substring(1, ADDR.Length - 1);
-                    int temp;
-                    if (Int32.TryParse(tmpstr, out temp))
+                    string DIGITS = ADDR.Substring(1, ADDR.Length - 1);
+                    int NUM;
+                    if (Int32.TryParse(DIGITS, out NUM))
                     {
-                        tmpstr = tmpstr.PadLeft(3, '0');
-                        ADDRtmp = Convert.ToInt32(tmpstr.Substring(0, tmpstr.Length - 2));
-                        ADDRtmp16 = tmpstr.Substring(tmpstr.Length - 2, 2);
+                        DIGITS = DIGITS.PadLeft(3, '0');
+                        ADDRtmp = Convert.ToInt32(DIGITS.Substring(0, DIGITS.Length - 2));
+                        ADDRBIT = DIGITS.Substring(DIGITS.Length - 2, 2);
                         ADDRHead = "R";
                     }
                 }
                 if (ADDR.Substring(0, 2) == "MR")
                 {
-                    string tmpstr = ADDR.Substring(2, ADDR.Length - 2);
-                    int temp;
-                    if (Int32.TryParse(tmpstr, out temp))
+                    string DIGITS = ADDR.Substring(2, ADDR.Length - 2);
+                    int NUM;
+                    if (Int32.TryParse(DIGITS, out NUM))
                     {
-                        tmpstr = tmpstr.PadLeft(3, '0');
-                        ADDRtmp = Convert.ToInt32(tmpstr.Substring(0, tmpstr.Length - 2));
-                        ADDRtmp16 = tmpstr.Substring(tmpstr.Length - 2, 2);
+                        DIGITS = DIGITS.PadLeft(3, '0');
+                        ADDRtmp = Convert.ToInt32(DIGITS.Substring(0, DIGITS.Length - 2));
+                        ADDRBIT = DIGITS.Substring(DIGITS.Length - 2, 2);
                         ADDRHead = "MR";
                     }
                 }
                 if (ADDR.Substring(0, 2) == "DM")
                 {
-                    string[] tmpArray = ADDR.Split('.');
-                    int temp;
-                    if (Int32.TryParse(ADDR.Substring(2, ADDR.Length - 2), out temp) && tmpArray.Length == 1)
+                    string[] PARTS = ADDR.Split('.');
+                    int NUM;
+                    if (Int32.TryParse(ADDR.Substring(2, ADDR.Length - 2), out NUM) && PARTS.Length == 1)
                     {
-                        ADDRtmp = temp;
-                        ADDRtmp16 = "";
+                        ADDRtmp = NUM;
+                        ADDRBIT = "";
                         ADDRHead = "DM";
                     }
                 }
@@ -529,7 +529,7 @@ namespace GARSATEC
                 {
                     for (int i = 0; i < LEN; i++)
                     {
-                        RSTR += pid.ToString() + ":" + ADDRHead + (ADDRtmp + i).ToString() + ADDRtmp16 + ";";
+                        RSTR += pid.ToString() + ":" + ADDRHead + (ADDRtmp + i).ToString() + ADDRBIT + ";";
                     }
                 }
             }
@@ -549,40 +549,40 @@ namespace GARSATEC
             {
                 string RSTR = "";
                 int ADDRtmp = 0;                //由地址区分处理的分支
-                string ADDRtmp16 = "";
+                string ADDRBIT = "";
                 string ADDRHead = "";
                 if (ADDR.Substring(0, 1) == "R")
                 {
-                    string tmpstr = ADDR.Substring(1, ADDR.Length - 1);
-                    int temp;
-                    if (Int32.TryParse(tmpstr, out temp))
+                    string DIGITS = ADDR.Substring(1, ADDR.Length - 1);
+                    int NUM;
+                    if (Int32.TryParse(DIGITS, out NUM))
                     {
-                        tmpstr = tmpstr.PadLeft(3, '0');
-                        ADDRtmp = Convert.ToInt32(tmpstr.Substring(0, tmpstr.Length - 2));
-                        ADDRtmp16 = tmpstr.Substring(tmpstr.Length - 2, 2);
+                        DIGITS = DIGITS.PadLeft(3, '0');
+                        ADDRtmp = Convert.ToInt32(DIGITS.Substring(0, DIGITS.Length - 2));
+                        ADDRBIT = DIGITS.Substring(DIGITS.Length - 2, 2);
                         ADDRHead = "R";
                     }
                 }
                 if (ADDR.Substring(0, 2) == "MR")
                 {
-                    string tmpstr = ADDR.Substring(2, ADDR.Length - 2);
-                    int temp;
-                    if (Int32.TryParse(tmpstr, out temp))
+                    string DIGITS = ADDR.Substring(2, ADDR.Length - 2);
+                    int NUM;
+                    if (Int32.TryParse(DIGITS, out NUM))
                     {
-                        tmpstr = tmpstr.PadLeft(3, '0');
-                        ADDRtmp = Convert.ToInt32(tmpstr.Substring(0, tmpstr.Length - 2));
-                        ADDRtmp16 = tmpstr.Substring(tmpstr.Length - 2, 2);
+                        DIGITS = DIGITS.PadLeft(3, '0');
+                        ADDRtmp = Convert.ToInt32(DIGITS.Substring(0, DIGITS.Length - 2));
+                        ADDRBIT = DIGITS.Substring(DIGITS.Length - 2, 2);
                         ADDRHead = "MR";
                     }
                 }
                 if (ADDR.Substring(0, 2) == "DM")
                 {
-                    string[] tmpArray = ADDR.Split('.');
-                    int temp;
-                    if (Int32.TryParse(ADDR.Substring(2, ADDR.Length - 2), out temp) && tmpArray.Length == 1)
+                    string[] PARTS = ADDR.Split('.');
+                    int NUM;
+                    if (Int32.TryParse(ADDR.Substring(2, ADDR.Length - 2), out NUM) && PARTS.Length == 1)
                     {
-                        ADDRtmp = temp;
-                        ADDRtmp16 = "";
+                        ADDRtmp = NUM;
+                        ADDRBIT = "";
                         ADDRHead = "DM";
                     }
                 }
@@ -592,7 +592,7 @@ namespace GARSATEC
                     if (DType.IndexOf("32") > -1) L = 2;
                     for (int i = 0; i < L; i++)
                     {
-                        RSTR += pid.ToString() + ":" + ADDRHead + (ADDRtmp + i).ToString() + ADDRtmp16 + ";";
+                        RSTR += pid.ToString() + ":" + ADDRHead + (ADDRtmp + i).ToString() + ADDRBIT + ";";
                     }
                     return RSTR;
                 }

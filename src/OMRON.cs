@@ -17,10 +17,10 @@ namespace GARSATEC
         /// </summary>
         string[] AREA(string ADDR)
         {
-            string h1 = ADDR.Substring(0, 1);
-            string[] A = new string[] { h1 == "W" ? "M" : h1 == "D" ? "D" : "Y", h1 == "W" || h1 == "D" ? ADDR.Substring(1) : ADDR };
-            int t1;
-            return int.TryParse(A[1].Split('.')[0], out t1) ? A : null;
+            string HEAD = ADDR.Substring(0, 1);
+            string[] A = new string[] { HEAD == "W" ? "M" : HEAD == "D" ? "D" : "Y", HEAD == "W" || HEAD == "D" ? ADDR.Substring(1) : ADDR };
+            int N;
+            return int.TryParse(A[1].Split('.')[0], out N) ? A : null;
         }
         /// <summary>
         /// The bit modes 瞬动, 置位, 复位 and 反转 need "word.bit". A CIO or W bit is written as a
@@ -36,7 +36,7 @@ namespace GARSATEC
                 string[] A = AREA(ADDR);
                 if (A == null) return;
                 string[] W = A[1].Split('.');
-                string PLCADDR_ASC = "GET-DT," + A[0] + "," + W[0] + ",1";
+                string RCMD = "GET-DT," + A[0] + "," + W[0] + ",1";
                 if (MOD == "瞬动" || MOD == "置位" || MOD == "复位" || MOD == "反转")
                 {
                     string HexStr = Convert.ToInt32(W[1]).ToString("X");
@@ -45,11 +45,11 @@ namespace GARSATEC
                     {
                         if (A[0] == "D")
                         {
-                            DCON.SLADD(pid, "SET-DT,D," + W[0] + ",????", "DPT" + HexStr + "-" + v, PLCADDR_ASC, "");
+                            DCON.SLADD(pid, "SET-DT,D," + W[0] + ",????", "DPT" + HexStr + "-" + v, RCMD, "");
                         }
                         else if (v == "X")
                         {
-                            DCON.SLADD(pid, "SET-BIT," + A[0] + "," + W[0] + "." + HexStr + ",?", "BF", PLCADDR_ASC, "");
+                            DCON.SLADD(pid, "SET-BIT," + A[0] + "," + W[0] + "." + HexStr + ",?", "BF", RCMD, "");
                         }
                         else
                         {
@@ -63,7 +63,7 @@ namespace GARSATEC
                     // the result into the "????" placeholder, with VSTR as the step.
                     if (MOD == "字加" || MOD == "字减")
                     {
-                        DCON.SLADD(pid, "SET-DT," + A[0] + "," + W[0] + ",????", MOD == "字加" ? "D+" : "D-", PLCADDR_ASC, VSTR);
+                        DCON.SLADD(pid, "SET-DT," + A[0] + "," + W[0] + ",????", MOD == "字加" ? "D+" : "D-", RCMD, VSTR);
                     }
                     if (MOD == "双字加" || MOD == "双字减")
                     {
@@ -79,23 +79,23 @@ namespace GARSATEC
                     }
                     if (MOD == "多字写入")
                     {
-                        string[] tStrAry = VSTR.Split(',');
-                        ushort[] vbCu = new ushort[tStrAry.Length];
-                        for (int i = 0; i < tStrAry.Length; i++)
+                        string[] STRs = VSTR.Split(',');
+                        ushort[] Ws = new ushort[STRs.Length];
+                        for (int i = 0; i < STRs.Length; i++)
                         {
-                            vbCu[i] = Convert.ToUInt16(tStrAry[i]);
+                            Ws[i] = Convert.ToUInt16(STRs[i]);
                         }
-                        REG.SEND_WDs(pid, ADDR, vbCu);
+                        REG.SEND_WDs(pid, ADDR, Ws);
                     }
                     if (MOD == "字符串写入")
                     {
                         // Two bytes of the system code page per word, the first byte low: "AB"
                         // gives 0x4241.
-                        byte[] TStr = System.Text.Encoding.Default.GetBytes(VSTR);
-                        ushort[] WData = new ushort[TStr.Length / 2 + TStr.Length % 2];
-                        for (int i = 0; i < TStr.Length; i++)
+                        byte[] BT = System.Text.Encoding.Default.GetBytes(VSTR);
+                        ushort[] WData = new ushort[BT.Length / 2 + BT.Length % 2];
+                        for (int i = 0; i < BT.Length; i++)
                         {
-                            WData[i / 2] += (ushort)(TStr[i] << (i % 2 == 0 ? 0 : 8));
+                            WData[i / 2] += (ushort)(BT[i] << (i % 2 == 0 ? 0 : 8));
                         }
                         REG.SEND_WDs(pid, ADDR, WData);
                     }
@@ -161,15 +161,15 @@ namespace GARSATEC
         {
             try
             {
-                string[] ADDRarr = R.Split(',');
-                if (C == "RDTs" && ADDRarr[0] == "GET-DT")
+                string[] CMDS = R.Split(',');
+                if (C == "RDTs" && CMDS[0] == "GET-DT")
                 {
-                    string ADDRsub = Txt.Substring(6, Txt.Length - 9);
-                    string ADDRHead = ADDRarr[1] == "M" ? "W" : ADDRarr[1] == "D" ? "D" : "";
-                    int ADDRtmp = Convert.ToInt32(ADDRarr[2]);
-                    for (int i = 0; i * 4 < ADDRsub.Length; i++)
+                    string DATA = Txt.Substring(6, Txt.Length - 9);
+                    string ADDRHead = CMDS[1] == "M" ? "W" : CMDS[1] == "D" ? "D" : "";
+                    int ADDRtmp = Convert.ToInt32(CMDS[2]);
+                    for (int i = 0; i * 4 < DATA.Length; i++)
                     {
-                        REG.SET_WORD(pid, ADDRHead + (ADDRtmp + i).ToString(), Convert.ToUInt16(ADDRsub.Substring(i * 4, 4), 16));
+                        REG.SET_WORD(pid, ADDRHead + (ADDRtmp + i).ToString(), Convert.ToUInt16(DATA.Substring(i * 4, 4), 16));
                     }
                 }
             }
