@@ -26,13 +26,13 @@ namespace GARSATEC
                 if (MOD == "双字写入") { CIPs.SET_DWORD(pid, ADDR, (uint)Convert.ToInt64(VSTR)); }
                 if (MOD == "多字写入")
                 {
-                    string[] tmp = VSTR.Split(',');
-                    ushort[] toks = new ushort[tmp.Length];
-                    for (int i = 0; i < tmp.Length; i++)
+                    string[] STRs = VSTR.Split(',');
+                    ushort[] Ws = new ushort[STRs.Length];
+                    for (int i = 0; i < STRs.Length; i++)
                     {
-                        toks[i] = Convert.ToUInt16(tmp[i]);
+                        Ws[i] = Convert.ToUInt16(STRs[i]);
                     }
-                    CIPs.SET_WORDs(pid, ADDR, toks);
+                    CIPs.SET_WORDs(pid, ADDR, Ws);
                 }
                 if (MOD == "字符串写入") { CIPs.SET_STRING(pid, ADDR, VSTR); }
             }

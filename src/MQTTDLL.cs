@@ -37,7 +37,7 @@ namespace GARSATEC
 
         static MQTTDLL() { mosquitto_lib_init(); }
 
-        IntPtr M;
+        IntPtr MOSQ;
         //回调委托保存在字段中，免被回收
         ON_CONNECT OnConnect;
         ON_MESSAGE OnMessage;
@@ -47,21 +47,21 @@ namespace GARSATEC
         public MQTTDLL(int pid, string ComTxt)
         {
             String[] MD = ComTxt.Split(';');
-            M = mosquitto_new(null, true, IntPtr.Zero);
-            if (MD.Length > 4) mosquitto_username_pw_set(M, MD[3], MD[4]);
+            MOSQ = mosquitto_new(null, true, IntPtr.Zero);
+            if (MD.Length > 4) mosquitto_username_pw_set(MOSQ, MD[3], MD[4]);
             OnConnect = Connected;
             OnMessage = Received;
-            mosquitto_connect_callback_set(M, OnConnect);
-            mosquitto_message_callback_set(M, OnMessage);
-            mosquitto_connect_async(M, MD[1], MD.Length > 2 ? Convert.ToInt32(MD[2]) : 1883, 60);
-            mosquitto_loop_start(M);
+            mosquitto_connect_callback_set(MOSQ, OnConnect);
+            mosquitto_message_callback_set(MOSQ, OnMessage);
+            mosquitto_connect_async(MOSQ, MD[1], MD.Length > 2 ? Convert.ToInt32(MD[2]) : 1883, 60);
+            mosquitto_loop_start(MOSQ);
         }
 
         void Connected(IntPtr mosq, IntPtr obj, int rc)
         {
             lock (VAL)
             {
-                foreach (string T in VAL.Keys) mosquitto_subscribe(M, IntPtr.Zero, Z(T), 0);
+                foreach (string T in VAL.Keys) mosquitto_subscribe(MOSQ, IntPtr.Zero, TOPIC(T), 0);
             }
         }
 
@@ -81,7 +81,7 @@ namespace GARSATEC
         }
 
         //以 0 结尾的 UTF-8 主题
-        static byte[] Z(string T)
+        static byte[] TOPIC(string T)
         {
             return Encoding.UTF8.GetBytes(T + "\0");
         }
@@ -93,7 +93,7 @@ namespace GARSATEC
                 if (!VAL.ContainsKey(ADDR))
                 {
                     VAL[ADDR] = "";
-                    mosquitto_subscribe(M, IntPtr.Zero, Z(ADDR), 0);
+                    mosquitto_subscribe(MOSQ, IntPtr.Zero, TOPIC(ADDR), 0);
                 }
                 return VAL[ADDR];
             }
@@ -102,7 +102,7 @@ namespace GARSATEC
         public void SET_VAL(string ADDR, string VAL)
         {
             byte[] P = Encoding.UTF8.GetBytes(VAL);
-            mosquitto_publish(M, IntPtr.Zero, Z(ADDR), P.Length, P, 0, true);
+            mosquitto_publish(MOSQ, IntPtr.Zero, TOPIC(ADDR), P.Length, P, 0, true);
         }
     }
 }

@@ -117,9 +117,9 @@ namespace GARSATEC
                         }
                     }
                 }
-                catch (Exception a)
+                catch (Exception ex)
                 {
-                    new PClass().WErrTxt("OMRON_FINS_TCP TXD:" + a.ToString());
+                    new PClass().WErrTxt("OMRON_FINS_TCP TXD:" + ex.ToString());
                 }
                 return System.Text.Encoding.Default.GetBytes((TxTXT[0].Substring(0, 1) == "G") ? "Rnull" : "Wnull");
             }

@@ -67,9 +67,9 @@ namespace GARSATEC
                         return Encoding.Default.GetBytes("COM_SEND_OK");
                     }
                 }
-                catch (Exception a)
+                catch (Exception ex)
                 {
-                    new PClass().WErrTxt("OMRON_HOSTLINK TXD:" + a.ToString());
+                    new PClass().WErrTxt("OMRON_HOSTLINK TXD:" + ex.ToString());
                 }
                 return Encoding.Default.GetBytes((TxTXT[0].Substring(0, 1) == "G") ? "Rnull" : "Wnull");
             }

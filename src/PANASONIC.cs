@@ -34,9 +34,9 @@ namespace GARSATEC
             try
             {
                 if (ADDR.Length < 3) return;
-                string IAD = "";
-                string SEND = "";
-                string MD = "";
+                string CMD = "";
+                string ATYPE = "";
+                string RCMD = "";
                 if (MOD == "瞬动" || MOD == "置位" || MOD == "复位" || MOD == "反转")
                 {
                     string SB = ADDR.Substring(ADDR.Length - 1, 1);
@@ -45,10 +45,10 @@ namespace GARSATEC
                     {
                         // "DT100.F" -> 读 "GET-DT,D,100,1"，写 "SET-DT,D,100,????"，代码 "DPTF-1"
                         string N = ADDR.Substring(2, ADDR.Length - 4);
-                        IAD = "SET-DT,D," + N + ",????";
-                        MD = "GET-DT,D," + N + ",1";
-                        DCON.SLADD(pid, IAD, "DPT" + SB + "-" + VL, MD, "");
-                        if (MOD == "瞬动") DCON.SLADD(pid, IAD, "DPT" + SB + "-0", MD, "");
+                        CMD = "SET-DT,D," + N + ",????";
+                        RCMD = "GET-DT,D," + N + ",1";
+                        DCON.SLADD(pid, CMD, "DPT" + SB + "-" + VL, RCMD, "");
+                        if (MOD == "瞬动") DCON.SLADD(pid, CMD, "DPT" + SB + "-0", RCMD, "");
                         return;
                     }
                     if (ADDR.Substring(0, 1) == "Y" || ADDR.Substring(0, 1) == "R")
@@ -56,14 +56,14 @@ namespace GARSATEC
                         // "R1A" -> "SET-BIT,M,1.A,1"；反转读 "GET-DT,M,1,1"，值 "?" 由 COM 按读到的位取反
                         string A = ADDR.Substring(0, 1) == "Y" ? "Y" : "M";
                         string N = ADDR.Substring(1, ADDR.Length - 2);
-                        IAD = "SET-BIT," + A + "," + N + "." + SB;
+                        CMD = "SET-BIT," + A + "," + N + "." + SB;
                         if (MOD == "反转")
                         {
-                            DCON.SLADD(pid, IAD + ",?", "BF", "GET-DT," + A + "," + N + ",1", "");
+                            DCON.SLADD(pid, CMD + ",?", "BF", "GET-DT," + A + "," + N + ",1", "");
                             return;
                         }
-                        DCON.SLADD(pid, IAD + "," + VL, "PT", "", "");
-                        if (MOD == "瞬动") DCON.SLADD(pid, IAD + ",0", "PT", "", "");
+                        DCON.SLADD(pid, CMD + "," + VL, "PT", "", "");
+                        if (MOD == "瞬动") DCON.SLADD(pid, CMD + ",0", "PT", "", "");
                         // 置位、复位同时改 REG 里的位，不等回读
                         if (MOD != "瞬动") REG.SET_BIT(pid, ADDR, (ushort)(MOD == "置位" ? 1 : 0));
                     }
@@ -73,19 +73,19 @@ namespace GARSATEC
                 if (W == null) return;
                 if (MOD == "字加" || MOD == "字减")
                 {
-                    IAD = "SET-DT," + W[0] + "," + W[1] + ",????";
-                    MD = "GET-DT," + W[0] + "," + W[1] + ",1";
-                    SEND = MOD == "字加" ? "D+" : "D-";
+                    CMD = "SET-DT," + W[0] + "," + W[1] + ",????";
+                    RCMD = "GET-DT," + W[0] + "," + W[1] + ",1";
+                    ATYPE = MOD == "字加" ? "D+" : "D-";
                 }
                 if (MOD == "双字加" || MOD == "双字减")
                 {
-                    IAD = "SET-DT," + W[0] + "," + W[1] + ",????????";
-                    MD = "GET-DT," + W[0] + "," + W[1] + ",2";
-                    SEND = MOD == "双字加" ? "DD+" : "DD-";
+                    CMD = "SET-DT," + W[0] + "," + W[1] + ",????????";
+                    RCMD = "GET-DT," + W[0] + "," + W[1] + ",2";
+                    ATYPE = MOD == "双字加" ? "DD+" : "DD-";
                 }
-                if (IAD != "")
+                if (CMD != "")
                 {
-                    DCON.SLADD(pid, IAD, SEND, MD, VSTR);
+                    DCON.SLADD(pid, CMD, ATYPE, RCMD, VSTR);
                 }
                 if (MOD == "字写入")
                 {
@@ -152,12 +152,12 @@ namespace GARSATEC
                 if (W == null) return;
                 for (int N = 0; N < VAL.Length; N += 16)
                 {
-                    string IAD = "SET-DT," + W[0] + "," + (Convert.ToInt32(W[1]) + N) + ",";
+                    string CMD = "SET-DT," + W[0] + "," + (Convert.ToInt32(W[1]) + N) + ",";
                     for (int i = N; i < VAL.Length && i < N + 16; i++)
                     {
-                        IAD += HEX(pid, W[0], VAL[i].ToString("X4"));
+                        CMD += HEX(pid, W[0], VAL[i].ToString("X4"));
                     }
-                    DCON.SLADD(pid, IAD, "WDTs", "", "");
+                    DCON.SLADD(pid, CMD, "WDTs", "", "");
                 }
             }
             catch (Exception)

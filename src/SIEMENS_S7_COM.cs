@@ -187,9 +187,9 @@ namespace GARSATEC
                         RxTXT += "**\r";
                     }
                 }
-                catch (Exception a)
+                catch (Exception ex)
                 {
-                    new PClass().WErrTxt("SIEMENS_S7_COM RXD:" + a.ToString());
+                    new PClass().WErrTxt("SIEMENS_S7_COM RXD:" + ex.ToString());
                 }
                 return RxTXT;
             }
