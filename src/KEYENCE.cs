@@ -69,7 +69,6 @@ namespace GARSATEC
                     // clears it at once.
                     if (ADDR.Substring(0, 1) == "U")
                     {
-                        string[] ADDRUstr = ADDR.Substring(1, ADDR.Length - 1).Split('.');
                         if (MOD == "瞬动")
                         {
                             REG.SET_BIT(pid, ADDR, 1);						
@@ -81,7 +80,7 @@ namespace GARSATEC
                         }
                         if (MOD == "复位")
                         {
-                            REG.SET_BIT(pid, ADDR, (ushort)0);
+                            REG.SET_BIT(pid, ADDR, 0);
                         }
                         if (MOD == "反转")
                         {
@@ -166,8 +165,7 @@ namespace GARSATEC
                     {
                         // The value is parsed as an int and cut to its low 16 bits: "-1" stores
                         // 65535, and "70000" stores 4464.
-                        uint nT = (uint)Convert.ToInt32(VSTR);
-                        REG.SEND_WDs(pid, ADDR, new ushort[] {((ushort)nT) });
+                        REG.SEND_WDs(pid, ADDR, new ushort[] { (ushort)Convert.ToInt32(VSTR) });
                     }
                     if (MOD == "双字写入")
                     {

@@ -174,7 +174,7 @@ namespace GARSATEC
             {
                 if (socket != null) { socket.Close(); }
                 OutTime = true;
-                COM.ErrTxt += DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss") + " : " + ex.Message.ToString() + "\r\n";
+                COM.ErrTxt += DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss") + " : " + ex.Message + "\r\n";
                 // The caller holds LockTXD here, so queued commands wait out this pause too.
                 Thread.Sleep(2000);//通讯失败，等待2秒
             }

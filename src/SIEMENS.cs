@@ -56,9 +56,9 @@ namespace GARSATEC
                         TXD[1] = 1;
                         UInt16 ADDR = Convert.ToUInt16(CMDS[2]);
                         ADDR = (UInt16)(ADDR * 8);
-                        ADDR += (UInt16)Convert.ToUInt16(CMDS[3], 8);
-                        TXD[2] = (Byte)(((int)ADDR + OFFSET) >> 8);
-                        TXD[3] = (Byte)(((int)ADDR + OFFSET) & 0xFF);
+                        ADDR += Convert.ToUInt16(CMDS[3], 8);
+                        TXD[2] = (Byte)((ADDR + OFFSET) >> 8);
+                        TXD[3] = (Byte)((ADDR + OFFSET) & 0xFF);
                         TXD[4] = 0;
                         TXD[5] = 16;
                         return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
@@ -77,8 +77,8 @@ namespace GARSATEC
                     LEN = (UInt16)(LEN * 16);
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)(((int)ADDR2 + OFFSET) >> 8);
-                    TXD[3] = (Byte)(((int)ADDR2 + OFFSET) & 0xFF);
+                    TXD[2] = (Byte)((ADDR2 + OFFSET) >> 8);
+                    TXD[3] = (Byte)((ADDR2 + OFFSET) & 0xFF);
                     TXD[4] = (Byte)(LEN >> 8);
                     TXD[5] = (Byte)(LEN & 0xFF);
                     return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
@@ -105,8 +105,8 @@ namespace GARSATEC
                     TXD = new Byte[6];
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)(((int)ADDR2 + OFFSET) >> 8);
-                    TXD[3] = (Byte)(((int)ADDR2 + OFFSET) & 0xFF);
+                    TXD[2] = (Byte)((ADDR2 + OFFSET) >> 8);
+                    TXD[3] = (Byte)((ADDR2 + OFFSET) & 0xFF);
                     // A Modbus single-coil write uses 0xFF00 for on. Any value other than 1 sends
                     // 0x0000.
                     TXD[4] = (VAL == 1) ? (Byte)0xFF : (Byte)0x00;
@@ -126,8 +126,8 @@ namespace GARSATEC
                     TXD = new Byte[7 + LEN2 * 2];
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)(((int)ADDR2 + OFFSET) >> 8);
-                    TXD[3] = (Byte)(((int)ADDR2 + OFFSET) & 0xFF);
+                    TXD[2] = (Byte)((ADDR2 + OFFSET) >> 8);
+                    TXD[3] = (Byte)((ADDR2 + OFFSET) & 0xFF);
                     TXD[4] = (Byte)(LEN >> 8);
                     TXD[5] = (Byte)(LEN & 0xFF);
                     TXD[6] = (Byte)(LEN2 * 2);
@@ -137,8 +137,8 @@ namespace GARSATEC
                         String DATA = CMDS[3].Substring(K, 4);
                         // The second hex pair goes first in the frame. Value 0x1234, built as
                         // "3412" by SEND_SET_WD, is sent as 0x12, 0x34.
-                        TXD[I + 1] = (Byte)(Convert.ToByte(DATA.Substring(0, 2), 16));
-                        TXD[I] = (Byte)(Convert.ToByte(DATA.Substring(2, 2), 16));
+                        TXD[I + 1] = Convert.ToByte(DATA.Substring(0, 2), 16);
+                        TXD[I] = Convert.ToByte(DATA.Substring(2, 2), 16);
                         K += 4;
                     }
                     return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
@@ -163,8 +163,8 @@ namespace GARSATEC
                     {
                         // Pairs are swapped as for function 15, so "3412" puts 0x1234 in the
                         // register.
-                        TXD[I + 1] = (Byte)(Convert.ToByte(CMDS[3].Substring(K, 2), 16));
-                        TXD[I] = (Byte)(Convert.ToByte(CMDS[3].Substring(K + 2, 2), 16));
+                        TXD[I + 1] = Convert.ToByte(CMDS[3].Substring(K, 2), 16);
+                        TXD[I] = Convert.ToByte(CMDS[3].Substring(K + 2, 2), 16);
                         K += 4;
                     }
                     return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
@@ -190,7 +190,7 @@ namespace GARSATEC
                 try
                 {
                     C.serialPort.Write(TXD, 0, TXD.Length);
-                    return Encoding.Default.GetBytes("COM_SEND_OK"); ;
+                    return Encoding.Default.GetBytes("COM_SEND_OK");
                 }
                 catch (Exception)
                 {

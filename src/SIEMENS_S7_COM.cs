@@ -135,7 +135,7 @@ namespace GARSATEC
                 // 断开后下次重新连接
                 if (socket != null) { socket.Close(); }
                 OutTime = true; IsRun = false; COM.SendCount[2 + PID]++;
-                COM.ErrTxt += DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss") + " : " + ex.Message.ToString() + "\r\n";
+                COM.ErrTxt += DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss") + " : " + ex.Message + "\r\n";
                 Thread.Sleep(2000);//通讯失败，等待2秒
             }
             return null;
@@ -152,7 +152,7 @@ namespace GARSATEC
             while (n < GetData.Length)
             {
                 int r = socket.Receive(GetData, n, GetData.Length - n, SocketFlags.None);
-                if (r == 0) { throw new SocketException(10054); }
+                if (r == 0) { throw new SocketException((int)SocketError.ConnectionReset); }
                 n += r;
                 if (n == 4 && GetData.Length == 4) { Array.Resize(ref GetData, (GetData[2] << 8) + GetData[3]); }
             }
