@@ -243,7 +243,7 @@ namespace GARSATEC
             lock (LockGBYTEs)
             {
 
-                int bl = 1;
+                int SIZE = 1;
                 ushort[] SH = new ushort[LEN];
                 ushort s = 0;
                 // ST + LEN is registered as the length so the cache entry covers the requested
@@ -254,13 +254,13 @@ namespace GARSATEC
                 if (VAL[0] != "" && VAL[1] != "")
                 {
                     string[] DAT = VAL[1].Split(',');
-                    if (DAT.Length >= bl)
+                    if (DAT.Length >= SIZE)
                     {
-                        int byl = DAT.Length / bl;
+                        int COUNT = DAT.Length / SIZE;
                         int v = 0;
-                        for (int i = ST; (i < ST + LEN) && (i < byl); i++)
+                        for (int i = ST; (i < ST + LEN) && (i < COUNT); i++)
                         {
-                            s = Convert.ToUInt16(DAT[i * bl], 16);
+                            s = Convert.ToUInt16(DAT[i * SIZE], 16);
                             SH[v] = s;
                             v++;
                         }
@@ -276,7 +276,7 @@ namespace GARSATEC
         {
             lock (LockGWORDs)
             {
-                int bl = 2;
+                int SIZE = 2;
                 ushort[] SH = new ushort[LEN];
                 ushort s = 0;
                 string[] VAL = GETVAL(pid, ADDR, ST + LEN);
@@ -285,17 +285,17 @@ namespace GARSATEC
                     if (VAL[0] != "" && VAL[1] != "")
                     {
                         string[] DAT = VAL[1].Split(',');
-                        if (DAT.Length >= bl)
+                        if (DAT.Length >= SIZE)
                         {
-                            // byl counts whole elements; a trailing odd byte is ignored.
-                            int byl = DAT.Length / bl;
+                            // COUNT is the number of whole elements; a trailing odd byte is ignored.
+                            int COUNT = DAT.Length / SIZE;
                             int v = 0;
-                            for (int i = ST; (i < ST + LEN) && (i < byl); i++)
+                            for (int i = ST; (i < ST + LEN) && (i < COUNT); i++)
                             {
                                 // Little-endian: stored "34,12" gives 0x1234; element i uses bytes
                                 // 2i and 2i+1.
-                                s = Convert.ToUInt16(DAT[i * bl + 1], 16);
-                                s = (ushort)((s << 8) + Convert.ToUInt16(DAT[i * bl], 16));
+                                s = Convert.ToUInt16(DAT[i * SIZE + 1], 16);
+                                s = (ushort)((s << 8) + Convert.ToUInt16(DAT[i * SIZE], 16));
                                 SH[v] = s;
                                 v++;
                             }
@@ -313,31 +313,31 @@ namespace GARSATEC
             }
         }
         private static object LockGDWORDs = new object();
-        //访问收发的WORD值
+        //访问收发的DOUBLE WORD值
         public static uint[] GDWORDs(int pid, string ADDR, int ST, int LEN)
         {
             lock (LockGDWORDs)
             {
-                int bl = 4;
+                int SIZE = 4;
                 uint[] SH = new uint[LEN];
                 uint s = 0;
                 string[] VAL = GETVAL(pid, ADDR, ST + LEN);
                 if (VAL[0] != "" && VAL[1] != "")
                 {
                     string[] DAT = VAL[1].Split(',');
-                    if (DAT.Length >= bl)
+                    if (DAT.Length >= SIZE)
                     {
                         // Four bytes per element, lowest byte first: "78,56,34,12" gives
                         // 0x12345678. There is no try block here, so malformed hex throws to the
                         // caller.
-                        int byl = DAT.Length / bl;
+                        int COUNT = DAT.Length / SIZE;
                         int v = 0;
-                        for (int i = ST; (i < ST + LEN) && (i < byl); i++)
+                        for (int i = ST; (i < ST + LEN) && (i < COUNT); i++)
                         {
-                            s = Convert.ToUInt32(DAT[i * bl + 3], 16);
-                            s = (s << 8) + Convert.ToUInt32(DAT[i * bl + 2], 16);
-                            s = (s << 8) + Convert.ToUInt32(DAT[i * bl + 1], 16);
-                            s = (s << 8) + Convert.ToUInt32(DAT[i * bl], 16);
+                            s = Convert.ToUInt32(DAT[i * SIZE + 3], 16);
+                            s = (s << 8) + Convert.ToUInt32(DAT[i * SIZE + 2], 16);
+                            s = (s << 8) + Convert.ToUInt32(DAT[i * SIZE + 1], 16);
+                            s = (s << 8) + Convert.ToUInt32(DAT[i * SIZE], 16);
                             SH[v] = s;
                             v++;
                         }
@@ -348,35 +348,35 @@ namespace GARSATEC
             }
         }
         private static object LockGLWORDs = new object();
-        //访问收发的WORD值
+        //访问收发的LONG WORD值
         public static ulong[] GLWORDs(int pid, string ADDR, int ST, int LEN)
         {
             lock (LockGLWORDs)
             {
-                int bl = 8;
+                int SIZE = 8;
                 ulong[] SH = new ulong[LEN];
                 ulong s = 0;
                 string[] VAL = GETVAL(pid, ADDR, ST + LEN);
                 if (VAL[0] != "" && VAL[1] != "")
                 {
                     string[] DAT = VAL[1].Split(',');
-                    if (DAT.Length >= bl)
+                    if (DAT.Length >= SIZE)
                     {
-                        int byl = DAT.Length / bl;
+                        int COUNT = DAT.Length / SIZE;
                         int v = 0;
-                        for (int i = ST; (i < ST + LEN) && (i < byl); i++)
+                        for (int i = ST; (i < ST + LEN) && (i < COUNT); i++)
                         {
                             // Eight bytes per element, built from the highest byte down, so
                             // "1,0,0,0,0,0,0,0" gives 1.
-                            s = Convert.ToUInt64(DAT[i * bl + 7], 16);
-                            s = (s << 8) + Convert.ToUInt64(DAT[i * bl + 6], 16);
-                            s = (s << 8) + Convert.ToUInt64(DAT[i * bl + 5], 16);
-                            s = (s << 8) + Convert.ToUInt64(DAT[i * bl + 4], 16);
+                            s = Convert.ToUInt64(DAT[i * SIZE + 7], 16);
+                            s = (s << 8) + Convert.ToUInt64(DAT[i * SIZE + 6], 16);
+                            s = (s << 8) + Convert.ToUInt64(DAT[i * SIZE + 5], 16);
+                            s = (s << 8) + Convert.ToUInt64(DAT[i * SIZE + 4], 16);
 
-                            s = (s << 8) + Convert.ToUInt64(DAT[i * bl + 3], 16);
-                            s = (s << 8) + Convert.ToUInt64(DAT[i * bl + 2], 16);
-                            s = (s << 8) + Convert.ToUInt64(DAT[i * bl + 1], 16);
-                            s = (s << 8) + Convert.ToUInt64(DAT[i * bl], 16);
+                            s = (s << 8) + Convert.ToUInt64(DAT[i * SIZE + 3], 16);
+                            s = (s << 8) + Convert.ToUInt64(DAT[i * SIZE + 2], 16);
+                            s = (s << 8) + Convert.ToUInt64(DAT[i * SIZE + 1], 16);
+                            s = (s << 8) + Convert.ToUInt64(DAT[i * SIZE], 16);
                             SH[v] = s;
                             v++;
                         }
