@@ -64,21 +64,21 @@ namespace GARSATEC
                         return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
                     }
                 }
-                UInt16 ADDR2 = 0;
+                UInt16 START = 0;
                 UInt16 LEN = 0;
                 if ((FUN == 1) || (FUN == 2))
                 {
-                    ADDR2 = Convert.ToUInt16(CMDS[2]);
+                    START = Convert.ToUInt16(CMDS[2]);
                     LEN = Convert.ToUInt16(CMDS[3]);
                     int OFFSET = 0;
                     if (CMDS[1] == "Q") { OFFSET = MRTU.Yoffset; }
                     if (CMDS[1] == "M") { OFFSET = MRTU.Roffset; }
-                    ADDR2 = (UInt16)(ADDR2 * 8);
+                    START = (UInt16)(START * 8);
                     LEN = (UInt16)(LEN * 16);
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)((ADDR2 + OFFSET) >> 8);
-                    TXD[3] = (Byte)((ADDR2 + OFFSET) & 0xFF);
+                    TXD[2] = (Byte)((START + OFFSET) >> 8);
+                    TXD[3] = (Byte)((START + OFFSET) & 0xFF);
                     TXD[4] = (Byte)(LEN >> 8);
                     TXD[5] = (Byte)(LEN & 0xFF);
                     return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
@@ -87,26 +87,26 @@ namespace GARSATEC
                 {
                     // V addresses count bytes and a register holds two, so V100 is register 50. An
                     // odd address rounds down.
-                    ADDR2 = (UInt16)(Convert.ToUInt16(CMDS[2]) / 2);
+                    START = (UInt16)(Convert.ToUInt16(CMDS[2]) / 2);
                     LEN = Convert.ToUInt16(CMDS[3]);
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)(ADDR2 >> 8);
-                    TXD[3] = (Byte)(ADDR2 & 0xFF);
+                    TXD[2] = (Byte)(START >> 8);
+                    TXD[3] = (Byte)(START & 0xFF);
                     TXD[4] = (Byte)(LEN >> 8);
                     TXD[5] = (Byte)(LEN & 0xFF);
                     return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
                 }
                 else if (FUN == 5)
                 {
-                    ADDR2 = (UInt16)(Convert.ToUInt16(CMDS[2]) * 8 + Convert.ToUInt16(CMDS[3], 8));
+                    START = (UInt16)(Convert.ToUInt16(CMDS[2]) * 8 + Convert.ToUInt16(CMDS[3], 8));
                     int OFFSET = (CMDS[1] == "Q") ? MRTU.Yoffset : MRTU.Roffset;
                     int VAL = Convert.ToInt32(CMDS[4]);
                     TXD = new Byte[6];
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)((ADDR2 + OFFSET) >> 8);
-                    TXD[3] = (Byte)((ADDR2 + OFFSET) & 0xFF);
+                    TXD[2] = (Byte)((START + OFFSET) >> 8);
+                    TXD[3] = (Byte)((START + OFFSET) & 0xFF);
                     // A Modbus single-coil write uses 0xFF00 for on. Any value other than 1 sends
                     // 0x0000.
                     TXD[4] = (VAL == 1) ? (Byte)0xFF : (Byte)0x00;
@@ -116,21 +116,21 @@ namespace GARSATEC
                 else if (FUN == 15)
                 {
                     // CMDS[3] is one hex string with four digits per word, as for function 16.
-                    // LEN2 words give LEN2*16 coils and LEN2*2 data bytes after the byte count.
-                    ADDR2 = Convert.ToUInt16(CMDS[2]);
+                    // WLEN words give WLEN*16 coils and WLEN*2 data bytes after the byte count.
+                    START = Convert.ToUInt16(CMDS[2]);
                     LEN = (UInt16)(CMDS[3].Length / 4);
-                    UInt16 LEN2 = LEN;
+                    UInt16 WLEN = LEN;
                     int OFFSET = (CMDS[1] == "Q") ? MRTU.Yoffset : MRTU.Roffset;
-                    ADDR2 = (UInt16)(ADDR2 * 8);
+                    START = (UInt16)(START * 8);
                     LEN = (UInt16)(LEN * 16);
-                    TXD = new Byte[7 + LEN2 * 2];
+                    TXD = new Byte[7 + WLEN * 2];
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)((ADDR2 + OFFSET) >> 8);
-                    TXD[3] = (Byte)((ADDR2 + OFFSET) & 0xFF);
+                    TXD[2] = (Byte)((START + OFFSET) >> 8);
+                    TXD[3] = (Byte)((START + OFFSET) & 0xFF);
                     TXD[4] = (Byte)(LEN >> 8);
                     TXD[5] = (Byte)(LEN & 0xFF);
-                    TXD[6] = (Byte)(LEN2 * 2);
+                    TXD[6] = (Byte)(WLEN * 2);
                     int K = 0;
                     for (int I = 7; I < TXD.Length; I += 2)
                     {
@@ -148,13 +148,13 @@ namespace GARSATEC
                     // CMDS[3] is one hex string with four digits per register. Characters past the
                     // last full group of four are ignored. Example: "SET-DT,V,00100,34127856"
                     // writes 2 registers from register 50.
-                    ADDR2 = (UInt16)(Convert.ToUInt16(CMDS[2]) / 2);
+                    START = (UInt16)(Convert.ToUInt16(CMDS[2]) / 2);
                     LEN = (UInt16)(CMDS[3].Length / 4);
                     TXD = new Byte[7 + LEN * 2];
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)(ADDR2 >> 8);
-                    TXD[3] = (Byte)(ADDR2 & 0xFF);
+                    TXD[2] = (Byte)(START >> 8);
+                    TXD[3] = (Byte)(START & 0xFF);
                     TXD[4] = (Byte)(LEN >> 8);
                     TXD[5] = (Byte)(LEN & 0xFF);
                     TXD[6] = (Byte)(LEN * 2);
