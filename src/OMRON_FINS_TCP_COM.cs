@@ -117,9 +117,9 @@ namespace GARSATEC
                         }
                     }
                 }
-                catch (Exception a)
+                catch (Exception ex)
                 {
-                    new PClass().WErrTxt("OMRON_FINS_TCP TXD:" + a.ToString());
+                    new PClass().WErrTxt("OMRON_FINS_TCP TXD:" + ex.ToString());
                 }
                 return System.Text.Encoding.Default.GetBytes((TxTXT[0].Substring(0, 1) == "G") ? "Rnull" : "Wnull");
             }
@@ -174,7 +174,7 @@ namespace GARSATEC
             {
                 if (socket != null) { socket.Close(); }
                 OutTime = true;
-                COM.ErrTxt += DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss") + " : " + ex.Message.ToString() + "\r\n";
+                COM.ErrTxt += DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss") + " : " + ex.Message + "\r\n";
                 // The caller holds LockTXD here, so queued commands wait out this pause too.
                 Thread.Sleep(2000);//通讯失败，等待2秒
             }

@@ -56,29 +56,29 @@ namespace GARSATEC
                         TXD[1] = 1;
                         UInt16 ADDR = Convert.ToUInt16(CMDS[2]);
                         ADDR = (UInt16)(ADDR * 8);
-                        ADDR += (UInt16)Convert.ToUInt16(CMDS[3], 8);
-                        TXD[2] = (Byte)(((int)ADDR + OFFSET) >> 8);
-                        TXD[3] = (Byte)(((int)ADDR + OFFSET) & 0xFF);
+                        ADDR += Convert.ToUInt16(CMDS[3], 8);
+                        TXD[2] = (Byte)((ADDR + OFFSET) >> 8);
+                        TXD[3] = (Byte)((ADDR + OFFSET) & 0xFF);
                         TXD[4] = 0;
                         TXD[5] = 16;
                         return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
                     }
                 }
-                UInt16 ADDR2 = 0;
+                UInt16 START = 0;
                 UInt16 LEN = 0;
                 if ((FUN == 1) || (FUN == 2))
                 {
-                    ADDR2 = Convert.ToUInt16(CMDS[2]);
+                    START = Convert.ToUInt16(CMDS[2]);
                     LEN = Convert.ToUInt16(CMDS[3]);
                     int OFFSET = 0;
                     if (CMDS[1] == "Q") { OFFSET = MRTU.Yoffset; }
                     if (CMDS[1] == "M") { OFFSET = MRTU.Roffset; }
-                    ADDR2 = (UInt16)(ADDR2 * 8);
+                    START = (UInt16)(START * 8);
                     LEN = (UInt16)(LEN * 16);
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)(((int)ADDR2 + OFFSET) >> 8);
-                    TXD[3] = (Byte)(((int)ADDR2 + OFFSET) & 0xFF);
+                    TXD[2] = (Byte)((START + OFFSET) >> 8);
+                    TXD[3] = (Byte)((START + OFFSET) & 0xFF);
                     TXD[4] = (Byte)(LEN >> 8);
                     TXD[5] = (Byte)(LEN & 0xFF);
                     return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
@@ -87,26 +87,26 @@ namespace GARSATEC
                 {
                     // V addresses count bytes and a register holds two, so V100 is register 50. An
                     // odd address rounds down.
-                    ADDR2 = (UInt16)(Convert.ToUInt16(CMDS[2]) / 2);
+                    START = (UInt16)(Convert.ToUInt16(CMDS[2]) / 2);
                     LEN = Convert.ToUInt16(CMDS[3]);
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)(ADDR2 >> 8);
-                    TXD[3] = (Byte)(ADDR2 & 0xFF);
+                    TXD[2] = (Byte)(START >> 8);
+                    TXD[3] = (Byte)(START & 0xFF);
                     TXD[4] = (Byte)(LEN >> 8);
                     TXD[5] = (Byte)(LEN & 0xFF);
                     return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
                 }
                 else if (FUN == 5)
                 {
-                    ADDR2 = (UInt16)(Convert.ToUInt16(CMDS[2]) * 8 + Convert.ToUInt16(CMDS[3], 8));
+                    START = (UInt16)(Convert.ToUInt16(CMDS[2]) * 8 + Convert.ToUInt16(CMDS[3], 8));
                     int OFFSET = (CMDS[1] == "Q") ? MRTU.Yoffset : MRTU.Roffset;
                     int VAL = Convert.ToInt32(CMDS[4]);
                     TXD = new Byte[6];
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)(((int)ADDR2 + OFFSET) >> 8);
-                    TXD[3] = (Byte)(((int)ADDR2 + OFFSET) & 0xFF);
+                    TXD[2] = (Byte)((START + OFFSET) >> 8);
+                    TXD[3] = (Byte)((START + OFFSET) & 0xFF);
                     // A Modbus single-coil write uses 0xFF00 for on. Any value other than 1 sends
                     // 0x0000.
                     TXD[4] = (VAL == 1) ? (Byte)0xFF : (Byte)0x00;
@@ -116,29 +116,29 @@ namespace GARSATEC
                 else if (FUN == 15)
                 {
                     // CMDS[3] is one hex string with four digits per word, as for function 16.
-                    // LEN2 words give LEN2*16 coils and LEN2*2 data bytes after the byte count.
-                    ADDR2 = Convert.ToUInt16(CMDS[2]);
+                    // WLEN words give WLEN*16 coils and WLEN*2 data bytes after the byte count.
+                    START = Convert.ToUInt16(CMDS[2]);
                     LEN = (UInt16)(CMDS[3].Length / 4);
-                    UInt16 LEN2 = LEN;
+                    UInt16 WLEN = LEN;
                     int OFFSET = (CMDS[1] == "Q") ? MRTU.Yoffset : MRTU.Roffset;
-                    ADDR2 = (UInt16)(ADDR2 * 8);
+                    START = (UInt16)(START * 8);
                     LEN = (UInt16)(LEN * 16);
-                    TXD = new Byte[7 + LEN2 * 2];
+                    TXD = new Byte[7 + WLEN * 2];
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)(((int)ADDR2 + OFFSET) >> 8);
-                    TXD[3] = (Byte)(((int)ADDR2 + OFFSET) & 0xFF);
+                    TXD[2] = (Byte)((START + OFFSET) >> 8);
+                    TXD[3] = (Byte)((START + OFFSET) & 0xFF);
                     TXD[4] = (Byte)(LEN >> 8);
                     TXD[5] = (Byte)(LEN & 0xFF);
-                    TXD[6] = (Byte)(LEN2 * 2);
+                    TXD[6] = (Byte)(WLEN * 2);
                     int K = 0;
                     for (int I = 7; I < TXD.Length; I += 2)
                     {
                         String DATA = CMDS[3].Substring(K, 4);
                         // The second hex pair goes first in the frame. Value 0x1234, built as
                         // "3412" by SEND_SET_WD, is sent as 0x12, 0x34.
-                        TXD[I + 1] = (Byte)(Convert.ToByte(DATA.Substring(0, 2), 16));
-                        TXD[I] = (Byte)(Convert.ToByte(DATA.Substring(2, 2), 16));
+                        TXD[I + 1] = Convert.ToByte(DATA.Substring(0, 2), 16);
+                        TXD[I] = Convert.ToByte(DATA.Substring(2, 2), 16);
                         K += 4;
                     }
                     return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
@@ -148,13 +148,13 @@ namespace GARSATEC
                     // CMDS[3] is one hex string with four digits per register. Characters past the
                     // last full group of four are ignored. Example: "SET-DT,V,00100,34127856"
                     // writes 2 registers from register 50.
-                    ADDR2 = (UInt16)(Convert.ToUInt16(CMDS[2]) / 2);
+                    START = (UInt16)(Convert.ToUInt16(CMDS[2]) / 2);
                     LEN = (UInt16)(CMDS[3].Length / 4);
                     TXD = new Byte[7 + LEN * 2];
                     TXD[0] = ID;
                     TXD[1] = FUN;
-                    TXD[2] = (Byte)(ADDR2 >> 8);
-                    TXD[3] = (Byte)(ADDR2 & 0xFF);
+                    TXD[2] = (Byte)(START >> 8);
+                    TXD[3] = (Byte)(START & 0xFF);
                     TXD[4] = (Byte)(LEN >> 8);
                     TXD[5] = (Byte)(LEN & 0xFF);
                     TXD[6] = (Byte)(LEN * 2);
@@ -163,8 +163,8 @@ namespace GARSATEC
                     {
                         // Pairs are swapped as for function 15, so "3412" puts 0x1234 in the
                         // register.
-                        TXD[I + 1] = (Byte)(Convert.ToByte(CMDS[3].Substring(K, 2), 16));
-                        TXD[I] = (Byte)(Convert.ToByte(CMDS[3].Substring(K + 2, 2), 16));
+                        TXD[I + 1] = Convert.ToByte(CMDS[3].Substring(K, 2), 16);
+                        TXD[I] = Convert.ToByte(CMDS[3].Substring(K + 2, 2), 16);
                         K += 4;
                     }
                     return (C.ComType[0] != "SIEMENS_MODBUS_TCP") ? MRTUTXD(MRTU, C, TXD) : MRTU.TSEND(TXD);
@@ -190,7 +190,7 @@ namespace GARSATEC
                 try
                 {
                     C.serialPort.Write(TXD, 0, TXD.Length);
-                    return Encoding.Default.GetBytes("COM_SEND_OK"); ;
+                    return Encoding.Default.GetBytes("COM_SEND_OK");
                 }
                 catch (Exception)
                 {
