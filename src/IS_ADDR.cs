@@ -135,14 +135,14 @@ namespace GARSATEC
                 if (ADDR.Substring(0, 1) == "R" && addrstr.Length == 1 &&
                       System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(1, addrstr[0].Length - 1), "^[0-9]+$"))
                 {
-                    string abc123 = addrstr[0].Substring(1, addrstr[0].Length - 1).PadLeft(3, '0');
-                    if (Convert.ToInt32(abc123.Substring(abc123.Length - 2, 2)) < 16) return true;
+                    string digits = addrstr[0].Substring(1, addrstr[0].Length - 1).PadLeft(3, '0');
+                    if (Convert.ToInt32(digits.Substring(digits.Length - 2, 2)) < 16) return true;
                 }
                 if (ADDR.Substring(0, 2) == "MR" && ADDR.Length > 2 && addrstr.Length == 1 &&
                      System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(2, addrstr[0].Length - 2), "^[0-9]+$"))
                 {
-                    string abc123 = addrstr[0].Substring(2, addrstr[0].Length - 2).PadLeft(3, '0');
-                    if (Convert.ToInt32(abc123.Substring(abc123.Length - 2, 2)) < 16) return true;
+                    string digits = addrstr[0].Substring(2, addrstr[0].Length - 2).PadLeft(3, '0');
+                    if (Convert.ToInt32(digits.Substring(digits.Length - 2, 2)) < 16) return true;
                 }
                 if (ADDR.Substring(0, 2) == "DM" && addrstr[0].Length > 2 && addrstr.Length == 2 &&
                     System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(2, addrstr[0].Length - 2), "^[0-9]+$")
@@ -157,14 +157,14 @@ namespace GARSATEC
                 if (ADDR.Substring(0, 1) == "R" && addrstr.Length == 1 &&
                     System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(1, addrstr[0].Length - 1), "^[0-9]+$"))
                 {
-                    string abc123 = addrstr[0].Substring(1, addrstr[0].Length - 1).PadLeft(3, '0');
-                    if (Convert.ToInt32(abc123.Substring(abc123.Length - 2, 2)) < 16) return true;
+                    string digits = addrstr[0].Substring(1, addrstr[0].Length - 1).PadLeft(3, '0');
+                    if (Convert.ToInt32(digits.Substring(digits.Length - 2, 2)) < 16) return true;
                 }
                 if (ADDR.Substring(0, 2) == "MR" && addrstr[0].Length > 2 && addrstr.Length == 1 &&
                     System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(2, addrstr[0].Length - 2), "^[0-9]+$"))
                 {
-                    string abc123 = addrstr[0].Substring(2, addrstr[0].Length - 2).PadLeft(3, '0');
-                    if (Convert.ToInt32(abc123.Substring(abc123.Length - 2, 2)) < 16) return true;
+                    string digits = addrstr[0].Substring(2, addrstr[0].Length - 2).PadLeft(3, '0');
+                    if (Convert.ToInt32(digits.Substring(digits.Length - 2, 2)) < 16) return true;
                 }
                 // Word forms: DM or U plus digits with no dot. R and MR keep the same
                 // last-two-digits rule as for bits.
