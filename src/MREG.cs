@@ -162,12 +162,12 @@ namespace GARSATEC
                 if (int.TryParse(ADDR.Split('.')[0], out int iad))
                 {
                     int len = 16;
-                    bool is7bit = CMD == "D" || CMD == "A";
+                    bool isWordArea = CMD == "D" || CMD == "A";
                     // A shares the D name setting in IS7BIT, so checking "D" also covers A.
-                    if (is7bit) len = new MREG().IS7BIT(pid, "D") ? 2 : 1;
+                    if (isWordArea) len = new MREG().IS7BIT(pid, "D") ? 2 : 1;
                     uint val1 = Convert.ToUInt32(GET_MWd(pid, CMD, ADDR));
                     uint val2 = Convert.ToUInt32(GET_MWd(pid, CMD, (iad + len).ToString()));
-                    if (COM.IS_DW_MAXEND[pid]&& is7bit) return (val1 << 16) + val2;
+                    if (COM.IS_DW_MAXEND[pid]&& isWordArea) return (val1 << 16) + val2;
                     return val1 + (val2 << 16);
                 }
             }
@@ -222,29 +222,29 @@ namespace GARSATEC
                             // this lands on the same word and bit as iad / 16 and iad % 16. For
                             // example, 27 gives byte 3, which is odd, so word 1 and bit 3 + 8 =
                             // 11.
-                            int bit = iad / 8, ndx = iad % 8;
-                            int ins = bit % 2 == 1 ? 1 : 0;
-                            bit = bit / 2;
+                            int word = iad / 8, ndx = iad % 8;
+                            int ins = word % 2 == 1 ? 1 : 0;
+                            word = word / 2;
                             if (ins == 1) ndx += 8;
                             // A word starting at bit ndx spans two stored words, so the next one
                             // is joined as the upper 16 bits before shifting. At ndx 0 it is not
                             // read at all. With ndx 4 the result is bits 4 to 19.
-                            if (CMD == "X") return (ushort)(((ndx == 0 ? 0 : REG.GX(pid, bit + 1) << 16)
-                                        + REG.GX(pid, bit)) >> (ndx)&0xFFFF);
-                            if (CMD == "Y") return (ushort)(((ndx == 0 ? 0 : REG.GY(pid, bit + 1) << 16)
-                                        + REG.GY(pid, bit)) >> (ndx) & 0xFFFF);
-                            if (CMD == "M") return (ushort)(((ndx == 0 ? 0 : REG.GR(pid, bit + 1) << 16)
-                                    + REG.GR(pid, bit)) >> (ndx) & 0xFFFF);
+                            if (CMD == "X") return (ushort)(((ndx == 0 ? 0 : REG.GX(pid, word + 1) << 16)
+                                        + REG.GX(pid, word)) >> (ndx)&0xFFFF);
+                            if (CMD == "Y") return (ushort)(((ndx == 0 ? 0 : REG.GY(pid, word + 1) << 16)
+                                        + REG.GY(pid, word)) >> (ndx) & 0xFFFF);
+                            if (CMD == "M") return (ushort)(((ndx == 0 ? 0 : REG.GR(pid, word + 1) << 16)
+                                    + REG.GR(pid, word)) >> (ndx) & 0xFFFF);
                         }
                         else
                         {
-                            int bit = iad / 16, ndx = iad % 16;
-                            if (CMD == "X") return (ushort)(((ndx == 0 ? 0 : REG.GX(pid, bit + 1) << 16)
-                                       + REG.GX(pid, bit)) >> (ndx) & 0xFFFF);
-                            if (CMD == "Y") return (ushort)(((ndx == 0 ? 0 : REG.GY(pid, bit + 1) << 16)
-                                       + REG.GY(pid, bit)) >> (ndx) & 0xFFFF);
-                            if (CMD == "M") return (ushort)(((ndx == 0 ? 0 : REG.GR(pid, bit + 1) << 16)
-                                       + REG.GR(pid, bit)) >> (ndx) & 0xFFFF);
+                            int word = iad / 16, ndx = iad % 16;
+                            if (CMD == "X") return (ushort)(((ndx == 0 ? 0 : REG.GX(pid, word + 1) << 16)
+                                       + REG.GX(pid, word)) >> (ndx) & 0xFFFF);
+                            if (CMD == "Y") return (ushort)(((ndx == 0 ? 0 : REG.GY(pid, word + 1) << 16)
+                                       + REG.GY(pid, word)) >> (ndx) & 0xFFFF);
+                            if (CMD == "M") return (ushort)(((ndx == 0 ? 0 : REG.GR(pid, word + 1) << 16)
+                                       + REG.GR(pid, word)) >> (ndx) & 0xFFFF);
                         }
                     }
                 }
@@ -270,30 +270,30 @@ namespace GARSATEC
                         if (new MREG().IS7BIT(pid, Caddr[0]))
                         {
                             int ndx = iad % 8;
-                            int  bit= iad / 8;
-                            int ins = bit % 2 == 1 ? 1 : 0;
-                            bit = bit / 2;
+                            int  word= iad / 8;
+                            int ins = word % 2 == 1 ? 1 : 0;
+                            word = word / 2;
                             if (ins == 1) ndx += 8;
                             if ((Caddr[0] == "D"|| Caddr[0] == "A")&& STR.Length == 2&&new MARP().Is16Hex(STR[1]))
                             {
                                 ndx = Convert.ToByte(STR[1], 16);
                                 return (ushort)(Caddr[0] == "D" ? (REG.GD(pid, iad) >> (ndx)) & 1 : (REG.GA(pid, iad) >> (ndx)) & 1);
                             }
-                            if (Caddr[0] == "X") return (ushort)((REG.GX(pid, bit) >> ndx) & 1);
-                            if (Caddr[0] == "Y") return (ushort)((REG.GY(pid, bit) >> ndx) & 1);
-                            if (Caddr[0] == "M") return (ushort)((REG.GR(pid, bit) >> ndx) & 1);
+                            if (Caddr[0] == "X") return (ushort)((REG.GX(pid, word) >> ndx) & 1);
+                            if (Caddr[0] == "Y") return (ushort)((REG.GY(pid, word) >> ndx) & 1);
+                            if (Caddr[0] == "M") return (ushort)((REG.GR(pid, word) >> ndx) & 1);
                         }
                         else
                         {
-                            int ndx = iad % 16, bit= iad / 16;
+                            int ndx = iad % 16, word= iad / 16;
                             if ((Caddr[0] == "D"|| Caddr[0] == "A") && STR.Length == 2 && new MARP().Is16Hex(STR[1]))
                             {
                                 ndx = Convert.ToByte(STR[1], 16);
                                 return (ushort)(Caddr[0] == "D" ? (REG.GD(pid, iad) >> (ndx)) & 1 : (REG.GA(pid, iad) >> (ndx)) & 1);
                             }
-                            if (Caddr[0] == "X") return ( ushort)((REG.GX(pid, bit) >> ndx) & 1);
-                            if (Caddr[0] == "Y") return (ushort)((REG.GY(pid, bit) >> ndx) & 1);
-                            if (Caddr[0] == "M") return (ushort)((REG.GR(pid, bit) >> ndx) & 1);
+                            if (Caddr[0] == "X") return ( ushort)((REG.GX(pid, word) >> ndx) & 1);
+                            if (Caddr[0] == "Y") return (ushort)((REG.GY(pid, word) >> ndx) & 1);
+                            if (Caddr[0] == "M") return (ushort)((REG.GR(pid, word) >> ndx) & 1);
                         }
                     }
                 }
@@ -346,8 +346,8 @@ namespace GARSATEC
             string[] Caddr = new MARP().UNIFY(pid, ADDR);
             if (Caddr != null)
             {
-                bool is7bit = Caddr[0] == "D" || Caddr[0] == "A";
-                if (COM.IS_DW_MAXEND[pid]&& is7bit)
+                bool isWordArea = Caddr[0] == "D" || Caddr[0] == "A";
+                if (COM.IS_DW_MAXEND[pid]&& isWordArea)
                 {
                     SET_MWds(pid, Caddr[0], Caddr[1],
                         new ushort[] { (ushort)((VAL >> 48) & 0xFFFF), (ushort)((VAL >> 32) & 0xFFFF),
@@ -364,10 +364,10 @@ namespace GARSATEC
         public void SET_2Wd(int pid, string ADDR, uint VAL)
         {
             string[] Caddr = new MARP().UNIFY(pid, ADDR);
-            bool is7bit = Caddr != null && (Caddr[0] == "D" || Caddr[0] == "A");
+            bool isWordArea = Caddr != null && (Caddr[0] == "D" || Caddr[0] == "A");
             if (Caddr != null)
             {
-                if (COM.IS_DW_MAXEND[pid]&& is7bit) SET_MWds(pid, Caddr[0], Caddr[1], new ushort[] {(ushort)((VAL >> 16) & 0xFFFF), (ushort)((VAL ) & 0xFFFF)});
+                if (COM.IS_DW_MAXEND[pid]&& isWordArea) SET_MWds(pid, Caddr[0], Caddr[1], new ushort[] {(ushort)((VAL >> 16) & 0xFFFF), (ushort)((VAL ) & 0xFFFF)});
                 else SET_MWds(pid, Caddr[0], Caddr[1], new ushort[] { (ushort)((VAL) & 0xFFFF), (ushort)((VAL >> 16) & 0xFFFF) });
             }
         }
@@ -439,60 +439,60 @@ namespace GARSATEC
                 {
                     if (int.TryParse(ADDR, out int iad))
                     {
-                        int bit = 0, nbit = 0;
+                        int word = 0, nbit = 0;
                         if (new MREG().IS7BIT(pid, CMD))
                         {
-                            bit = iad / 8;
+                            word = iad / 8;
                             nbit = iad % 8;
                             uint bitv = 0;
-                            int ins = bit % 2 == 1 ? 1 : 0;
-                            bit = bit / 2;
+                            int ins = word % 2 == 1 ? 1 : 0;
+                            word = word / 2;
                             if (ins == 1) nbit += 8;
-                            if (CMD == "X") bitv = (uint)(((nbit == 0 ? 0 : REG.GX(pid, bit + 1) << 16) + REG.GX(pid, bit)));
-                            if (CMD == "Y") bitv = (uint)(((nbit == 0 ? 0 : REG.GY(pid, bit + 1) << 16) + REG.GY(pid, bit)));
-                            if (CMD == "M") bitv = (uint)(((nbit == 0 ? 0 : REG.GR(pid, bit + 1) << 16) + REG.GR(pid, bit)));
+                            if (CMD == "X") bitv = (uint)(((nbit == 0 ? 0 : REG.GX(pid, word + 1) << 16) + REG.GX(pid, word)));
+                            if (CMD == "Y") bitv = (uint)(((nbit == 0 ? 0 : REG.GY(pid, word + 1) << 16) + REG.GY(pid, word)));
+                            if (CMD == "M") bitv = (uint)(((nbit == 0 ? 0 : REG.GR(pid, word + 1) << 16) + REG.GR(pid, word)));
                             // The mask clears the 16 target bits before VAL is ORed in. With nbit
                             // 4, (0xFFFF << 4) ^ 0xFFFFFFFF is 0xFFF0000F.
                             bitv = (uint)(((0xFFFF << nbit) ^ 0xFFFFFFFF) & bitv | (uint)(VAL << nbit));
                             if (CMD == "X")
                             {
-                                REG.WX[pid, bit] = (ushort)(bitv & 0xFFFF);
-                                if (nbit != 0) REG.WX[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
+                                REG.WX[pid, word] = (ushort)(bitv & 0xFFFF);
+                                if (nbit != 0) REG.WX[pid, word + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
                             }
                             if (CMD == "Y")
                             {
-                                REG.WY[pid, bit] = (ushort)(bitv & 0xFFFF);
-                                if (nbit != 0) REG.WY[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
+                                REG.WY[pid, word] = (ushort)(bitv & 0xFFFF);
+                                if (nbit != 0) REG.WY[pid, word + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
                             }
                             if (CMD == "M")
                             {
-                                REG.WR[pid, bit] = (ushort)(bitv & 0xFFFF);
-                                if (nbit != 0) REG.WR[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
+                                REG.WR[pid, word] = (ushort)(bitv & 0xFFFF);
+                                if (nbit != 0) REG.WR[pid, word + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
                             }
                         }
                         else
                         {
-                            bit = iad / 16;
+                            word = iad / 16;
                             nbit = iad % 16;
                             uint bitv = 0;
-                            if (CMD == "X") bitv = (uint)(((nbit == 0 ? 0 : REG.GX(pid, bit + 1) << 16) + REG.GX(pid, bit)));
-                            if (CMD == "Y") bitv = (uint)(((nbit == 0 ? 0 : REG.GY(pid, bit + 1) << 16) + REG.GY(pid, bit)));
-                            if (CMD == "M") bitv = (uint)(((nbit == 0 ? 0 : REG.GR(pid, bit + 1) << 16) + REG.GR(pid, bit)));
+                            if (CMD == "X") bitv = (uint)(((nbit == 0 ? 0 : REG.GX(pid, word + 1) << 16) + REG.GX(pid, word)));
+                            if (CMD == "Y") bitv = (uint)(((nbit == 0 ? 0 : REG.GY(pid, word + 1) << 16) + REG.GY(pid, word)));
+                            if (CMD == "M") bitv = (uint)(((nbit == 0 ? 0 : REG.GR(pid, word + 1) << 16) + REG.GR(pid, word)));
                             bitv = (uint)(((0xFFFF << nbit) ^ 0xFFFFFFFF) & bitv | (uint)(VAL << nbit));
                             if (CMD == "X")
                             {
-                                REG.WX[pid, bit] = (ushort)(bitv & 0xFFFF);
-                                if (nbit != 0) REG.WX[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
+                                REG.WX[pid, word] = (ushort)(bitv & 0xFFFF);
+                                if (nbit != 0) REG.WX[pid, word + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
                             }
                             if (CMD == "Y")
                             {
-                                REG.WY[pid, bit] = (ushort)(bitv & 0xFFFF);
-                                if (nbit != 0) REG.WY[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
+                                REG.WY[pid, word] = (ushort)(bitv & 0xFFFF);
+                                if (nbit != 0) REG.WY[pid, word + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
                             }
                             if (CMD == "M")
                             {
-                                REG.WR[pid, bit] = (ushort)(bitv & 0xFFFF);
-                                if (nbit != 0) REG.WR[pid, bit + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
+                                REG.WR[pid, word] = (ushort)(bitv & 0xFFFF);
+                                if (nbit != 0) REG.WR[pid, word + 1] = (ushort)((bitv >> (16)) & 0xFFFF);
                             }
                         }
                     }
@@ -517,9 +517,9 @@ namespace GARSATEC
                         if (new MREG().IS7BIT(pid, Caddr[0]))
                         {
                             int ndx = iad % 8;
-                            int bit = iad / 8;
-                            int ins = bit % 2 == 1 ? 1 : 0;
-                            bit = bit / 2;
+                            int word = iad / 8;
+                            int ins = word % 2 == 1 ? 1 : 0;
+                            word = word / 2;
                             if (ins == 1) ndx += 8;
                             // VB has every bit set except ndx, for the clear case. For example,
                             // ndx 3 gives 0xFFF7.
@@ -533,13 +533,13 @@ namespace GARSATEC
                                 if (Caddr[0] == "D") REG.DT[pid, iad] = VAL == 0 ? (ushort)(REG.GD(pid, iad) & VB) : (ushort)(REG.GD(pid, iad) | (1 << ndx));
                                 else REG.AD[pid, iad] = VAL == 0 ? (ushort)(REG.GA(pid, iad) & VB) : (ushort)(REG.GA(pid, iad) | (1 << ndx));
                             }
-                            if (Caddr[0] == "X") REG.WX[pid, bit] = VAL == 0 ? (ushort)(REG.GX(pid, bit) & VB) : (ushort)(REG.GX(pid, bit) | (1 << ndx));
-                            if (Caddr[0] == "Y") REG.WY[pid, bit] = VAL == 0 ? (ushort)(REG.GY(pid, bit) & VB) : (ushort)(REG.GY(pid, bit) | (1 << ndx));
-                            if (Caddr[0] == "M") REG.WR[pid, bit] = VAL == 0 ? (ushort)(REG.GR(pid, bit) & VB) : (ushort)(REG.GR(pid, bit) | (1 << ndx));
+                            if (Caddr[0] == "X") REG.WX[pid, word] = VAL == 0 ? (ushort)(REG.GX(pid, word) & VB) : (ushort)(REG.GX(pid, word) | (1 << ndx));
+                            if (Caddr[0] == "Y") REG.WY[pid, word] = VAL == 0 ? (ushort)(REG.GY(pid, word) & VB) : (ushort)(REG.GY(pid, word) | (1 << ndx));
+                            if (Caddr[0] == "M") REG.WR[pid, word] = VAL == 0 ? (ushort)(REG.GR(pid, word) & VB) : (ushort)(REG.GR(pid, word) | (1 << ndx));
                         }
                         else
                         {
-                            int ndx = iad % 16, bit= iad / 16;
+                            int ndx = iad % 16, word= iad / 16;
                             ushort VB = (ushort)((1 << ndx) ^ 0xFFFF);
                             if ((Caddr[0] == "D" || Caddr[0] == "A") && STR.Length == 2 && new MARP().Is16Hex(STR[1]))
                             {
@@ -548,9 +548,9 @@ namespace GARSATEC
                                 if (Caddr[0] == "D") REG.DT[pid, iad] = VAL == 0 ? (ushort)(REG.GD(pid, iad) & VB) : (ushort)(REG.GD(pid, iad) | (1 << ndx));
                                 else REG.AD[pid, iad] = VAL == 0 ? (ushort)(REG.GA(pid, iad) & VB) : (ushort)(REG.GA(pid, iad) | (1 << ndx));
                             }
-                            if (Caddr[0] == "X") REG.WX[pid, bit] = VAL == 0 ? (ushort)(REG.GX(pid, bit) & VB) : (ushort)(REG.GX(pid, bit) | (1 << ndx));
-                            if (Caddr[0] == "Y") REG.WY[pid, bit] = VAL == 0 ? (ushort)(REG.GY(pid, bit) & VB) : (ushort)(REG.GY(pid, bit) | (1 << ndx));
-                            if (Caddr[0] == "M") REG.WR[pid, bit] = VAL == 0 ? (ushort)(REG.GR(pid, bit) & VB) : (ushort)(REG.GR(pid, bit) | (1 << ndx));
+                            if (Caddr[0] == "X") REG.WX[pid, word] = VAL == 0 ? (ushort)(REG.GX(pid, word) & VB) : (ushort)(REG.GX(pid, word) | (1 << ndx));
+                            if (Caddr[0] == "Y") REG.WY[pid, word] = VAL == 0 ? (ushort)(REG.GY(pid, word) & VB) : (ushort)(REG.GY(pid, word) | (1 << ndx));
+                            if (Caddr[0] == "M") REG.WR[pid, word] = VAL == 0 ? (ushort)(REG.GR(pid, word) & VB) : (ushort)(REG.GR(pid, word) | (1 << ndx));
                         }
                     }
                 }
@@ -563,10 +563,10 @@ namespace GARSATEC
         /// </summary>
         public bool IS7BIT(int pid, string CMD)
         {
-            if (CMD == "X") return COM.XBNAME[pid, 1].Substring(COM.XBNAME[pid, 1].Length - 1, 1) == "7"? true:false;
-            if (CMD == "Y") return COM.YBNAME[pid, 1].Substring(COM.YBNAME[pid, 1].Length - 1, 1) == "7" ? true : false;
-            if (CMD == "M") return COM.MBNAME[pid, 1].Substring(COM.MBNAME[pid, 1].Length - 1, 1) == "7" ? true : false;
-            if (CMD == "D"|| CMD == "A") return COM.DBNAME[pid, 1].Substring(COM.DBNAME[pid, 1].Length - 1, 1) == "7" ? true : false;
+            if (CMD == "X") return COM.XBNAME[pid, 1].Substring(COM.XBNAME[pid, 1].Length - 1, 1) == "7";
+            if (CMD == "Y") return COM.YBNAME[pid, 1].Substring(COM.YBNAME[pid, 1].Length - 1, 1) == "7";
+            if (CMD == "M") return COM.MBNAME[pid, 1].Substring(COM.MBNAME[pid, 1].Length - 1, 1) == "7";
+            if (CMD == "D"|| CMD == "A") return COM.DBNAME[pid, 1].Substring(COM.DBNAME[pid, 1].Length - 1, 1) == "7";
             return false;
         }
     }    
