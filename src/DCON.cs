@@ -21,22 +21,22 @@ namespace GARSATEC
         /// Returns "" for any other type name. F32 is formatted as a plain 32-bit integer, so val
         /// must already be the raw bit pattern.
         /// </summary>
-        public string Dec_TO_HexTxt(int val, string decCount)
+        public string Dec_TO_HexTxt(int val, string AType)
         {
             try
             {
-                string kv = "";
-                if (decCount == "UINT16" || decCount == "INT16")
+                string hex = "";
+                if (AType == "UINT16" || AType == "INT16")
                 {
-                    kv = ((UInt16)val).ToString("x").PadLeft(4, '0').ToUpper(); //转为16进制并补齐
+                    hex = ((UInt16)val).ToString("x").PadLeft(4, '0').ToUpper(); //转为16进制并补齐
                     // Swaps the two bytes so the low byte comes first: 0x1234 gives "3412".
-                    return kv.Substring(2, 2) + kv.Substring(0, 2);
+                    return hex.Substring(2, 2) + hex.Substring(0, 2);
                 }
-                if (decCount == "UINT32" || decCount == "INT32"|| decCount == "F32")
+                if (AType == "UINT32" || AType == "INT32"|| AType == "F32")
                 {
-                    kv = ((UInt32)val).ToString("x").PadLeft(8, '0').ToUpper(); //转为16进制并补齐
+                    hex = ((UInt32)val).ToString("x").PadLeft(8, '0').ToUpper(); //转为16进制并补齐
                     // Reverses all four bytes: 0x12345678 gives "78563412".
-                    return kv.Substring(6, 2) + kv.Substring(4, 2) + kv.Substring(2, 2) + kv.Substring(0, 2);
+                    return hex.Substring(6, 2) + hex.Substring(4, 2) + hex.Substring(2, 2) + hex.Substring(0, 2);
                 }
             }
             catch (Exception e)
@@ -53,9 +53,9 @@ namespace GARSATEC
                 // Exactly len bytes are decoded from the start of txt, using the system ANSI code
                 // page. Extra characters are ignored and a shorter string returns "": "414243"
                 // with len 2 decodes 0x41 and 0x42.
-                int num = txt.Length / 2;
+                int byteCount = txt.Length / 2;
                 byte[] bs = new byte[len];
-                if (num >= len)
+                if (byteCount >= len)
                 {
                     for (int i = 0; i < len; i++)
                     {
@@ -101,18 +101,18 @@ namespace GARSATEC
         {
             // InBytes must not be null, since this line is outside the try. Pairs are read high
             // byte first: {0x12,0x34,0x56} gives {0x1234,0x5600}.
-            int num = InBytes.Length;
-            ushort[] Out = new ushort[(num / 2) + (num % 2)];
+            int count = InBytes.Length;
+            ushort[] Out = new ushort[(count / 2) + (count % 2)];
             try
             {
                 for (int i = 0; i < InBytes.Length; i = i + 2)
                 {
-                    int c = i / 2;
-                    Out[c] = InBytes[i];
-                    Out[c] = (ushort)(Out[c] << 8);
+                    int word = i / 2;
+                    Out[word] = InBytes[i];
+                    Out[word] = (ushort)(Out[word] << 8);
                     if ((i + 1) < InBytes.Length)
                     {
-                        Out[c] += InBytes[i + 1];
+                        Out[word] += InBytes[i + 1];
                     }
                 }
 
@@ -131,10 +131,10 @@ namespace GARSATEC
             byte[] Out = new byte[len];
             try
             {
-                int num = 0;
+                int n = 0;
                 for (int i = start; i < (start + len); i++)
                 {
-                    Out[num++] = InBytes[i];
+                    Out[n++] = InBytes[i];
                 }
 
             }
@@ -162,8 +162,8 @@ namespace GARSATEC
             {
                 // This is the screen position of the control's bottom-left corner, so pop-ups
                 // opened by the action appear just below it.
-                Point kv = new Point(CTR.PointToScreen(CTR.Location).X - CTR.Location.X, CTR.PointToScreen(CTR.Location).Y - CTR.Location.Y + CTR.Height);
-                Send_Dt_Wdt((int)CTR.PLC, kv, CTR.ACT, CTR.指示类型.ToString(), CTR.显示内容, CTR.开关功能, MouseState);
+                Point popupAt = new Point(CTR.PointToScreen(CTR.Location).X - CTR.Location.X, CTR.PointToScreen(CTR.Location).Y - CTR.Location.Y + CTR.Height);
+                Send_Dt_Wdt((int)CTR.PLC, popupAt, CTR.ACT, CTR.指示类型.ToString(), CTR.显示内容, CTR.开关功能, MouseState);
             }
             catch (Exception e)
             {
@@ -175,8 +175,8 @@ namespace GARSATEC
         {
             try
             {
-                Point kv = new Point(CTR.PointToScreen(CTR.Location).X - CTR.Location.X, CTR.PointToScreen(CTR.Location).Y - CTR.Location.Y + CTR.Height);
-                Send_Dt_Wdt((int)CTR.PLC, kv, CTR.ACT, CTR.数据类型.ToString(), CTR.显示内容, CTR.开关功能, MouseState);
+                Point popupAt = new Point(CTR.PointToScreen(CTR.Location).X - CTR.Location.X, CTR.PointToScreen(CTR.Location).Y - CTR.Location.Y + CTR.Height);
+                Send_Dt_Wdt((int)CTR.PLC, popupAt, CTR.ACT, CTR.数据类型.ToString(), CTR.显示内容, CTR.开关功能, MouseState);
             }
             catch (Exception e)
             {
@@ -188,8 +188,8 @@ namespace GARSATEC
         {
             try
             {
-                Point kv = new Point(CTR.PointToScreen(CTR.Location).X - CTR.Location.X, CTR.PointToScreen(CTR.Location).Y - CTR.Location.Y + CTR.Height);
-                Send_Dt_Wdt((int)CTR.PLC, kv, CTR.ACT, CTR.指示类型.ToString(), CTR.显示内容, CTR.开关功能, MouseState);
+                Point popupAt = new Point(CTR.PointToScreen(CTR.Location).X - CTR.Location.X, CTR.PointToScreen(CTR.Location).Y - CTR.Location.Y + CTR.Height);
+                Send_Dt_Wdt((int)CTR.PLC, popupAt, CTR.ACT, CTR.指示类型.ToString(), CTR.显示内容, CTR.开关功能, MouseState);
             }
             catch (Exception e)
             {
@@ -255,10 +255,10 @@ namespace GARSATEC
                                 // integer, with the count of digits after the point as the scale.
                                 // "12.5" gives 125 and 1, and the float's raw bit pattern is then
                                 // sent as a double word.
-                                if (int.TryParse(val.Replace(".", ""), out int num))
+                                if (int.TryParse(val.Replace(".", ""), out int digits))
                                 {
                                     AType = "UINT32";
-                                    val = ((uint)FloatFormatInt32((uint)num, (uint)(s32.Length == 2 ? s32[1].Length : 0))).ToString();//将小数根据位数转为整数
+                                    val = ((uint)FloatFormatInt32((uint)digits, (uint)(s32.Length == 2 ? s32[1].Length : 0))).ToString();//将小数根据位数转为整数
                                 }
                             }
                         }
@@ -289,18 +289,18 @@ namespace GARSATEC
                         if (AType.ToUpper() == "SIEMENS_STRING" && PControl.PNA[pid].IndexOf("SIEMENS") > -1)
                         {
 
-                            string V = ADDR.Substring(0, 1);
-                            int A = 0;
+                            string AREA = ADDR.Substring(0, 1);
+                            int START = 0;
                             if (ADDR.Substring(0, 2) == "DB")
                             {
                                 string[] ss = ADDR.Split('.');
-                                V = ss[0] + ".";
-                                A = Convert.ToInt32(ss[1]);
+                                AREA = ss[0] + ".";
+                                START = Convert.ToInt32(ss[1]);
 
                             }
                             else
                             {
-                                A = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
+                                START = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
                             }
                             // The word written at ADDR has high byte 0xFE and the character count
                             // as its low byte. The text goes two address units further on: "ABC"
@@ -308,7 +308,7 @@ namespace GARSATEC
                             // "V100" the text goes to V102.
                             int tmp = 0xFE00;
                             REG.SEND_WDs(pid, ADDR, new ushort[] { (ushort)(tmp + val.Length) });
-                            Send_Control(pid, V + (A + 2).ToString(), "字符串写入", val.ToString());
+                            Send_Control(pid, AREA + (START + 2).ToString(), "字符串写入", val.ToString());
                         }
                     }
                 }
@@ -418,50 +418,50 @@ namespace GARSATEC
             {
                 string[] funSTR = Array.ConvertAll(OPSET.开关, s => s.ToString());
                 string[] STR = OPSET.扩展;  //控件向虚拟内存写指令 ON模式
-                uint[] p = OPSET.PLC;
+                uint[] PLCS = OPSET.PLC;
                 for (int i = 0; i < funSTR.Length; i++)
                 {
-                    int cPLC = (p != null && p.Length > i) ? (int)(p[i]) : 0;
-                    string Cmg = funSTR[i].ToString();
+                    int cPLC = (PLCS != null && PLCS.Length > i) ? (int)(PLCS[i]) : 0;
+                    string MOD = funSTR[i];
                     // "瞬动" becomes a set on press (KeyVal 1) and a reset on release. Every other
                     // function acts on press only.
-                    if (funSTR[i].ToString() == "瞬动")
+                    if (funSTR[i] == "瞬动")
                     {
-                        Cmg = (KeyVal == 1 ? "置位" : "复位");
+                        MOD = (KeyVal == 1 ? "置位" : "复位");
                     }
-                    if (KeyVal == 1 || funSTR[i].ToString() == "瞬动")
+                    if (KeyVal == 1 || funSTR[i] == "瞬动")
                     {
                         // Names known to BPT.find are write modes and go to Send_Control. All
                         // other names are panel functions handled here.
-                        if (BPT.find(funSTR[i].ToString()) == false) //功能区
+                        if (BPT.find(funSTR[i]) == false) //功能区
                         {
-                            if (funSTR[i].ToString() == "下拉选择" || funSTR[i].ToString() == "语言选择") //功能区
+                            if (funSTR[i] == "下拉选择" || funSTR[i] == "语言选择") //功能区
                             {
-                                new CBoxSelected(P, cPLC, Cmg, AD, AType, 显示文本);
+                                new CBoxSelected(P, cPLC, MOD, AD, AType, 显示文本);
                             }
-                            if (funSTR[i].ToString() == "用户登录")
+                            if (funSTR[i] == "用户登录")
                             {
                                 PClass.Login();
                             }
-                            if (funSTR[i].ToString() == "密码修改")
+                            if (funSTR[i] == "密码修改")
                             {
                                 PClass.UpPwd();
                             }
-                            if (funSTR[i].ToString() == "权限修改")
+                            if (funSTR[i] == "权限修改")
                             {
                                 权限修改.EditAuthority = true;
                             }
-                            if (funSTR[i].ToString() == "关闭程序")
+                            if (funSTR[i] == "关闭程序")
                             {
                                 // Ends the process at once, so functions later in the list never
                                 // run.
                                 Environment.Exit(0);
                             }
-                            if (funSTR[i].ToString() == "最小化")
+                            if (funSTR[i] == "最小化")
                             {
                                 ((Form)PClass.CTRL).WindowState = FormWindowState.Minimized;
                             }
-                            if (funSTR[i].ToString() == "通讯配置")
+                            if (funSTR[i] == "通讯配置")
                             {
                                 UpConfig UC = new UpConfig();
                                 // The dialog is modal, so the UI thread waits until it closes.
@@ -469,7 +469,7 @@ namespace GARSATEC
                                 bool ISUP = UC.ISUP;
                             }
 
-                            if (funSTR[i].ToString() == "配方选择")
+                            if (funSTR[i] == "配方选择")
                             {
                                 // The return leaves the whole loop, so on a non-main screen no
                                 // function listed after a recipe entry runs.
@@ -483,7 +483,7 @@ namespace GARSATEC
                                     new SELECT_TECHS(P, STR[i]);
                                 }
                             }
-                            if (funSTR[i].ToString() == "配方保存")
+                            if (funSTR[i] == "配方保存")
                             {
                                 if (CONFIG.ISMAIN == false)
                                 {
@@ -495,7 +495,7 @@ namespace GARSATEC
                                     new 配方().SAVE_TECH(STR[i]);
                                 }
                             }
-                            if (funSTR[i].ToString() == "配方删除")
+                            if (funSTR[i] == "配方删除")
                             {
                                 if (CONFIG.ISMAIN == false)
                                 {
@@ -507,23 +507,23 @@ namespace GARSATEC
                                     new 配方().DEL_TECH(STR[i]);
                                 }
                             }
-                            if (funSTR[i].ToString() == "画面打印预览")
+                            if (funSTR[i] == "画面打印预览")
                             {
                                 new 打印机().Printk(STR[i], true);
                             }
-                            if (funSTR[i].ToString() == "画面打印")
+                            if (funSTR[i] == "画面打印")
                             {
                                 new 打印机().Printk(STR[i], false);
                             }
-                            if (funSTR[i].ToString() == "消息弹窗")
+                            if (funSTR[i] == "消息弹窗")
                             {
                                 new OPENFORM().OPEN(STR[i], 0);
                             }
-                            if (funSTR[i].ToString() == "界面弹窗")
+                            if (funSTR[i] == "界面弹窗")
                             {
                                 new OPENFORM().OPEN(STR[i], 1);
                             }
-                            if (funSTR[i].ToString() == "调用程序" && STR[i].Length > 0)
+                            if (funSTR[i] == "调用程序" && STR[i].Length > 0)
                             {
                                 // A path starting with a backslash is taken relative to the
                                 // startup folder. Any other path is started as given, so documents
@@ -534,7 +534,7 @@ namespace GARSATEC
                         }
                         else
                         {
-                            Send_Control((int)OPSET.PLC[i], OPSET.ACT(i), Cmg, STR[i]);
+                            Send_Control((int)OPSET.PLC[i], OPSET.ACT(i), MOD, STR[i]);
                         }
                     }
 
@@ -676,33 +676,33 @@ namespace GARSATEC
                     {
                         if (MOD == "字加")
                         {
-                            uint inst = (uint)Convert.ToInt32(VSTR);
-                            inst = (uint)(REG.GET_WORD(pid, ADDR) + inst);
-                            REG.SET_WORDs(pid, ADDR, new ushort[] { (ushort)(inst & 0xFFFF) });
+                            uint val = (uint)Convert.ToInt32(VSTR);
+                            val = (uint)(REG.GET_WORD(pid, ADDR) + val);
+                            REG.SET_WORDs(pid, ADDR, new ushort[] { (ushort)(val & 0xFFFF) });
                         }
                         if (MOD == "字减")
                         {
-                            uint inst = (uint)Convert.ToInt32(VSTR);
-                            inst = (uint)(REG.GET_WORD(pid, ADDR) - inst);
-                            REG.SET_WORDs(pid, ADDR, new ushort[] { (ushort)(inst & 0xFFFF) });
+                            uint val = (uint)Convert.ToInt32(VSTR);
+                            val = (uint)(REG.GET_WORD(pid, ADDR) - val);
+                            REG.SET_WORDs(pid, ADDR, new ushort[] { (ushort)(val & 0xFFFF) });
                         }
                         if (MOD == "双字加")
                         {
-                            uint inst = (uint)Convert.ToInt32(VSTR);
-                            inst = (uint)(REG.GET_DWORD(pid, ADDR) + inst);
-                            REG.SET_DWORD(pid, ADDR, inst);
+                            uint val = (uint)Convert.ToInt32(VSTR);
+                            val = (uint)(REG.GET_DWORD(pid, ADDR) + val);
+                            REG.SET_DWORD(pid, ADDR, val);
                         }
                         if (MOD == "双字减")
                         {
-                            uint inst = (uint)Convert.ToInt32(VSTR);
-                            inst = (uint)(REG.GET_DWORD(pid, ADDR) - inst);
-                            REG.SET_DWORD(pid, ADDR, inst);
+                            uint val = (uint)Convert.ToInt32(VSTR);
+                            val = (uint)(REG.GET_DWORD(pid, ADDR) - val);
+                            REG.SET_DWORD(pid, ADDR, val);
                         }
                         if (MOD == "字写入")
                         {
                             // Only the low 16 bits are kept, so "70000" is stored as 4464.
-                            uint inst = (uint)Convert.ToInt32(VSTR);
-                            REG.SET_WORDs(pid, ADDR, new ushort[] { (ushort)(inst & 0xFFFF) });
+                            uint val = (uint)Convert.ToInt32(VSTR);
+                            REG.SET_WORDs(pid, ADDR, new ushort[] { (ushort)(val & 0xFFFF) });
                         }
                         if (MOD == "双字写入")
                         {
@@ -728,19 +728,19 @@ namespace GARSATEC
                             // in the low half, so "AB" gives 0x4241. An odd byte count leaves the
                             // last high byte zero.
                             byte[] bytes = System.Text.Encoding.Default.GetBytes(VSTR);
-                            ushort[] out_ = new ushort[bytes.Length / 2 + (bytes.Length % 2)];
+                            ushort[] words = new ushort[bytes.Length / 2 + (bytes.Length % 2)];
                             for (int i = 0; i < bytes.Length; i++)
                             {
                                 if (i % 2 == 0)
                                 {
-                                    out_[i / 2] = Convert.ToUInt16(bytes[i]);
+                                    words[i / 2] = Convert.ToUInt16(bytes[i]);
                                 }
                                 else
                                 {
-                                    out_[i / 2] += Convert.ToUInt16(bytes[i] << 8);
+                                    words[i / 2] += Convert.ToUInt16(bytes[i] << 8);
                                 }
                             }
-                            REG.SET_WORDs(pid, ADDR, out_);
+                            REG.SET_WORDs(pid, ADDR, words);
                         }
                     }
                 }
@@ -755,10 +755,10 @@ namespace GARSATEC
         /// anything is queued for it.
         /// </summary>
         public static System.Collections.Generic.List<System.Collections.Generic.List<string>> SENDList = new System.Collections.Generic.List<System.Collections.Generic.List<string>>();
-        private static object LockSLADD5 = new object();
+        private static object LockSLADD = new object();
         public static void SLADD(int pid, string WSTR, string CSTR, string RSTR, string VSTR)
         {
-            lock (LockSLADD5)
+            lock (LockSLADD)
             {
                 try
                 {
@@ -813,11 +813,11 @@ namespace GARSATEC
                 }
             }
         }
-        private static object LockRemoveAt = new object();
+        private static object LockSENDList = new object();
         public static void SLADD_CMD(int pid, string STR)
         {
             // Shares its lock with Read, Count and RemoveAt, so no two of them overlap.
-            lock (LockRemoveAt)
+            lock (LockSENDList)
             {
                 SENDList[pid].Add(STR);
             }
@@ -829,7 +829,7 @@ namespace GARSATEC
         /// </summary>
         public static string Read(int pid)
         {
-            lock (LockRemoveAt)
+            lock (LockSENDList)
             {
                 try
                 {
@@ -847,7 +847,7 @@ namespace GARSATEC
         }
         public static int Count(int pid)
         {
-            lock (LockRemoveAt)
+            lock (LockSENDList)
             {
                 try
                 {
@@ -866,7 +866,7 @@ namespace GARSATEC
         /// </summary>
         public static void RemoveAt(int pid)
         {
-            lock (LockRemoveAt)
+            lock (LockSENDList)
             {
                 try
                 {
@@ -884,7 +884,7 @@ namespace GARSATEC
 
         public static void WriteTxt(string str)
         {
-            byte[] ss = System.Text.Encoding.UTF8.GetBytes(str + "\r\n");
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(str + "\r\n");
             FileStream fs;
             try
             {
@@ -892,7 +892,7 @@ namespace GARSATEC
                 // OpenWrite creates the file, and moving to the end makes each call append.
                 fs = System.IO.File.OpenWrite("ERR.txt");
                 fs.Position = fs.Length;
-                fs.Write(ss, 0, ss.Length);
+                fs.Write(bytes, 0, bytes.Length);
                 fs.Close();
             }
             catch (Exception e)
@@ -903,7 +903,7 @@ namespace GARSATEC
 
         public static void WTxt(string str)
         {
-            byte[] ss = System.Text.Encoding.UTF8.GetBytes(str + "\r\n");
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(str + "\r\n");
             FileStream fs;
             try
             {
@@ -912,7 +912,7 @@ namespace GARSATEC
                 // it is missing, the error goes to WErrTxt and the line is lost.
                 fs = System.IO.File.OpenWrite(pa + DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd") + ".AST");
                 fs.Position = fs.Length;
-                fs.Write(ss, 0, ss.Length);
+                fs.Write(bytes, 0, bytes.Length);
                 fs.Close();
             }
             catch (Exception e)
