@@ -266,12 +266,12 @@ namespace GARSATEC
                                 if (wAddr >= Yoffset) { wAddr = Convert.ToUInt32(wAddr - Yoffset); tmpBh = "WY"; }
                                 else { tmpBh = "WR"; }
                             }
-                            byte[] tmpBYtes = new byte[(int)recvBytes[12]];
-                            int ks = 0;
-                            for (int i = 13; i < (13 + tmpBYtes.Length) && i < recvBytes.Length; i++) { tmpBYtes[ks] = recvBytes[i]; ks++; }
+                            byte[] payload = new byte[recvBytes[12]];
+                            int n = 0;
+                            for (int i = 13; i < (13 + payload.Length) && i < recvBytes.Length; i++) { payload[n] = recvBytes[i]; n++; }
                             Nums = Nums / 16;//线圈内长度为16个B
                             ushort[] Data = new ushort[Nums];
-                            for (int i = 0; i < tmpBYtes.Length; i = i + 2) { int ddd = i / 2; Data[ddd] = tmpBYtes[i + 1]; Data[ddd] = (ushort)(Data[ddd] << 8); if (i + 1 < tmpBYtes.Length) { Data[ddd] += tmpBYtes[i]; } }
+                            for (int i = 0; i < payload.Length; i = i + 2) { int word = i / 2; Data[word] = payload[i + 1]; Data[word] = (ushort)(Data[word] << 8); if (i + 1 < payload.Length) { Data[word] += payload[i]; } }
                             REG.SEND_WDs(PID, tmpBh + (wAddr / 16).ToString().PadLeft(4, '0'), Data);
                         }
                         else { Bs = new byte[] { Bs[0], Bs[1], 0, 0, 0, 3, Bs[6], 0x8F, 2 }; }//只写整字:异常应答
@@ -287,12 +287,12 @@ namespace GARSATEC
                         Bs[8] = Convert.ToByte(recvBytes[8]); Bs[9] = Convert.ToByte(recvBytes[9]); Bs[10] = Convert.ToByte(recvBytes[10]); Bs[11] = Convert.ToByte(recvBytes[11]);
                         uint wAddr = Convert.ToUInt32(recvBytes[8]);
                         wAddr = (wAddr << 8) + Convert.ToUInt32(recvBytes[9]);
-                        byte[] tmpBYtes = new byte[(int)recvBytes[12]];
-                        int ks = 0;
-                        for (int i = 13; i < (13 + tmpBYtes.Length) && i < recvBytes.Length; i++) { tmpBYtes[ks] = recvBytes[i]; ks++; }
-                        int lenn = (recvBytes[10] << 8) + recvBytes[11];
-                        ushort[] Data = new ushort[lenn];
-                        for (int i = 0; i < tmpBYtes.Length; i = i + 2) { int ddd = i / 2; Data[ddd] = tmpBYtes[i]; Data[ddd] = (ushort)(Data[ddd] << 8); if (i + 1 < tmpBYtes.Length) { Data[ddd] += tmpBYtes[i + 1]; } }
+                        byte[] payload = new byte[recvBytes[12]];
+                        int n = 0;
+                        for (int i = 13; i < (13 + payload.Length) && i < recvBytes.Length; i++) { payload[n] = recvBytes[i]; n++; }
+                        int wordCount = (recvBytes[10] << 8) + recvBytes[11];
+                        ushort[] Data = new ushort[wordCount];
+                        for (int i = 0; i < payload.Length; i = i + 2) { int word = i / 2; Data[word] = payload[i]; Data[word] = (ushort)(Data[word] << 8); if (i + 1 < payload.Length) { Data[word] += payload[i + 1]; } }
                         REG.SEND_WDs(PID, "DT" + wAddr.ToString().PadLeft(5, '0'), Data);
                     }
                 }
@@ -326,8 +326,8 @@ namespace GARSATEC
             try
             {
                 NetworkInterface[] adapters = NetworkInterface.GetAllNetworkInterfaces();
-                int a = adapters.Length;
-                for (int i = 0; i < a; i++)
+                int count = adapters.Length;
+                for (int i = 0; i < count; i++)
                 {
                     NetworkInterface adapter = adapters[i];
                     if (adapter.Name == "无线网络连接" || adapter.Name.IndexOf("WLAN") > -1)
