@@ -262,20 +262,20 @@ namespace GARSATEC
                 }
             }
             DAT_ADDR = "";
-            foreach (var a in list)
+            foreach (var addr in list)
             {
-                DAT_ADDR = DAT_ADDR + a + ";";
+                DAT_ADDR = DAT_ADDR + addr + ";";
             }
             DAT_ADDR = DAT_ADDR.TrimEnd(';');
             SENDT = DAT_ADDR.Split(';');
-            string XXx = "";
+            string addrText = "";
             for (int x = 0; x < CONFIG.MOD_IP_PORT_COM.Length; x++)
             {
                 // The count is an upper bound: in "0:A;10:B" the text "0:" occurs twice, yet only
                 // entries whose channel part equals "0" exactly are stored, so trailing slots can
                 // stay null.
-                String[] Irq = new string[FNBR(DAT_ADDR, x +":")];
-                int Irqx = 0;
+                String[] addrs = new string[FNBR(DAT_ADDR, x +":")];
+                int addrCount = 0;
                 for (int i = 0; i < SENDT.Length; i++)
                 {
                     String[] ssd = SENDT[i].Split(':');
@@ -283,10 +283,10 @@ namespace GARSATEC
                     {
                         if (ssd[0] == x.ToString())
                         {
-                            Irq[Irqx] = ssd[1];
-                            XXx = XXx + ssd[1] + "-";
-                            XXx = XXx + "\r\n";
-                            Irqx++;
+                            addrs[addrCount] = ssd[1];
+                            addrText = addrText + ssd[1] + "-";
+                            addrText = addrText + "\r\n";
+                            addrCount++;
                         }
                     }
                 }
@@ -412,15 +412,15 @@ namespace GARSATEC
                 // branch, which reads the raw DWORD instead.
                 if (new REG().IndexOfs(PNA[pid], new string[] { "OPC", "MQTT" }) && TYPE == "F32")
                 {
-                    string X = PNA[pid].IndexOf("MQTT") > -1 ? MQTTC[pid].GET_VAL(ADDR) : OPCDA[pid].GET_VAL(ADDR);
-                    String[] DXT = X.Split('.');
+                    string VSTR = PNA[pid].IndexOf("MQTT") > -1 ? MQTTC[pid].GET_VAL(ADDR) : OPCDA[pid].GET_VAL(ADDR);
+                    String[] DXT = VSTR.Split('.');
                     // Digits after the point set the scale: "12.34" gives XC 2 and IFT 1234. Text
                     // without exactly one point gives XC 0, and text that does not parse as int
                     // falls through and returns 0.
                     UInt32 XC = (UInt32)((DXT.Length)==2?DXT[1].Length:0);
                     int IFT = 0;
                     // The result passes through UInt32, so it never exceeds 32 bits.
-                    if(int.TryParse(X.Replace(".",""),out IFT))
+                    if(int.TryParse(VSTR.Replace(".",""),out IFT))
                     return (UInt32)new DCON().FloatFormatInt32((UInt32)(IFT),XC);
                 }
                 else if (TYPE == "Bit")
