@@ -233,11 +233,11 @@ namespace GARSATEC
                 // searches bucket 515.
                 Int32 IDX = pid * 256 + VAR.Length - 1;
                 Int32 SST = INDEXS[IDX, 0];
-                Int32 SED = SST + INDEXS[IDX, 1]; String A = "";
+                Int32 SED = SST + INDEXS[IDX, 1]; String ADDR = "";
                 // The name must match exactly, case included. If no name matches, the method
                 // returns "".
-                for (Int32 i = SST; i < SED; i++) { if (V[i, 1] == VAR) { A = V[i, 2]; break; } }
-                return A;
+                for (Int32 i = SST; i < SED; i++) { if (V[i, 1] == VAR) { ADDR = V[i, 2]; break; } }
+                return ADDR;
             }
             return NA;
         }
