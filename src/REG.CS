@@ -473,7 +473,7 @@ namespace GARSATEC
                             int t2t = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 16);
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + ((y1t + i / 2) * 16 + t2t).ToString("X").ToString());
+                                w1 = GET_WORD(pid, h1 + ((y1t + i / 2) * 16 + t2t).ToString("X"));
                                 b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
                                 if (b1[i] == 0) { jj = true; }
                                 if (!jj) { y1 = i + 1; }
@@ -489,8 +489,7 @@ namespace GARSATEC
                     }
                     else if (PControl.PNA[pid].IndexOf("OPC") > -1 && PControl.OPCDA[pid] != null)
                     {
-                        string v1 = PControl.OPCDA[pid].GET_VAL(ADDR);
-                        return v1;
+                        return PControl.OPCDA[pid].GET_VAL(ADDR);
                     }
                     else if (PControl.PNA[pid].IndexOf("CIP") > -1 && PControl.ECIP[pid] != null)
                     {
@@ -498,8 +497,7 @@ namespace GARSATEC
                     }
                     else if (PControl.PNA[pid].IndexOf("MQTT") > -1 && PControl.MQTTC[pid] != null)
                     {
-                        string v1 = PControl.MQTTC[pid].GET_VAL(ADDR);
-                        return v1;
+                        return PControl.MQTTC[pid].GET_VAL(ADDR);
                     }
                     return "";
                 }
@@ -615,18 +613,18 @@ namespace GARSATEC
             catch (Exception) { new PClass().WErrTxt("GET_SIEMENS_String(" + pid + "," + ADDR + "," + len + "," + TYPE + ")"); }
             return "";
         }
-        public static uint GET_VAL(int i, string ADDR, string TYPE)
+        public static uint GET_VAL(int pid, string ADDR, string TYPE)
         {
             if (ADDR.Length < 2) { return 0; }
             try
             {
                 lock (LockGET_VAL)
                 {
-                    if (TYPE == "Bit") { return GET_BIT(i, ADDR); }
-                    else if (TYPE == "BYTE") { return GET_BYTE(i, ADDR); }
-                    else if (TYPE == "INT16" || TYPE == "UINT16") { return GET_WORD(i, ADDR); }
-                    else if (TYPE == "INT32" || TYPE == "UINT32" || TYPE == "F32") { return GET_DWORD(i, ADDR); }
-                    else { return ((uint)GET_WORD(i, ADDR.Substring(0, 2) + (Convert.ToUInt16(ADDR.Substring(2, ADDR.Length - 2)) + 1).ToString()) << 16) + GET_WORD(i, ADDR); }
+                    if (TYPE == "Bit") { return GET_BIT(pid, ADDR); }
+                    else if (TYPE == "BYTE") { return GET_BYTE(pid, ADDR); }
+                    else if (TYPE == "INT16" || TYPE == "UINT16") { return GET_WORD(pid, ADDR); }
+                    else if (TYPE == "INT32" || TYPE == "UINT32" || TYPE == "F32") { return GET_DWORD(pid, ADDR); }
+                    else { return ((uint)GET_WORD(pid, ADDR.Substring(0, 2) + (Convert.ToUInt16(ADDR.Substring(2, ADDR.Length - 2)) + 1).ToString()) << 16) + GET_WORD(pid, ADDR); }
                 }
             }
             catch (Exception) { new PClass().WErrTxt("GET_VAL"); }
@@ -642,14 +640,14 @@ namespace GARSATEC
                     if (new PClass().ISU(ADDR))
                     {
                         return UInt16.TryParse(ADDR.Substring(1, ADDR.Length - 1), out UInt16 wd)
-                            ? (UInt64)Convert.ToUInt64(GU(pid, wd)) + ((UInt64)Convert.ToUInt64(GU(pid, wd + 1)) << 16)
-                            + ((UInt64)Convert.ToUInt64(GU(pid, wd + 2)) << 32) + ((UInt64)Convert.ToUInt64(GU(pid, wd + 3)) << 48)
+                            ? Convert.ToUInt64(GU(pid, wd)) + (Convert.ToUInt64(GU(pid, wd + 1)) << 16)
+                            + (Convert.ToUInt64(GU(pid, wd + 2)) << 32) + (Convert.ToUInt64(GU(pid, wd + 3)) << 48)
                             : 0;
                     }
                     if (PControl.PNA[pid].IndexOf("PANASONIC") > -1)
                     {
                         uint y1 = Convert.ToUInt32(ADDR.Substring(2, ADDR.Length - 2));
-                        return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR.Substring(0, 2) + (y1 + 2).ToString())) << 32);
+                        return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, ADDR.Substring(0, 2) + (y1 + 2).ToString())) << 32);
                     }
                     else if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "ANY_MODBUS" }))
                     {
@@ -663,7 +661,7 @@ namespace GARSATEC
                         if (int.TryParse(h1 == "W" || h1 == "D" || h1 == "U" ? ADDR.Substring(1, ADDR.Length - 1) : ADDR, out t1))
                         {
                             if (h1 != "W" && h1 != "D" && h1 != "U") { h1 = ""; }
-                            return (UInt64)Convert.ToUInt64(GET_WORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_WORD(pid, h1 + (t1 + 2).ToString())) << 32);
+                            return Convert.ToUInt64(GET_WORD(pid, ADDR)) + (Convert.ToUInt64(GET_WORD(pid, h1 + (t1 + 2).ToString())) << 32);
                         }
                     }
                     else if (PControl.PNA[pid].IndexOf("KEYENCE") > -1)
@@ -703,7 +701,7 @@ namespace GARSATEC
                         }
                         if (R1.Length > 0)
                         {
-                            return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, R1 + (S1 + 2).ToString() + T1)) << 32);
+                            return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, R1 + (S1 + 2).ToString() + T1)) << 32);
                         }
                         else
                         {
@@ -715,7 +713,7 @@ namespace GARSATEC
                         string h1 = ADDR.Substring(0, 1);
                         int t1 = h1 == "M" ? 16 : 1;
                         int y1 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
-                        return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, h1 + (y1 + 2 * t1).ToString())) << 32);
+                        return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, h1 + (y1 + 2 * t1).ToString())) << 32);
                     }
                     else if (PControl.PNA[pid].IndexOf("MITSUBISHI_FX") > -1 || PControl.PNA[pid].IndexOf("DELTA_DVP") > -1)
                     {
@@ -725,13 +723,13 @@ namespace GARSATEC
                         {
                             int t1 = h1 == "M" ? 16 : 1;
                             int y1 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
-                            return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, h1 + (y1 + 2 * t1).ToString())) << 32);
+                            return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, h1 + (y1 + 2 * t1).ToString())) << 32);
                         }
                         else
                         {
                             int t2 = Convert.ToUInt16(ADDR.Substring(ADDR.Length - 1, 1), 8);
                             int y1 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 2));
-                            return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, h1 + (((y1 + 2) * 10) + t2).ToString())) << 32);
+                            return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, h1 + (((y1 + 2) * 10) + t2).ToString())) << 32);
                         }
                     }
                     else if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1)
@@ -743,13 +741,13 @@ namespace GARSATEC
                         {
                             int t1 = h1 == "M" ? 16 : 1;
                             int y1 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
-                            return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, h1 + (y1 + 2 * t1).ToString())) << 32);
+                            return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, h1 + (y1 + 2 * t1).ToString())) << 32);
                         }
                         else
                         {
                             int y1 = ADDR.Length > 1 ? Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 2), 16) : 0;
                             int t2 = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 16);
-                            return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, h1 + (((y1 + 2) * 16) + t2).ToString("X").ToString())) << 32);
+                            return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, h1 + (((y1 + 2) * 16) + t2).ToString("X"))) << 32);
                         }
                     }
                     else if (PControl.PNA[pid].IndexOf("SIEMENS") > -1)
@@ -757,7 +755,7 @@ namespace GARSATEC
                         if (PControl.PNA[pid].IndexOf("MODBUS") > -1)
                         {
                             UInt32 y1 = Convert.ToUInt32(ADDR.Substring(1, ADDR.Length - 1));
-                            return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR.Substring(0, 1) + (y1 + 4).ToString()));
+                            return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + Convert.ToUInt64(GET_DWORD(pid, ADDR.Substring(0, 1) + (y1 + 4).ToString()));
                         }
                         else if (PControl.PNA[pid].IndexOf("_S7") > -1)
                         {
@@ -769,7 +767,7 @@ namespace GARSATEC
                             else
                             {
                                 UInt32 y1 = Convert.ToUInt32(ADDR.Substring(1, ADDR.Length - 1));
-                                return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR.Substring(0, 1) + (y1 + 4).ToString()));
+                                return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + Convert.ToUInt64(GET_DWORD(pid, ADDR.Substring(0, 1) + (y1 + 4).ToString()));
                             }
                         }
                     }
@@ -965,7 +963,7 @@ namespace GARSATEC
                             int t2 = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 16);
                             for (int i = 0; i < LEN; i++)
                             {
-                                wds[i] = GET_DWORD(pid, h1 + (((y1 + i * 2) * 16) + t2).ToString("X").ToString());
+                                wds[i] = GET_DWORD(pid, h1 + (((y1 + i * 2) * 16) + t2).ToString("X"));
                             }
                             return wds;
                         }
@@ -1172,7 +1170,7 @@ namespace GARSATEC
                             int t2 = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 16);
                             for (int i = 0; i < LEN; i++)
                             {
-                                wds[i] = GET_WORD(pid, h1 + (((y1 + i) * 16) + t2).ToString("X").ToString());
+                                wds[i] = GET_WORD(pid, h1 + (((y1 + i) * 16) + t2).ToString("X"));
                             }
                             return wds;
                         }
@@ -1389,7 +1387,7 @@ namespace GARSATEC
                         {
                             int y1 = ADDR.Length > 1 ? Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 2), 16) : 0;
                             int t2 = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 16);
-                            return Convert.ToUInt32(GET_WORD(pid, ADDR)) + (Convert.ToUInt32(GET_WORD(pid, h1 + (((y1 + 1) * 16) + t2).ToString("X").ToString())) << 16);
+                            return Convert.ToUInt32(GET_WORD(pid, ADDR)) + (Convert.ToUInt32(GET_WORD(pid, h1 + (((y1 + 1) * 16) + t2).ToString("X"))) << 16);
                         }
                     }
                     else if (PControl.PNA[pid].IndexOf("SIEMENS") > -1)
@@ -2286,14 +2284,14 @@ namespace GARSATEC
             }
             catch (Exception) { new PClass().WErrTxt("SET_String"); }
         }
-        public static void UR_SET_Wd(int i, string ADDR, ulong VAL, string TYPE)
+        public static void UR_SET_Wd(int pid, string ADDR, ulong VAL, string TYPE)
         {
             try
             {
                 lock (LockUR_SET_Wd)
                 {
-                    if (TYPE == "INT16" || TYPE == "UINT16") { SET_WORD(i, ADDR, (ushort)VAL); return; }
-                    else if (TYPE == "INT32" || TYPE == "UINT32" || TYPE == "F32") { SET_DWORD(i, ADDR, (uint)VAL); return; }
+                    if (TYPE == "INT16" || TYPE == "UINT16") { SET_WORD(pid, ADDR, (ushort)VAL); return; }
+                    else if (TYPE == "INT32" || TYPE == "UINT32" || TYPE == "F32") { SET_DWORD(pid, ADDR, (uint)VAL); return; }
                 }
             }
             catch (Exception) { new PClass().WErrTxt("UR_SET_Wd"); }
