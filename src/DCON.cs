@@ -677,25 +677,25 @@ namespace GARSATEC
                         if (MOD == "字加")
                         {
                             uint val = (uint)Convert.ToInt32(VSTR);
-                            val = (uint)(REG.GET_WORD(pid, ADDR) + val);
+                            val = REG.GET_WORD(pid, ADDR) + val;
                             REG.SET_WORDs(pid, ADDR, new ushort[] { (ushort)(val & 0xFFFF) });
                         }
                         if (MOD == "字减")
                         {
                             uint val = (uint)Convert.ToInt32(VSTR);
-                            val = (uint)(REG.GET_WORD(pid, ADDR) - val);
+                            val = REG.GET_WORD(pid, ADDR) - val;
                             REG.SET_WORDs(pid, ADDR, new ushort[] { (ushort)(val & 0xFFFF) });
                         }
                         if (MOD == "双字加")
                         {
                             uint val = (uint)Convert.ToInt32(VSTR);
-                            val = (uint)(REG.GET_DWORD(pid, ADDR) + val);
+                            val = REG.GET_DWORD(pid, ADDR) + val;
                             REG.SET_DWORD(pid, ADDR, val);
                         }
                         if (MOD == "双字减")
                         {
                             uint val = (uint)Convert.ToInt32(VSTR);
-                            val = (uint)(REG.GET_DWORD(pid, ADDR) - val);
+                            val = REG.GET_DWORD(pid, ADDR) - val;
                             REG.SET_DWORD(pid, ADDR, val);
                         }
                         if (MOD == "字写入")
