@@ -279,21 +279,21 @@ namespace GARSATEC
                 if (ADDR.Length < 2) { return ""; }
                 lock (LockGET_String)
                 {
-                    bool jj = false;
+                    bool isEnd = false;
                     if (new PClass().ISU(ADDR))
                     {
                         string h1 = ADDR.Substring(0, 1);
-                        bool k1 = UInt16.TryParse(ADDR.Substring(1, ADDR.Length - 1), out UInt16 a1);
+                        bool isNumber = UInt16.TryParse(ADDR.Substring(1, ADDR.Length - 1), out UInt16 a1);
                         UInt16 w1 = 0;
                         byte[] b1 = new byte[len]; int y1 = 0;
-                        if (k1)
+                        if (isNumber)
                         {
                             for (int i = 0; i < len; i++)
                             {
                                 w1 = GET_WORD(pid, h1 + (a1 + i / 2).ToString());
                                 b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                if (b1[i] == 0) { isEnd = true; }
+                                if (!isEnd) { y1 = i + 1; }
                             }
                         }
                         byte[] b2 = new byte[y1];
@@ -311,8 +311,8 @@ namespace GARSATEC
                         {
                             w1 = GET_WORD(pid, h1 + (a1 + i / 2).ToString());
                             b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                            if (b1[i] == 0) { jj = true; }
-                            if (!jj) { y1 = i + 1; }
+                            if (b1[i] == 0) { isEnd = true; }
+                            if (!isEnd) { y1 = i + 1; }
                         }
                         byte[] b2 = new byte[y1];
                         Array.Copy(b1, 0, b2, 0, y1);
@@ -336,8 +336,8 @@ namespace GARSATEC
                             {
                                 w1 = GET_WORD(pid, h1 + (t1 + i / 2).ToString());
                                 b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                if (b1[i] == 0) { isEnd = true; }
+                                if (!isEnd) { y1 = i + 1; }
                             }
                             byte[] b2 = new byte[y1];
                             Array.Copy(b1, 0, b2, 0, y1);
@@ -388,8 +388,8 @@ namespace GARSATEC
                             {
                                 if (i % 2 == 0) { w1 = GET_WORD(pid, R1 + (S1 + i / 2).ToString() + T1); }
                                 b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                if (b1[i] == 0) { isEnd = true; }
+                                if (!isEnd) { y1 = i + 1; }
                             }
                             byte[] b2 = new byte[y1];
                             Array.Copy(b1, 0, b2, 0, y1);
@@ -408,8 +408,8 @@ namespace GARSATEC
                         {
                             w1 = GET_WORD(pid, h1 + (y2 + i / 2 * t1).ToString());
                             b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                            if (b1[i] == 0) { jj = true; }
-                            if (!jj) { y1 = i + 1; }
+                            if (b1[i] == 0) { isEnd = true; }
+                            if (!isEnd) { y1 = i + 1; }
                         }
                         byte[] b2 = new byte[y1];
                         Array.Copy(b1, 0, b2, 0, y1);
@@ -429,8 +429,8 @@ namespace GARSATEC
                             {
                                 w1 = GET_WORD(pid, h1 + (y2 + i / 2 * t1).ToString());
                                 b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                if (b1[i] == 0) { isEnd = true; }
+                                if (!isEnd) { y1 = i + 1; }
                             }
                         }
                         else
@@ -441,8 +441,8 @@ namespace GARSATEC
                             {
                                 w1 = GET_WORD(pid, h1 + ((y1t + i) * 10).ToString() + t2t.ToString());
                                 b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                if (b1[i] == 0) { isEnd = true; }
+                                if (!isEnd) { y1 = i + 1; }
                             }
                         }
                         byte[] b2 = new byte[y1];
@@ -463,8 +463,8 @@ namespace GARSATEC
                             {
                                 w1 = GET_WORD(pid, h1 + (y2 + i / 2 * t1).ToString());
                                 b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                if (b1[i] == 0) { isEnd = true; }
+                                if (!isEnd) { y1 = i + 1; }
                             }
                         }
                         else
@@ -475,8 +475,8 @@ namespace GARSATEC
                             {
                                 w1 = GET_WORD(pid, h1 + ((y1t + i / 2) * 16 + t2t).ToString("X"));
                                 b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                if (b1[i] == 0) { isEnd = true; }
+                                if (!isEnd) { y1 = i + 1; }
                             }
                         }
                         byte[] b2 = new byte[y1];
@@ -513,7 +513,7 @@ namespace GARSATEC
                 if (ADDR.Length < 2) { return ""; }
                 lock (LockGET_S7String)
                 {
-                    bool ff = false;
+                    bool isEnd = false;
                     if (TYPE != "SIEMENS_String")
                     {
                         if (PControl.PNA[pid].IndexOf("MODBUS") > -1)
@@ -526,8 +526,8 @@ namespace GARSATEC
                             {
                                 w1 = GET_WORD(pid, h1 + (y1 + i / 2 * 2).ToString());
                                 b1[i] = i % 2 == 0 ? (byte)(w1 >> 8) : (byte)w1;
-                                if (b1[i] == 0) { ff = true; }
-                                if (!ff) { ll = i + 1; }
+                                if (b1[i] == 0) { isEnd = true; }
+                                if (!isEnd) { ll = i + 1; }
                             }
                             byte[] b2 = new byte[ll];
                             Array.Copy(b1, 0, b2, 0, ll);
@@ -552,8 +552,8 @@ namespace GARSATEC
                             {
                                 w1 = GET_BYTE(pid, h1 + (y1 + i).ToString());
                                 b1[i] = (byte)w1;
-                                if (b1[i] == 0) { ff = true; }
-                                if (!ff) { ll = i + 1; }
+                                if (b1[i] == 0) { isEnd = true; }
+                                if (!isEnd) { ll = i + 1; }
                             }
                             byte[] b2 = new byte[ll];
                             Array.Copy(b1, 0, b2, 0, ll);
