@@ -55,9 +55,9 @@ namespace GARSATEC
             }
             else if (PControl.PNA[pid].IndexOf("_DVP") > -1 || PControl.PNA[pid].IndexOf("_FX") > -1)
             {
-                string t1 = GMA_8BIT(pid);
-                string t2 = GMA_Normal(pid);
-                COM.SENDTXTs[pid] = t1 + (t1.Length > 0 ? ";" : "") + t2;
+                string byteText = GMA_8BIT(pid);
+                string wordText = GMA_Normal(pid);
+                COM.SENDTXTs[pid] = byteText + (byteText.Length > 0 ? ";" : "") + wordText;
             }
             else
             {
@@ -71,61 +71,61 @@ namespace GARSATEC
             string T = "";
             try
             {
-                int wd = 0;
-                string h1 = "";
-                int xy = 64;
-                if (PControl.PNA[pid].IndexOf("PANASONIC_MEWTOCOL") > -1) { xy = 25; }
-                if (PControl.PNA[pid].IndexOf("FX_MC_QNA_1E") > -1) { xy = 31; }
+                int scale = 0;
+                string startText = "";
+                int maxSpan = 64;
+                if (PControl.PNA[pid].IndexOf("PANASONIC_MEWTOCOL") > -1) { maxSpan = 25; }
+                if (PControl.PNA[pid].IndexOf("FX_MC_QNA_1E") > -1) { maxSpan = 31; }
                 if (PControl.PNA[pid].IndexOf("KEYENCE") > -1) { HOUZHUI = "00"; }
                 if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1) { HOUZHUI = "0"; }
 
                 string[] ADDR = new string[5] { "X", "Y", "M", "D", "A" };
-                for (int aa = 0; aa < ADDR.Length; aa++)
+                for (int area = 0; area < ADDR.Length; area++)
                 {
-                    int t0 = 0;
-                    int t1 = 0;
-                    int t2 = 0;
-                    int l = 0;
-                    List<int> bb = new List<int>();
-                    if (aa == 0) { l = WX.GetLength(1); for (int z = 0; z < l; z++) { if (wx_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 1) { l = WY.GetLength(1); for (int z = 0; z < l; z++) { if (wy_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 2) { l = WR.GetLength(1); for (int z = 0; z < l; z++) { if (wr_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 3) { l = DT.GetLength(1); for (int z = 0; z < l; z++) { if (dt_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 4) { l = AD.GetLength(1); for (int z = 0; z < l; z++) { if (ad_[pid, z] > 0) { bb.Add(z); } } }
-                    for (int z = 0; z < bb.Count; z++)
+                    int prev = 0;
+                    int next = 0;
+                    int start = 0;
+                    int size = 0;
+                    List<int> used = new List<int>();
+                    if (area == 0) { size = WX.GetLength(1); for (int z = 0; z < size; z++) { if (wx_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 1) { size = WY.GetLength(1); for (int z = 0; z < size; z++) { if (wy_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 2) { size = WR.GetLength(1); for (int z = 0; z < size; z++) { if (wr_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 3) { size = DT.GetLength(1); for (int z = 0; z < size; z++) { if (dt_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 4) { size = AD.GetLength(1); for (int z = 0; z < size; z++) { if (ad_[pid, z] > 0) { used.Add(z); } } }
+                    for (int z = 0; z < used.Count; z++)
                     {
-                        t0 = t2 = bb[z];
-                        for (int i = z + 1; i < bb.Count; i++)
+                        prev = start = used[z];
+                        for (int i = z + 1; i < used.Count; i++)
                         {
-                            t1 = bb[i];
-                            if (t1 - t0 > 4 || t1 - t2 > xy) { break; }
+                            next = used[i];
+                            if (next - prev > 4 || next - start > maxSpan) { break; }
                             z = i;
-                            t0 = t1;
+                            prev = next;
                         }
-                        int l1 = bb[z] - t2 + 1;
+                        int count = used[z] - start + 1;
                         if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1 || PControl.PNA[pid].IndexOf("FX_MC_QNA_1E") > -1 || PControl.PNA[pid].IndexOf("FX_MC_QNA_3E") > -1 || PControl.PNA[pid].IndexOf("FX_SERIAL") > -1)
                         {
                             if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1)
                             {
-                                if (ADDR[aa] == "D" || ADDR[aa] == "M") { h1 = (t2 * (ADDR[aa] == "M" ? 16 : 1)).ToString(); } else { h1 = t2.ToString("x").ToUpper(); }
-                                T += "GET-DT," + ADDR[aa] + "," + h1 + (ADDR[aa] != "D" && ADDR[aa] != "M" ? HOUZHUI : "") + "," + l1.ToString() + ";";
+                                if (ADDR[area] == "D" || ADDR[area] == "M") { startText = (start * (ADDR[area] == "M" ? 16 : 1)).ToString(); } else { startText = start.ToString("x").ToUpper(); }
+                                T += "GET-DT," + ADDR[area] + "," + startText + (ADDR[area] != "D" && ADDR[area] != "M" ? HOUZHUI : "") + "," + count.ToString() + ";";
                             }
                             else
                             {
-                                if (ADDR[aa] == "D" || ADDR[aa] == "M")
+                                if (ADDR[area] == "D" || ADDR[area] == "M")
                                 {
-                                    wd = ADDR[aa] == "D" ? 1 : 16;
-                                    T += "GET-DT," + ADDR[aa] + "," + (t2 * wd).ToString() + "," + l1.ToString() + ";";
+                                    scale = ADDR[area] == "D" ? 1 : 16;
+                                    T += "GET-DT," + ADDR[area] + "," + (start * scale).ToString() + "," + count.ToString() + ";";
                                 }
                             }
                         }
                         else if (PControl.PNA[pid].IndexOf("ANY_MODBUS") > -1)
                         {
-                            T += "GET-DT," + ADDR[aa] + "," + (t2 * (ADDR[aa] == "D" || ADDR[aa] == "A" ? 1 : 16)).ToString() + "," + l1.ToString() + ";";
+                            T += "GET-DT," + ADDR[area] + "," + (start * (ADDR[area] == "D" || ADDR[area] == "A" ? 1 : 16)).ToString() + "," + count.ToString() + ";";
                         }
                         else
                         {
-                            T += "GET-DT," + ADDR[aa] + "," + t2.ToString() + (ADDR[aa] != "D" ? HOUZHUI : "") + "," + l1.ToString() + ";";
+                            T += "GET-DT," + ADDR[area] + "," + start.ToString() + (ADDR[area] != "D" ? HOUZHUI : "") + "," + count.ToString() + ";";
                         }
                     }
                 }
@@ -139,42 +139,42 @@ namespace GARSATEC
             string T = "";
             try
             {
-                int wd = 8;
-                int xy = 64;
-                string h1 = "";
+                int maxGap = 8;
+                int maxSpan = 64;
+                string startText = "";
                 string[] ADDR = new string[4] { "I", "Q", "M", "V" };
-                if (PControl.PNA[pid].IndexOf("_FX") > -1) { xy = 31; ADDR = new string[4] { "X", "Y", "M", "D" }; }
-                if (PControl.PNA[pid].IndexOf("FX_SERIAL") > -1) { xy = 15; }
-                for (int aa = 0; aa < ADDR.Length; aa++)
+                if (PControl.PNA[pid].IndexOf("_FX") > -1) { maxSpan = 31; ADDR = new string[4] { "X", "Y", "M", "D" }; }
+                if (PControl.PNA[pid].IndexOf("FX_SERIAL") > -1) { maxSpan = 15; }
+                for (int area = 0; area < ADDR.Length; area++)
                 {
-                    int t0 = 0;
-                    int t1 = 0;
-                    int t2 = 0;
-                    int l = 0;
-                    List<int> bb = new List<int>();
-                    if (aa == 0) { l = IB.GetLength(1); for (int z = 0; z < l; z++) { if (ib_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 1) { l = QB.GetLength(1); for (int z = 0; z < l; z++) { if (qb_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 2) { l = MB.GetLength(1); for (int z = 0; z < l; z++) { if (mb_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 3) { l = VB.GetLength(1); for (int z = 0; z < l; z++) { if (vb_[pid, z] > 0) { bb.Add(z); } } }
-                    for (int z = 0; z < bb.Count; z++)
+                    int prev = 0;
+                    int next = 0;
+                    int start = 0;
+                    int size = 0;
+                    List<int> used = new List<int>();
+                    if (area == 0) { size = IB.GetLength(1); for (int z = 0; z < size; z++) { if (ib_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 1) { size = QB.GetLength(1); for (int z = 0; z < size; z++) { if (qb_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 2) { size = MB.GetLength(1); for (int z = 0; z < size; z++) { if (mb_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 3) { size = VB.GetLength(1); for (int z = 0; z < size; z++) { if (vb_[pid, z] > 0) { used.Add(z); } } }
+                    for (int z = 0; z < used.Count; z++)
                     {
-                        t0 = t2 = bb[z];
-                        for (int i = z + 1; i < bb.Count; i++)
+                        prev = start = used[z];
+                        for (int i = z + 1; i < used.Count; i++)
                         {
-                            t1 = bb[i];
-                            if (t1 - t0 > wd || t1 - t2 > xy) { break; }
+                            next = used[i];
+                            if (next - prev > maxGap || next - start > maxSpan) { break; }
                             z = i;
-                            t0 = t1;
+                            prev = next;
                         }
-                        int l1 = bb[z] - t2 + 1;
+                        int count = used[z] - start + 1;
                         if (PControl.PNA[pid].IndexOf("_FX") > -1)
                         {
-                            if (ADDR[aa] == "D" || ADDR[aa] == "M") { h1 = t2.ToString(); } else { h1 = Convert.ToString(t2, 8) + "0"; }
-                            T += "GET-DT," + ADDR[aa] + "," + h1 + "," + l1.ToString() + ";";
+                            if (ADDR[area] == "D" || ADDR[area] == "M") { startText = start.ToString(); } else { startText = Convert.ToString(start, 8) + "0"; }
+                            T += "GET-DT," + ADDR[area] + "," + startText + "," + count.ToString() + ";";
                         }
                         else
                         {
-                            T += "GET-DT," + ADDR[aa] + "," + t2.ToString() + "," + l1.ToString() + ";";
+                            T += "GET-DT," + ADDR[area] + "," + start.ToString() + "," + count.ToString() + ";";
                         }
                     }
                 }
@@ -182,24 +182,24 @@ namespace GARSATEC
                 {
                     for (int i = 0; i < db_[pid].Count; i++)
                     {
-                        int t0 = 0;
-                        int t1 = 0;
-                        int t2 = 0;
-                        int l = 0;
-                        List<int> bb = new List<int>();
-                        l = db_[pid][i].Count; for (int z = 0; z < l; z++) { if (db_[pid][i][z] > 0) { bb.Add(z); } }
-                        for (int z = 0; z < bb.Count; z++)
+                        int prev = 0;
+                        int next = 0;
+                        int start = 0;
+                        int size = 0;
+                        List<int> used = new List<int>();
+                        size = db_[pid][i].Count; for (int z = 0; z < size; z++) { if (db_[pid][i][z] > 0) { used.Add(z); } }
+                        for (int z = 0; z < used.Count; z++)
                         {
-                            t0 = t2 = bb[z];
-                            for (int j = z + 1; j < bb.Count; j++)
+                            prev = start = used[z];
+                            for (int j = z + 1; j < used.Count; j++)
                             {
-                                t1 = bb[j];
-                                if (t1 - t0 > wd || t1 - t2 > xy) { break; }
+                                next = used[j];
+                                if (next - prev > maxGap || next - start > maxSpan) { break; }
                                 z = j;
-                                t0 = t1;
+                                prev = next;
                             }
-                            int l1 = bb[z] - t2 + 1;
-                            T += "GET-DT,DB," + i + "." + t2.ToString() + "," + l1.ToString() + ";";
+                            int count = used[z] - start + 1;
+                            T += "GET-DT,DB," + i + "." + start.ToString() + "," + count.ToString() + ";";
                         }
                     }
                 }
