@@ -284,39 +284,39 @@ namespace GARSATEC
                     {
                         string h1 = ADDR.Substring(0, 1);
                         bool isNumber = UInt16.TryParse(ADDR.Substring(1, ADDR.Length - 1), out UInt16 a1);
-                        UInt16 w1 = 0;
-                        byte[] b1 = new byte[len]; int y1 = 0;
+                        UInt16 word = 0;
+                        byte[] bytes = new byte[len]; int textLen = 0;
                         if (isNumber)
                         {
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + (a1 + i / 2).ToString());
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { isEnd = true; }
-                                if (!isEnd) { y1 = i + 1; }
+                                word = GET_WORD(pid, h1 + (a1 + i / 2).ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
                         }
-                        byte[] b2 = new byte[y1];
-                        Array.Copy(b1, 0, b2, 0, y1);
-                        return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                        byte[] textBytes = new byte[textLen];
+                        Array.Copy(bytes, 0, textBytes, 0, textLen);
+                        return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                     }
                     else if (PControl.PNA[pid].IndexOf("PANASONIC") > -1)
                     {
                         int l1 = ADDR.Substring(0, 1) == "U" ? 1 : 2;
                         string h1 = ADDR.Substring(0, l1);
                         int a1 = Convert.ToInt32(ADDR.Substring(l1, ADDR.Length - l1));
-                        UInt16 w1 = 0;
-                        byte[] b1 = new byte[len]; int y1 = 0;
+                        UInt16 word = 0;
+                        byte[] bytes = new byte[len]; int textLen = 0;
                         for (int i = 0; i < len; i++)
                         {
-                            w1 = GET_WORD(pid, h1 + (a1 + i / 2).ToString());
-                            b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                            if (b1[i] == 0) { isEnd = true; }
-                            if (!isEnd) { y1 = i + 1; }
+                            word = GET_WORD(pid, h1 + (a1 + i / 2).ToString());
+                            bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                            if (bytes[i] == 0) { isEnd = true; }
+                            if (!isEnd) { textLen = i + 1; }
                         }
-                        byte[] b2 = new byte[y1];
-                        Array.Copy(b1, 0, b2, 0, y1);
-                        return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                        byte[] textBytes = new byte[textLen];
+                        Array.Copy(bytes, 0, textBytes, 0, textLen);
+                        return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                     }
                     else if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "ANY_MODBUS" }))
                     {
@@ -326,22 +326,22 @@ namespace GARSATEC
                     {
                         ADDR.Replace("I", "").Replace("Q", "");
                         string h1 = ADDR.Substring(0, 1);
-                        UInt16 w1 = 0;
-                        byte[] b1 = new byte[len]; int y1 = 0;
+                        UInt16 word = 0;
+                        byte[] bytes = new byte[len]; int textLen = 0;
                         int t1 = 0;
                         if (int.TryParse(h1 == "W" || h1 == "D" || h1 == "U" ? ADDR.Substring(1, ADDR.Length - 1) : ADDR, out t1))
                         {
                             if (h1 != "W" && h1 != "D" && h1 != "U") { h1 = ""; }
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + (t1 + i / 2).ToString());
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { isEnd = true; }
-                                if (!isEnd) { y1 = i + 1; }
+                                word = GET_WORD(pid, h1 + (t1 + i / 2).ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
-                            byte[] b2 = new byte[y1];
-                            Array.Copy(b1, 0, b2, 0, y1);
-                            return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                            byte[] textBytes = new byte[textLen];
+                            Array.Copy(bytes, 0, textBytes, 0, textLen);
+                            return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                         }
                         else { return ""; }
                     }
@@ -382,55 +382,55 @@ namespace GARSATEC
                         }
                         if (R1.Length > 0)
                         {
-                            UInt16 w1 = 0;
-                            byte[] b1 = new byte[len]; int y1 = 0;
+                            UInt16 word = 0;
+                            byte[] bytes = new byte[len]; int textLen = 0;
                             for (int i = 0; i < len; i++)
                             {
-                                if (i % 2 == 0) { w1 = GET_WORD(pid, R1 + (S1 + i / 2).ToString() + T1); }
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { isEnd = true; }
-                                if (!isEnd) { y1 = i + 1; }
+                                if (i % 2 == 0) { word = GET_WORD(pid, R1 + (S1 + i / 2).ToString() + T1); }
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
-                            byte[] b2 = new byte[y1];
-                            Array.Copy(b1, 0, b2, 0, y1);
-                            return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                            byte[] textBytes = new byte[textLen];
+                            Array.Copy(bytes, 0, textBytes, 0, textLen);
+                            return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                         }
                         else { return ""; }
                     }
                     else if (PControl.PNA[pid].IndexOf("DELTA_AX") > -1)
                     {
                         string h1 = ADDR.Substring(0, 1);
-                        UInt16 w1 = 0;
-                        byte[] b1 = new byte[len]; int y1 = 0;
+                        UInt16 word = 0;
+                        byte[] bytes = new byte[len]; int textLen = 0;
                         int t1 = h1 == "M" ? 16 : 1;
-                        int y2 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
+                        int start = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
                         for (int i = 0; i < len; i++)
                         {
-                            w1 = GET_WORD(pid, h1 + (y2 + i / 2 * t1).ToString());
-                            b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                            if (b1[i] == 0) { isEnd = true; }
-                            if (!isEnd) { y1 = i + 1; }
+                            word = GET_WORD(pid, h1 + (start + i / 2 * t1).ToString());
+                            bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                            if (bytes[i] == 0) { isEnd = true; }
+                            if (!isEnd) { textLen = i + 1; }
                         }
-                        byte[] b2 = new byte[y1];
-                        Array.Copy(b1, 0, b2, 0, y1);
-                        return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                        byte[] textBytes = new byte[textLen];
+                        Array.Copy(bytes, 0, textBytes, 0, textLen);
+                        return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                     }
                     else if (PControl.PNA[pid].IndexOf("MITSUBISHI_FX") > -1 || PControl.PNA[pid].IndexOf("DELTA_DVP") > -1)
                     {
                         string h1 = ADDR.Substring(0, 1);
                         if (ADDR.Length == 2) { ADDR = h1 + "0" + ADDR.Substring(1, 1); }
-                        UInt16 w1 = 0;
-                        byte[] b1 = new byte[len]; int y1 = 0;
+                        UInt16 word = 0;
+                        byte[] bytes = new byte[len]; int textLen = 0;
                         if (h1 == "M" || h1 == "D" || h1 == "U")
                         {
                             int t1 = h1 == "M" ? 16 : 1;
-                            int y2 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
+                            int start = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + (y2 + i / 2 * t1).ToString());
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { isEnd = true; }
-                                if (!isEnd) { y1 = i + 1; }
+                                word = GET_WORD(pid, h1 + (start + i / 2 * t1).ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
                         }
                         else
@@ -439,32 +439,32 @@ namespace GARSATEC
                             int t2t = Convert.ToUInt16(ADDR.Substring(ADDR.Length - 1, 1), 8);
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + ((y1t + i) * 10).ToString() + t2t.ToString());
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { isEnd = true; }
-                                if (!isEnd) { y1 = i + 1; }
+                                word = GET_WORD(pid, h1 + ((y1t + i) * 10).ToString() + t2t.ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
                         }
-                        byte[] b2 = new byte[y1];
-                        Array.Copy(b1, 0, b2, 0, y1);
-                        return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                        byte[] textBytes = new byte[textLen];
+                        Array.Copy(bytes, 0, textBytes, 0, textLen);
+                        return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                     }
                     else if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1)
                     {
                         string h1 = ADDR.Substring(0, 1);
                         if (ADDR.Length == 2) { ADDR = h1 + "0" + ADDR.Substring(1, 1); }
-                        UInt16 w1 = 0;
-                        byte[] b1 = new byte[len]; int y1 = 0;
+                        UInt16 word = 0;
+                        byte[] bytes = new byte[len]; int textLen = 0;
                         if (h1 == "M" || h1 == "D" || h1 == "U")
                         {
                             int t1 = h1 == "M" ? 16 : 1;
-                            int y2 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
+                            int start = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + (y2 + i / 2 * t1).ToString());
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { isEnd = true; }
-                                if (!isEnd) { y1 = i + 1; }
+                                word = GET_WORD(pid, h1 + (start + i / 2 * t1).ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
                         }
                         else
@@ -473,15 +473,15 @@ namespace GARSATEC
                             int t2t = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 16);
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + ((y1t + i / 2) * 16 + t2t).ToString("X"));
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { isEnd = true; }
-                                if (!isEnd) { y1 = i + 1; }
+                                word = GET_WORD(pid, h1 + ((y1t + i / 2) * 16 + t2t).ToString("X"));
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
                         }
-                        byte[] b2 = new byte[y1];
-                        Array.Copy(b1, 0, b2, 0, y1);
-                        return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                        byte[] textBytes = new byte[textLen];
+                        Array.Copy(bytes, 0, textBytes, 0, textLen);
+                        return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                     }
                     else if (PControl.PNA[pid].IndexOf("SIEMENS") > -1)
                     {
@@ -519,45 +519,45 @@ namespace GARSATEC
                         if (PControl.PNA[pid].IndexOf("MODBUS") > -1)
                         {
                             string h1 = ADDR.Substring(0, 1);
-                            int y1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
-                            UInt16 w1 = 0;
-                            byte[] b1 = new byte[len]; int ll = 0;
+                            int start = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
+                            UInt16 word = 0;
+                            byte[] bytes = new byte[len]; int textLen = 0;
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + (y1 + i / 2 * 2).ToString());
-                                b1[i] = i % 2 == 0 ? (byte)(w1 >> 8) : (byte)w1;
-                                if (b1[i] == 0) { isEnd = true; }
-                                if (!isEnd) { ll = i + 1; }
+                                word = GET_WORD(pid, h1 + (start + i / 2 * 2).ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)(word >> 8) : (byte)word;
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
-                            byte[] b2 = new byte[ll];
-                            Array.Copy(b1, 0, b2, 0, ll);
-                            return ll > 0 ? Encoding.Default.GetString(b2) : "";
+                            byte[] textBytes = new byte[textLen];
+                            Array.Copy(bytes, 0, textBytes, 0, textLen);
+                            return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                         }
                         else if (PControl.PNA[pid].IndexOf("_S7") > -1)
                         {
-                            string h1 = ADDR.Substring(0, 1); int y1 = 0;
+                            string h1 = ADDR.Substring(0, 1); int start = 0;
                             if (ADDR.Substring(0, 2) == "DB")
                             {
                                 string[] t1 = ADDR.Split('.');
                                 h1 = t1[0] + ".";
-                                y1 = Convert.ToInt32(t1[1]);
+                                start = Convert.ToInt32(t1[1]);
                             }
                             else
                             {
-                                y1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
+                                start = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
                             }
-                            UInt16 w1 = 0;
-                            byte[] b1 = new byte[len]; int ll = 0;
+                            UInt16 word = 0;
+                            byte[] bytes = new byte[len]; int textLen = 0;
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_BYTE(pid, h1 + (y1 + i).ToString());
-                                b1[i] = (byte)w1;
-                                if (b1[i] == 0) { isEnd = true; }
-                                if (!isEnd) { ll = i + 1; }
+                                word = GET_BYTE(pid, h1 + (start + i).ToString());
+                                bytes[i] = (byte)word;
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
-                            byte[] b2 = new byte[ll];
-                            Array.Copy(b1, 0, b2, 0, ll);
-                            return ll > 0 ? Encoding.Default.GetString(b2) : "";
+                            byte[] textBytes = new byte[textLen];
+                            Array.Copy(bytes, 0, textBytes, 0, textLen);
+                            return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                         }
                     }
                     else
@@ -565,47 +565,47 @@ namespace GARSATEC
                         if (PControl.PNA[pid].IndexOf("MODBUS") > -1)
                         {
                             string h1 = ADDR.Substring(0, 1);
-                            int y1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
-                            int l1 = GET_BYTE(pid, h1 + (y1 + 1).ToString());
-                            y1 += 2;
-                            UInt16 w1 = 0;
-                            byte[] b1 = new byte[len]; int ll = 0;
+                            int start = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
+                            int charCount = GET_BYTE(pid, h1 + (start + 1).ToString());
+                            start += 2;
+                            UInt16 word = 0;
+                            byte[] bytes = new byte[len]; int textLen = 0;
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + (y1 + i / 2 * 2).ToString());
-                                b1[i] = i % 2 == 0 ? (byte)(w1 >> 8) : (byte)w1;
-                                if (ll < l1) { ll = i + 1; }
+                                word = GET_WORD(pid, h1 + (start + i / 2 * 2).ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)(word >> 8) : (byte)word;
+                                if (textLen < charCount) { textLen = i + 1; }
                             }
-                            byte[] b2 = new byte[ll];
-                            Array.Copy(b1, 0, b2, 0, ll);
-                            return ll > 0 ? Encoding.Default.GetString(b2) : "";
+                            byte[] textBytes = new byte[textLen];
+                            Array.Copy(bytes, 0, textBytes, 0, textLen);
+                            return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                         }
                         else if (PControl.PNA[pid].IndexOf("_S7") > -1)
                         {
-                            string h1 = ADDR.Substring(0, 1); int y1 = 0;
+                            string h1 = ADDR.Substring(0, 1); int start = 0;
                             if (ADDR.Substring(0, 2) == "DB")
                             {
                                 string[] t1 = ADDR.Split('.');
                                 h1 = t1[0] + ".";
-                                y1 = Convert.ToInt32(t1[1]);
+                                start = Convert.ToInt32(t1[1]);
                             }
                             else
                             {
-                                y1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
+                                start = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
                             }
-                            int l1 = GET_BYTE(pid, h1 + (y1 + 1).ToString());
-                            y1 += 2;
-                            UInt16 w1 = 0;
-                            byte[] b1 = new byte[len]; int ll = 0;
+                            int charCount = GET_BYTE(pid, h1 + (start + 1).ToString());
+                            start += 2;
+                            UInt16 word = 0;
+                            byte[] bytes = new byte[len]; int textLen = 0;
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_BYTE(pid, h1 + (y1 + i).ToString());
-                                b1[i] = (byte)w1;
-                                if (ll < l1) { ll = i + 1; }
+                                word = GET_BYTE(pid, h1 + (start + i).ToString());
+                                bytes[i] = (byte)word;
+                                if (textLen < charCount) { textLen = i + 1; }
                             }
-                            byte[] b2 = new byte[ll];
-                            Array.Copy(b1, 0, b2, 0, ll);
-                            return ll > 0 ? Encoding.Default.GetString(b2) : "";
+                            byte[] textBytes = new byte[textLen];
+                            Array.Copy(bytes, 0, textBytes, 0, textLen);
+                            return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                         }
                     }
                 }
