@@ -90,15 +90,14 @@ namespace GARSATEC
             // instead of throwing.
             string startAddrPre = addrstr_arr[0].Length > 0 ? addrstr_arr[0].Substring(0, 1) : "";
             int bit;
-            int temp;
-            int temp1;
+            int number;
             try
             {
                 if (IsBit == true)
                 {
                     if (addrstr_arr.Length == 2 && Int32.TryParse(addrstr_arr[1], out bit) && bit < 16
-                       && (Int32.TryParse(addrstr_arr[0], out temp) || ((startAddrPre == "W" || startAddrPre == "D" || startAddrPre == "U") && addrstr_arr[0].Length > 1 &&
-                       Int32.TryParse(addrstr_arr[0].Substring(1, addrstr_arr[0].Length - 1), out temp))))
+                       && (Int32.TryParse(addrstr_arr[0], out number) || ((startAddrPre == "W" || startAddrPre == "D" || startAddrPre == "U") && addrstr_arr[0].Length > 1 &&
+                       Int32.TryParse(addrstr_arr[0].Substring(1, addrstr_arr[0].Length - 1), out number))))
                     {
                         isOMRON_ADDR = true;
                         return isOMRON_ADDR;
@@ -106,8 +105,8 @@ namespace GARSATEC
                 }
                 else
                 {
-                    if (Int32.TryParse(addrstr, out temp) || ((startAddrPre == "W" || startAddrPre == "D" || startAddrPre == "U") && addrstr_arr[0].Length > 1 &&
-                       Int32.TryParse(addrstr_arr[0].Substring(1, addrstr_arr[0].Length - 1), out temp1)))
+                    if (Int32.TryParse(addrstr, out number) || ((startAddrPre == "W" || startAddrPre == "D" || startAddrPre == "U") && addrstr_arr[0].Length > 1 &&
+                       Int32.TryParse(addrstr_arr[0].Substring(1, addrstr_arr[0].Length - 1), out number)))
                     {
                         isOMRON_ADDR = true;
                         return isOMRON_ADDR;
@@ -129,50 +128,50 @@ namespace GARSATEC
         public bool IS_KEYENCE_ADDR(bool IsBit, string ADDR)
         {
             if (ADDR == null || ADDR.Length < 2) return true;
-            string[] addrstr = ADDR.Split('.');
+            string[] addrstr_arr = ADDR.Split('.');
             if (IsBit == true)
             {
-                if (ADDR.Substring(0, 1) == "R" && addrstr.Length == 1 &&
-                      System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(1, addrstr[0].Length - 1), "^[0-9]+$"))
+                if (ADDR.Substring(0, 1) == "R" && addrstr_arr.Length == 1 &&
+                      System.Text.RegularExpressions.Regex.IsMatch(addrstr_arr[0].Substring(1, addrstr_arr[0].Length - 1), "^[0-9]+$"))
                 {
-                    string digits = addrstr[0].Substring(1, addrstr[0].Length - 1).PadLeft(3, '0');
+                    string digits = addrstr_arr[0].Substring(1, addrstr_arr[0].Length - 1).PadLeft(3, '0');
                     if (Convert.ToInt32(digits.Substring(digits.Length - 2, 2)) < 16) return true;
                 }
-                if (ADDR.Substring(0, 2) == "MR" && ADDR.Length > 2 && addrstr.Length == 1 &&
-                     System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(2, addrstr[0].Length - 2), "^[0-9]+$"))
+                if (ADDR.Substring(0, 2) == "MR" && ADDR.Length > 2 && addrstr_arr.Length == 1 &&
+                     System.Text.RegularExpressions.Regex.IsMatch(addrstr_arr[0].Substring(2, addrstr_arr[0].Length - 2), "^[0-9]+$"))
                 {
-                    string digits = addrstr[0].Substring(2, addrstr[0].Length - 2).PadLeft(3, '0');
+                    string digits = addrstr_arr[0].Substring(2, addrstr_arr[0].Length - 2).PadLeft(3, '0');
                     if (Convert.ToInt32(digits.Substring(digits.Length - 2, 2)) < 16) return true;
                 }
-                if (ADDR.Substring(0, 2) == "DM" && addrstr[0].Length > 2 && addrstr.Length == 2 &&
-                    System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(2, addrstr[0].Length - 2), "^[0-9]+$")
-                    && int.TryParse(addrstr[1], out int dmBit) && dmBit < 16) return true;
+                if (ADDR.Substring(0, 2) == "DM" && addrstr_arr[0].Length > 2 && addrstr_arr.Length == 2 &&
+                    System.Text.RegularExpressions.Regex.IsMatch(addrstr_arr[0].Substring(2, addrstr_arr[0].Length - 2), "^[0-9]+$")
+                    && int.TryParse(addrstr_arr[1], out int dmBit) && dmBit < 16) return true;
 
-                if (ADDR.Substring(0, 1) == "U" && addrstr[0].Length > 2 && addrstr.Length == 2 &&
-                    System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(1, addrstr[0].Length - 1), "^[0-9]+$")
-                    && int.TryParse(addrstr[1], out int uBit) && uBit < 16) return true;
+                if (ADDR.Substring(0, 1) == "U" && addrstr_arr[0].Length > 2 && addrstr_arr.Length == 2 &&
+                    System.Text.RegularExpressions.Regex.IsMatch(addrstr_arr[0].Substring(1, addrstr_arr[0].Length - 1), "^[0-9]+$")
+                    && int.TryParse(addrstr_arr[1], out int uBit) && uBit < 16) return true;
             }
             else
             {
-                if (ADDR.Substring(0, 1) == "R" && addrstr.Length == 1 &&
-                    System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(1, addrstr[0].Length - 1), "^[0-9]+$"))
+                if (ADDR.Substring(0, 1) == "R" && addrstr_arr.Length == 1 &&
+                    System.Text.RegularExpressions.Regex.IsMatch(addrstr_arr[0].Substring(1, addrstr_arr[0].Length - 1), "^[0-9]+$"))
                 {
-                    string digits = addrstr[0].Substring(1, addrstr[0].Length - 1).PadLeft(3, '0');
+                    string digits = addrstr_arr[0].Substring(1, addrstr_arr[0].Length - 1).PadLeft(3, '0');
                     if (Convert.ToInt32(digits.Substring(digits.Length - 2, 2)) < 16) return true;
                 }
-                if (ADDR.Substring(0, 2) == "MR" && addrstr[0].Length > 2 && addrstr.Length == 1 &&
-                    System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(2, addrstr[0].Length - 2), "^[0-9]+$"))
+                if (ADDR.Substring(0, 2) == "MR" && addrstr_arr[0].Length > 2 && addrstr_arr.Length == 1 &&
+                    System.Text.RegularExpressions.Regex.IsMatch(addrstr_arr[0].Substring(2, addrstr_arr[0].Length - 2), "^[0-9]+$"))
                 {
-                    string digits = addrstr[0].Substring(2, addrstr[0].Length - 2).PadLeft(3, '0');
+                    string digits = addrstr_arr[0].Substring(2, addrstr_arr[0].Length - 2).PadLeft(3, '0');
                     if (Convert.ToInt32(digits.Substring(digits.Length - 2, 2)) < 16) return true;
                 }
                 // Word forms: DM or U plus digits with no dot. R and MR keep the same
                 // last-two-digits rule as for bits.
-                if (ADDR.Substring(0, 2) == "DM" && addrstr[0].Length > 2 && addrstr.Length == 1 &&
-                    System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(2, addrstr[0].Length - 2), "^[0-9]+$")) return true;
+                if (ADDR.Substring(0, 2) == "DM" && addrstr_arr[0].Length > 2 && addrstr_arr.Length == 1 &&
+                    System.Text.RegularExpressions.Regex.IsMatch(addrstr_arr[0].Substring(2, addrstr_arr[0].Length - 2), "^[0-9]+$")) return true;
 
-                if (ADDR.Substring(0, 1) == "U" && addrstr[0].Length > 1 && addrstr.Length == 1 &&
-                    System.Text.RegularExpressions.Regex.IsMatch(addrstr[0].Substring(1, addrstr[0].Length - 1), "^[0-9]+$")) return true;
+                if (ADDR.Substring(0, 1) == "U" && addrstr_arr[0].Length > 1 && addrstr_arr.Length == 1 &&
+                    System.Text.RegularExpressions.Regex.IsMatch(addrstr_arr[0].Substring(1, addrstr_arr[0].Length - 1), "^[0-9]+$")) return true;
             }
             return false;
         }        
