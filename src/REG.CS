@@ -55,9 +55,9 @@ namespace GARSATEC
             }
             else if (PControl.PNA[pid].IndexOf("_DVP") > -1 || PControl.PNA[pid].IndexOf("_FX") > -1)
             {
-                string t1 = GMA_8BIT(pid);
-                string t2 = GMA_Normal(pid);
-                COM.SENDTXTs[pid] = t1 + (t1.Length > 0 ? ";" : "") + t2;
+                string byteText = GMA_8BIT(pid);
+                string wordText = GMA_Normal(pid);
+                COM.SENDTXTs[pid] = byteText + (byteText.Length > 0 ? ";" : "") + wordText;
             }
             else
             {
@@ -71,61 +71,61 @@ namespace GARSATEC
             string T = "";
             try
             {
-                int wd = 0;
-                string h1 = "";
-                int xy = 64;
-                if (PControl.PNA[pid].IndexOf("PANASONIC_MEWTOCOL") > -1) { xy = 25; }
-                if (PControl.PNA[pid].IndexOf("FX_MC_QNA_1E") > -1) { xy = 31; }
+                int scale = 0;
+                string startText = "";
+                int maxSpan = 64;
+                if (PControl.PNA[pid].IndexOf("PANASONIC_MEWTOCOL") > -1) { maxSpan = 25; }
+                if (PControl.PNA[pid].IndexOf("FX_MC_QNA_1E") > -1) { maxSpan = 31; }
                 if (PControl.PNA[pid].IndexOf("KEYENCE") > -1) { HOUZHUI = "00"; }
                 if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1) { HOUZHUI = "0"; }
 
                 string[] ADDR = new string[5] { "X", "Y", "M", "D", "A" };
-                for (int aa = 0; aa < ADDR.Length; aa++)
+                for (int area = 0; area < ADDR.Length; area++)
                 {
-                    int t0 = 0;
-                    int t1 = 0;
-                    int t2 = 0;
-                    int l = 0;
-                    List<int> bb = new List<int>();
-                    if (aa == 0) { l = WX.GetLength(1); for (int z = 0; z < l; z++) { if (wx_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 1) { l = WY.GetLength(1); for (int z = 0; z < l; z++) { if (wy_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 2) { l = WR.GetLength(1); for (int z = 0; z < l; z++) { if (wr_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 3) { l = DT.GetLength(1); for (int z = 0; z < l; z++) { if (dt_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 4) { l = AD.GetLength(1); for (int z = 0; z < l; z++) { if (ad_[pid, z] > 0) { bb.Add(z); } } }
-                    for (int z = 0; z < bb.Count; z++)
+                    int prev = 0;
+                    int next = 0;
+                    int start = 0;
+                    int size = 0;
+                    List<int> used = new List<int>();
+                    if (area == 0) { size = WX.GetLength(1); for (int z = 0; z < size; z++) { if (wx_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 1) { size = WY.GetLength(1); for (int z = 0; z < size; z++) { if (wy_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 2) { size = WR.GetLength(1); for (int z = 0; z < size; z++) { if (wr_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 3) { size = DT.GetLength(1); for (int z = 0; z < size; z++) { if (dt_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 4) { size = AD.GetLength(1); for (int z = 0; z < size; z++) { if (ad_[pid, z] > 0) { used.Add(z); } } }
+                    for (int z = 0; z < used.Count; z++)
                     {
-                        t0 = t2 = bb[z];
-                        for (int i = z + 1; i < bb.Count; i++)
+                        prev = start = used[z];
+                        for (int i = z + 1; i < used.Count; i++)
                         {
-                            t1 = bb[i];
-                            if (t1 - t0 > 4 || t1 - t2 > xy) { break; }
+                            next = used[i];
+                            if (next - prev > 4 || next - start > maxSpan) { break; }
                             z = i;
-                            t0 = t1;
+                            prev = next;
                         }
-                        int l1 = bb[z] - t2 + 1;
+                        int count = used[z] - start + 1;
                         if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1 || PControl.PNA[pid].IndexOf("FX_MC_QNA_1E") > -1 || PControl.PNA[pid].IndexOf("FX_MC_QNA_3E") > -1 || PControl.PNA[pid].IndexOf("FX_SERIAL") > -1)
                         {
                             if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1)
                             {
-                                if (ADDR[aa] == "D" || ADDR[aa] == "M") { h1 = (t2 * (ADDR[aa] == "M" ? 16 : 1)).ToString(); } else { h1 = t2.ToString("x").ToUpper(); }
-                                T += "GET-DT," + ADDR[aa] + "," + h1 + (ADDR[aa] != "D" && ADDR[aa] != "M" ? HOUZHUI : "") + "," + l1.ToString() + ";";
+                                if (ADDR[area] == "D" || ADDR[area] == "M") { startText = (start * (ADDR[area] == "M" ? 16 : 1)).ToString(); } else { startText = start.ToString("x").ToUpper(); }
+                                T += "GET-DT," + ADDR[area] + "," + startText + (ADDR[area] != "D" && ADDR[area] != "M" ? HOUZHUI : "") + "," + count.ToString() + ";";
                             }
                             else
                             {
-                                if (ADDR[aa] == "D" || ADDR[aa] == "M")
+                                if (ADDR[area] == "D" || ADDR[area] == "M")
                                 {
-                                    wd = ADDR[aa] == "D" ? 1 : 16;
-                                    T += "GET-DT," + ADDR[aa] + "," + (t2 * wd).ToString() + "," + l1.ToString() + ";";
+                                    scale = ADDR[area] == "D" ? 1 : 16;
+                                    T += "GET-DT," + ADDR[area] + "," + (start * scale).ToString() + "," + count.ToString() + ";";
                                 }
                             }
                         }
                         else if (PControl.PNA[pid].IndexOf("ANY_MODBUS") > -1)
                         {
-                            T += "GET-DT," + ADDR[aa] + "," + (t2 * (ADDR[aa] == "D" || ADDR[aa] == "A" ? 1 : 16)).ToString() + "," + l1.ToString() + ";";
+                            T += "GET-DT," + ADDR[area] + "," + (start * (ADDR[area] == "D" || ADDR[area] == "A" ? 1 : 16)).ToString() + "," + count.ToString() + ";";
                         }
                         else
                         {
-                            T += "GET-DT," + ADDR[aa] + "," + t2.ToString() + (ADDR[aa] != "D" ? HOUZHUI : "") + "," + l1.ToString() + ";";
+                            T += "GET-DT," + ADDR[area] + "," + start.ToString() + (ADDR[area] != "D" ? HOUZHUI : "") + "," + count.ToString() + ";";
                         }
                     }
                 }
@@ -139,42 +139,42 @@ namespace GARSATEC
             string T = "";
             try
             {
-                int wd = 8;
-                int xy = 64;
-                string h1 = "";
+                int maxGap = 8;
+                int maxSpan = 64;
+                string startText = "";
                 string[] ADDR = new string[4] { "I", "Q", "M", "V" };
-                if (PControl.PNA[pid].IndexOf("_FX") > -1) { xy = 31; ADDR = new string[4] { "X", "Y", "M", "D" }; }
-                if (PControl.PNA[pid].IndexOf("FX_SERIAL") > -1) { xy = 15; }
-                for (int aa = 0; aa < ADDR.Length; aa++)
+                if (PControl.PNA[pid].IndexOf("_FX") > -1) { maxSpan = 31; ADDR = new string[4] { "X", "Y", "M", "D" }; }
+                if (PControl.PNA[pid].IndexOf("FX_SERIAL") > -1) { maxSpan = 15; }
+                for (int area = 0; area < ADDR.Length; area++)
                 {
-                    int t0 = 0;
-                    int t1 = 0;
-                    int t2 = 0;
-                    int l = 0;
-                    List<int> bb = new List<int>();
-                    if (aa == 0) { l = IB.GetLength(1); for (int z = 0; z < l; z++) { if (ib_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 1) { l = QB.GetLength(1); for (int z = 0; z < l; z++) { if (qb_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 2) { l = MB.GetLength(1); for (int z = 0; z < l; z++) { if (mb_[pid, z] > 0) { bb.Add(z); } } }
-                    if (aa == 3) { l = VB.GetLength(1); for (int z = 0; z < l; z++) { if (vb_[pid, z] > 0) { bb.Add(z); } } }
-                    for (int z = 0; z < bb.Count; z++)
+                    int prev = 0;
+                    int next = 0;
+                    int start = 0;
+                    int size = 0;
+                    List<int> used = new List<int>();
+                    if (area == 0) { size = IB.GetLength(1); for (int z = 0; z < size; z++) { if (ib_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 1) { size = QB.GetLength(1); for (int z = 0; z < size; z++) { if (qb_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 2) { size = MB.GetLength(1); for (int z = 0; z < size; z++) { if (mb_[pid, z] > 0) { used.Add(z); } } }
+                    if (area == 3) { size = VB.GetLength(1); for (int z = 0; z < size; z++) { if (vb_[pid, z] > 0) { used.Add(z); } } }
+                    for (int z = 0; z < used.Count; z++)
                     {
-                        t0 = t2 = bb[z];
-                        for (int i = z + 1; i < bb.Count; i++)
+                        prev = start = used[z];
+                        for (int i = z + 1; i < used.Count; i++)
                         {
-                            t1 = bb[i];
-                            if (t1 - t0 > wd || t1 - t2 > xy) { break; }
+                            next = used[i];
+                            if (next - prev > maxGap || next - start > maxSpan) { break; }
                             z = i;
-                            t0 = t1;
+                            prev = next;
                         }
-                        int l1 = bb[z] - t2 + 1;
+                        int count = used[z] - start + 1;
                         if (PControl.PNA[pid].IndexOf("_FX") > -1)
                         {
-                            if (ADDR[aa] == "D" || ADDR[aa] == "M") { h1 = t2.ToString(); } else { h1 = Convert.ToString(t2, 8) + "0"; }
-                            T += "GET-DT," + ADDR[aa] + "," + h1 + "," + l1.ToString() + ";";
+                            if (ADDR[area] == "D" || ADDR[area] == "M") { startText = start.ToString(); } else { startText = Convert.ToString(start, 8) + "0"; }
+                            T += "GET-DT," + ADDR[area] + "," + startText + "," + count.ToString() + ";";
                         }
                         else
                         {
-                            T += "GET-DT," + ADDR[aa] + "," + t2.ToString() + "," + l1.ToString() + ";";
+                            T += "GET-DT," + ADDR[area] + "," + start.ToString() + "," + count.ToString() + ";";
                         }
                     }
                 }
@@ -182,24 +182,24 @@ namespace GARSATEC
                 {
                     for (int i = 0; i < db_[pid].Count; i++)
                     {
-                        int t0 = 0;
-                        int t1 = 0;
-                        int t2 = 0;
-                        int l = 0;
-                        List<int> bb = new List<int>();
-                        l = db_[pid][i].Count; for (int z = 0; z < l; z++) { if (db_[pid][i][z] > 0) { bb.Add(z); } }
-                        for (int z = 0; z < bb.Count; z++)
+                        int prev = 0;
+                        int next = 0;
+                        int start = 0;
+                        int size = 0;
+                        List<int> used = new List<int>();
+                        size = db_[pid][i].Count; for (int z = 0; z < size; z++) { if (db_[pid][i][z] > 0) { used.Add(z); } }
+                        for (int z = 0; z < used.Count; z++)
                         {
-                            t0 = t2 = bb[z];
-                            for (int j = z + 1; j < bb.Count; j++)
+                            prev = start = used[z];
+                            for (int j = z + 1; j < used.Count; j++)
                             {
-                                t1 = bb[j];
-                                if (t1 - t0 > wd || t1 - t2 > xy) { break; }
+                                next = used[j];
+                                if (next - prev > maxGap || next - start > maxSpan) { break; }
                                 z = j;
-                                t0 = t1;
+                                prev = next;
                             }
-                            int l1 = bb[z] - t2 + 1;
-                            T += "GET-DT,DB," + i + "." + t2.ToString() + "," + l1.ToString() + ";";
+                            int count = used[z] - start + 1;
+                            T += "GET-DT,DB," + i + "." + start.ToString() + "," + count.ToString() + ";";
                         }
                     }
                 }
@@ -279,44 +279,44 @@ namespace GARSATEC
                 if (ADDR.Length < 2) { return ""; }
                 lock (LockGET_String)
                 {
-                    bool jj = false;
+                    bool isEnd = false;
                     if (new PClass().ISU(ADDR))
                     {
                         string h1 = ADDR.Substring(0, 1);
-                        bool k1 = UInt16.TryParse(ADDR.Substring(1, ADDR.Length - 1), out UInt16 a1);
-                        UInt16 w1 = 0;
-                        byte[] b1 = new byte[len]; int y1 = 0;
-                        if (k1)
+                        bool isNumber = UInt16.TryParse(ADDR.Substring(1, ADDR.Length - 1), out UInt16 a1);
+                        UInt16 word = 0;
+                        byte[] bytes = new byte[len]; int textLen = 0;
+                        if (isNumber)
                         {
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + (a1 + i / 2).ToString());
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                word = GET_WORD(pid, h1 + (a1 + i / 2).ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
                         }
-                        byte[] b2 = new byte[y1];
-                        Array.Copy(b1, 0, b2, 0, y1);
-                        return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                        byte[] textBytes = new byte[textLen];
+                        Array.Copy(bytes, 0, textBytes, 0, textLen);
+                        return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                     }
                     else if (PControl.PNA[pid].IndexOf("PANASONIC") > -1)
                     {
                         int l1 = ADDR.Substring(0, 1) == "U" ? 1 : 2;
                         string h1 = ADDR.Substring(0, l1);
                         int a1 = Convert.ToInt32(ADDR.Substring(l1, ADDR.Length - l1));
-                        UInt16 w1 = 0;
-                        byte[] b1 = new byte[len]; int y1 = 0;
+                        UInt16 word = 0;
+                        byte[] bytes = new byte[len]; int textLen = 0;
                         for (int i = 0; i < len; i++)
                         {
-                            w1 = GET_WORD(pid, h1 + (a1 + i / 2).ToString());
-                            b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                            if (b1[i] == 0) { jj = true; }
-                            if (!jj) { y1 = i + 1; }
+                            word = GET_WORD(pid, h1 + (a1 + i / 2).ToString());
+                            bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                            if (bytes[i] == 0) { isEnd = true; }
+                            if (!isEnd) { textLen = i + 1; }
                         }
-                        byte[] b2 = new byte[y1];
-                        Array.Copy(b1, 0, b2, 0, y1);
-                        return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                        byte[] textBytes = new byte[textLen];
+                        Array.Copy(bytes, 0, textBytes, 0, textLen);
+                        return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                     }
                     else if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "ANY_MODBUS" }))
                     {
@@ -326,22 +326,22 @@ namespace GARSATEC
                     {
                         ADDR.Replace("I", "").Replace("Q", "");
                         string h1 = ADDR.Substring(0, 1);
-                        UInt16 w1 = 0;
-                        byte[] b1 = new byte[len]; int y1 = 0;
+                        UInt16 word = 0;
+                        byte[] bytes = new byte[len]; int textLen = 0;
                         int t1 = 0;
                         if (int.TryParse(h1 == "W" || h1 == "D" || h1 == "U" ? ADDR.Substring(1, ADDR.Length - 1) : ADDR, out t1))
                         {
                             if (h1 != "W" && h1 != "D" && h1 != "U") { h1 = ""; }
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + (t1 + i / 2).ToString());
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                word = GET_WORD(pid, h1 + (t1 + i / 2).ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
-                            byte[] b2 = new byte[y1];
-                            Array.Copy(b1, 0, b2, 0, y1);
-                            return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                            byte[] textBytes = new byte[textLen];
+                            Array.Copy(bytes, 0, textBytes, 0, textLen);
+                            return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                         }
                         else { return ""; }
                     }
@@ -382,55 +382,55 @@ namespace GARSATEC
                         }
                         if (R1.Length > 0)
                         {
-                            UInt16 w1 = 0;
-                            byte[] b1 = new byte[len]; int y1 = 0;
+                            UInt16 word = 0;
+                            byte[] bytes = new byte[len]; int textLen = 0;
                             for (int i = 0; i < len; i++)
                             {
-                                if (i % 2 == 0) { w1 = GET_WORD(pid, R1 + (S1 + i / 2).ToString() + T1); }
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                if (i % 2 == 0) { word = GET_WORD(pid, R1 + (S1 + i / 2).ToString() + T1); }
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
-                            byte[] b2 = new byte[y1];
-                            Array.Copy(b1, 0, b2, 0, y1);
-                            return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                            byte[] textBytes = new byte[textLen];
+                            Array.Copy(bytes, 0, textBytes, 0, textLen);
+                            return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                         }
                         else { return ""; }
                     }
                     else if (PControl.PNA[pid].IndexOf("DELTA_AX") > -1)
                     {
                         string h1 = ADDR.Substring(0, 1);
-                        UInt16 w1 = 0;
-                        byte[] b1 = new byte[len]; int y1 = 0;
+                        UInt16 word = 0;
+                        byte[] bytes = new byte[len]; int textLen = 0;
                         int t1 = h1 == "M" ? 16 : 1;
-                        int y2 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
+                        int start = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
                         for (int i = 0; i < len; i++)
                         {
-                            w1 = GET_WORD(pid, h1 + (y2 + i / 2 * t1).ToString());
-                            b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                            if (b1[i] == 0) { jj = true; }
-                            if (!jj) { y1 = i + 1; }
+                            word = GET_WORD(pid, h1 + (start + i / 2 * t1).ToString());
+                            bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                            if (bytes[i] == 0) { isEnd = true; }
+                            if (!isEnd) { textLen = i + 1; }
                         }
-                        byte[] b2 = new byte[y1];
-                        Array.Copy(b1, 0, b2, 0, y1);
-                        return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                        byte[] textBytes = new byte[textLen];
+                        Array.Copy(bytes, 0, textBytes, 0, textLen);
+                        return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                     }
                     else if (PControl.PNA[pid].IndexOf("MITSUBISHI_FX") > -1 || PControl.PNA[pid].IndexOf("DELTA_DVP") > -1)
                     {
                         string h1 = ADDR.Substring(0, 1);
                         if (ADDR.Length == 2) { ADDR = h1 + "0" + ADDR.Substring(1, 1); }
-                        UInt16 w1 = 0;
-                        byte[] b1 = new byte[len]; int y1 = 0;
+                        UInt16 word = 0;
+                        byte[] bytes = new byte[len]; int textLen = 0;
                         if (h1 == "M" || h1 == "D" || h1 == "U")
                         {
                             int t1 = h1 == "M" ? 16 : 1;
-                            int y2 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
+                            int start = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + (y2 + i / 2 * t1).ToString());
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                word = GET_WORD(pid, h1 + (start + i / 2 * t1).ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
                         }
                         else
@@ -439,32 +439,32 @@ namespace GARSATEC
                             int t2t = Convert.ToUInt16(ADDR.Substring(ADDR.Length - 1, 1), 8);
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + ((y1t + i) * 10).ToString() + t2t.ToString());
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                word = GET_WORD(pid, h1 + ((y1t + i) * 10).ToString() + t2t.ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
                         }
-                        byte[] b2 = new byte[y1];
-                        Array.Copy(b1, 0, b2, 0, y1);
-                        return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                        byte[] textBytes = new byte[textLen];
+                        Array.Copy(bytes, 0, textBytes, 0, textLen);
+                        return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                     }
                     else if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1)
                     {
                         string h1 = ADDR.Substring(0, 1);
                         if (ADDR.Length == 2) { ADDR = h1 + "0" + ADDR.Substring(1, 1); }
-                        UInt16 w1 = 0;
-                        byte[] b1 = new byte[len]; int y1 = 0;
+                        UInt16 word = 0;
+                        byte[] bytes = new byte[len]; int textLen = 0;
                         if (h1 == "M" || h1 == "D" || h1 == "U")
                         {
                             int t1 = h1 == "M" ? 16 : 1;
-                            int y2 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
+                            int start = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + (y2 + i / 2 * t1).ToString());
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                word = GET_WORD(pid, h1 + (start + i / 2 * t1).ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
                         }
                         else
@@ -473,15 +473,15 @@ namespace GARSATEC
                             int t2t = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 16);
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + ((y1t + i / 2) * 16 + t2t).ToString("X").ToString());
-                                b1[i] = i % 2 == 0 ? (byte)w1 : (byte)(w1 >> 8);
-                                if (b1[i] == 0) { jj = true; }
-                                if (!jj) { y1 = i + 1; }
+                                word = GET_WORD(pid, h1 + ((y1t + i / 2) * 16 + t2t).ToString("X"));
+                                bytes[i] = i % 2 == 0 ? (byte)word : (byte)(word >> 8);
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
                         }
-                        byte[] b2 = new byte[y1];
-                        Array.Copy(b1, 0, b2, 0, y1);
-                        return y1 > 0 ? Encoding.Default.GetString(b2) : "";
+                        byte[] textBytes = new byte[textLen];
+                        Array.Copy(bytes, 0, textBytes, 0, textLen);
+                        return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                     }
                     else if (PControl.PNA[pid].IndexOf("SIEMENS") > -1)
                     {
@@ -489,8 +489,7 @@ namespace GARSATEC
                     }
                     else if (PControl.PNA[pid].IndexOf("OPC") > -1 && PControl.OPCDA[pid] != null)
                     {
-                        string v1 = PControl.OPCDA[pid].GET_VAL(ADDR);
-                        return v1;
+                        return PControl.OPCDA[pid].GET_VAL(ADDR);
                     }
                     else if (PControl.PNA[pid].IndexOf("CIP") > -1 && PControl.ECIP[pid] != null)
                     {
@@ -498,8 +497,7 @@ namespace GARSATEC
                     }
                     else if (PControl.PNA[pid].IndexOf("MQTT") > -1 && PControl.MQTTC[pid] != null)
                     {
-                        string v1 = PControl.MQTTC[pid].GET_VAL(ADDR);
-                        return v1;
+                        return PControl.MQTTC[pid].GET_VAL(ADDR);
                     }
                     return "";
                 }
@@ -515,51 +513,51 @@ namespace GARSATEC
                 if (ADDR.Length < 2) { return ""; }
                 lock (LockGET_S7String)
                 {
-                    bool ff = false;
+                    bool isEnd = false;
                     if (TYPE != "SIEMENS_String")
                     {
                         if (PControl.PNA[pid].IndexOf("MODBUS") > -1)
                         {
                             string h1 = ADDR.Substring(0, 1);
-                            int y1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
-                            UInt16 w1 = 0;
-                            byte[] b1 = new byte[len]; int ll = 0;
+                            int start = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
+                            UInt16 word = 0;
+                            byte[] bytes = new byte[len]; int textLen = 0;
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + (y1 + i / 2 * 2).ToString());
-                                b1[i] = i % 2 == 0 ? (byte)(w1 >> 8) : (byte)w1;
-                                if (b1[i] == 0) { ff = true; }
-                                if (!ff) { ll = i + 1; }
+                                word = GET_WORD(pid, h1 + (start + i / 2 * 2).ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)(word >> 8) : (byte)word;
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
-                            byte[] b2 = new byte[ll];
-                            Array.Copy(b1, 0, b2, 0, ll);
-                            return ll > 0 ? Encoding.Default.GetString(b2) : "";
+                            byte[] textBytes = new byte[textLen];
+                            Array.Copy(bytes, 0, textBytes, 0, textLen);
+                            return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                         }
                         else if (PControl.PNA[pid].IndexOf("_S7") > -1)
                         {
-                            string h1 = ADDR.Substring(0, 1); int y1 = 0;
+                            string h1 = ADDR.Substring(0, 1); int start = 0;
                             if (ADDR.Substring(0, 2) == "DB")
                             {
                                 string[] t1 = ADDR.Split('.');
                                 h1 = t1[0] + ".";
-                                y1 = Convert.ToInt32(t1[1]);
+                                start = Convert.ToInt32(t1[1]);
                             }
                             else
                             {
-                                y1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
+                                start = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
                             }
-                            UInt16 w1 = 0;
-                            byte[] b1 = new byte[len]; int ll = 0;
+                            UInt16 word = 0;
+                            byte[] bytes = new byte[len]; int textLen = 0;
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_BYTE(pid, h1 + (y1 + i).ToString());
-                                b1[i] = (byte)w1;
-                                if (b1[i] == 0) { ff = true; }
-                                if (!ff) { ll = i + 1; }
+                                word = GET_BYTE(pid, h1 + (start + i).ToString());
+                                bytes[i] = (byte)word;
+                                if (bytes[i] == 0) { isEnd = true; }
+                                if (!isEnd) { textLen = i + 1; }
                             }
-                            byte[] b2 = new byte[ll];
-                            Array.Copy(b1, 0, b2, 0, ll);
-                            return ll > 0 ? Encoding.Default.GetString(b2) : "";
+                            byte[] textBytes = new byte[textLen];
+                            Array.Copy(bytes, 0, textBytes, 0, textLen);
+                            return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                         }
                     }
                     else
@@ -567,47 +565,47 @@ namespace GARSATEC
                         if (PControl.PNA[pid].IndexOf("MODBUS") > -1)
                         {
                             string h1 = ADDR.Substring(0, 1);
-                            int y1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
-                            int l1 = GET_BYTE(pid, h1 + (y1 + 1).ToString());
-                            y1 += 2;
-                            UInt16 w1 = 0;
-                            byte[] b1 = new byte[len]; int ll = 0;
+                            int start = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
+                            int charCount = GET_BYTE(pid, h1 + (start + 1).ToString());
+                            start += 2;
+                            UInt16 word = 0;
+                            byte[] bytes = new byte[len]; int textLen = 0;
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_WORD(pid, h1 + (y1 + i / 2 * 2).ToString());
-                                b1[i] = i % 2 == 0 ? (byte)(w1 >> 8) : (byte)w1;
-                                if (ll < l1) { ll = i + 1; }
+                                word = GET_WORD(pid, h1 + (start + i / 2 * 2).ToString());
+                                bytes[i] = i % 2 == 0 ? (byte)(word >> 8) : (byte)word;
+                                if (textLen < charCount) { textLen = i + 1; }
                             }
-                            byte[] b2 = new byte[ll];
-                            Array.Copy(b1, 0, b2, 0, ll);
-                            return ll > 0 ? Encoding.Default.GetString(b2) : "";
+                            byte[] textBytes = new byte[textLen];
+                            Array.Copy(bytes, 0, textBytes, 0, textLen);
+                            return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                         }
                         else if (PControl.PNA[pid].IndexOf("_S7") > -1)
                         {
-                            string h1 = ADDR.Substring(0, 1); int y1 = 0;
+                            string h1 = ADDR.Substring(0, 1); int start = 0;
                             if (ADDR.Substring(0, 2) == "DB")
                             {
                                 string[] t1 = ADDR.Split('.');
                                 h1 = t1[0] + ".";
-                                y1 = Convert.ToInt32(t1[1]);
+                                start = Convert.ToInt32(t1[1]);
                             }
                             else
                             {
-                                y1 = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
+                                start = Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 1));
                             }
-                            int l1 = GET_BYTE(pid, h1 + (y1 + 1).ToString());
-                            y1 += 2;
-                            UInt16 w1 = 0;
-                            byte[] b1 = new byte[len]; int ll = 0;
+                            int charCount = GET_BYTE(pid, h1 + (start + 1).ToString());
+                            start += 2;
+                            UInt16 word = 0;
+                            byte[] bytes = new byte[len]; int textLen = 0;
                             for (int i = 0; i < len; i++)
                             {
-                                w1 = GET_BYTE(pid, h1 + (y1 + i).ToString());
-                                b1[i] = (byte)w1;
-                                if (ll < l1) { ll = i + 1; }
+                                word = GET_BYTE(pid, h1 + (start + i).ToString());
+                                bytes[i] = (byte)word;
+                                if (textLen < charCount) { textLen = i + 1; }
                             }
-                            byte[] b2 = new byte[ll];
-                            Array.Copy(b1, 0, b2, 0, ll);
-                            return ll > 0 ? Encoding.Default.GetString(b2) : "";
+                            byte[] textBytes = new byte[textLen];
+                            Array.Copy(bytes, 0, textBytes, 0, textLen);
+                            return textLen > 0 ? Encoding.Default.GetString(textBytes) : "";
                         }
                     }
                 }
@@ -615,18 +613,18 @@ namespace GARSATEC
             catch (Exception) { new PClass().WErrTxt("GET_SIEMENS_String(" + pid + "," + ADDR + "," + len + "," + TYPE + ")"); }
             return "";
         }
-        public static uint GET_VAL(int i, string ADDR, string TYPE)
+        public static uint GET_VAL(int pid, string ADDR, string TYPE)
         {
             if (ADDR.Length < 2) { return 0; }
             try
             {
                 lock (LockGET_VAL)
                 {
-                    if (TYPE == "Bit") { return GET_BIT(i, ADDR); }
-                    else if (TYPE == "BYTE") { return GET_BYTE(i, ADDR); }
-                    else if (TYPE == "INT16" || TYPE == "UINT16") { return GET_WORD(i, ADDR); }
-                    else if (TYPE == "INT32" || TYPE == "UINT32" || TYPE == "F32") { return GET_DWORD(i, ADDR); }
-                    else { return ((uint)GET_WORD(i, ADDR.Substring(0, 2) + (Convert.ToUInt16(ADDR.Substring(2, ADDR.Length - 2)) + 1).ToString()) << 16) + GET_WORD(i, ADDR); }
+                    if (TYPE == "Bit") { return GET_BIT(pid, ADDR); }
+                    else if (TYPE == "BYTE") { return GET_BYTE(pid, ADDR); }
+                    else if (TYPE == "INT16" || TYPE == "UINT16") { return GET_WORD(pid, ADDR); }
+                    else if (TYPE == "INT32" || TYPE == "UINT32" || TYPE == "F32") { return GET_DWORD(pid, ADDR); }
+                    else { return ((uint)GET_WORD(pid, ADDR.Substring(0, 2) + (Convert.ToUInt16(ADDR.Substring(2, ADDR.Length - 2)) + 1).ToString()) << 16) + GET_WORD(pid, ADDR); }
                 }
             }
             catch (Exception) { new PClass().WErrTxt("GET_VAL"); }
@@ -642,14 +640,14 @@ namespace GARSATEC
                     if (new PClass().ISU(ADDR))
                     {
                         return UInt16.TryParse(ADDR.Substring(1, ADDR.Length - 1), out UInt16 wd)
-                            ? (UInt64)Convert.ToUInt64(GU(pid, wd)) + ((UInt64)Convert.ToUInt64(GU(pid, wd + 1)) << 16)
-                            + ((UInt64)Convert.ToUInt64(GU(pid, wd + 2)) << 32) + ((UInt64)Convert.ToUInt64(GU(pid, wd + 3)) << 48)
+                            ? Convert.ToUInt64(GU(pid, wd)) + (Convert.ToUInt64(GU(pid, wd + 1)) << 16)
+                            + (Convert.ToUInt64(GU(pid, wd + 2)) << 32) + (Convert.ToUInt64(GU(pid, wd + 3)) << 48)
                             : 0;
                     }
                     if (PControl.PNA[pid].IndexOf("PANASONIC") > -1)
                     {
                         uint y1 = Convert.ToUInt32(ADDR.Substring(2, ADDR.Length - 2));
-                        return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR.Substring(0, 2) + (y1 + 2).ToString())) << 32);
+                        return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, ADDR.Substring(0, 2) + (y1 + 2).ToString())) << 32);
                     }
                     else if (new REG().IndexOfs(PControl.PNA[pid], new string[] { "ANY_MODBUS" }))
                     {
@@ -663,7 +661,7 @@ namespace GARSATEC
                         if (int.TryParse(h1 == "W" || h1 == "D" || h1 == "U" ? ADDR.Substring(1, ADDR.Length - 1) : ADDR, out t1))
                         {
                             if (h1 != "W" && h1 != "D" && h1 != "U") { h1 = ""; }
-                            return (UInt64)Convert.ToUInt64(GET_WORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_WORD(pid, h1 + (t1 + 2).ToString())) << 32);
+                            return Convert.ToUInt64(GET_WORD(pid, ADDR)) + (Convert.ToUInt64(GET_WORD(pid, h1 + (t1 + 2).ToString())) << 32);
                         }
                     }
                     else if (PControl.PNA[pid].IndexOf("KEYENCE") > -1)
@@ -703,7 +701,7 @@ namespace GARSATEC
                         }
                         if (R1.Length > 0)
                         {
-                            return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, R1 + (S1 + 2).ToString() + T1)) << 32);
+                            return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, R1 + (S1 + 2).ToString() + T1)) << 32);
                         }
                         else
                         {
@@ -715,7 +713,7 @@ namespace GARSATEC
                         string h1 = ADDR.Substring(0, 1);
                         int t1 = h1 == "M" ? 16 : 1;
                         int y1 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
-                        return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, h1 + (y1 + 2 * t1).ToString())) << 32);
+                        return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, h1 + (y1 + 2 * t1).ToString())) << 32);
                     }
                     else if (PControl.PNA[pid].IndexOf("MITSUBISHI_FX") > -1 || PControl.PNA[pid].IndexOf("DELTA_DVP") > -1)
                     {
@@ -725,13 +723,13 @@ namespace GARSATEC
                         {
                             int t1 = h1 == "M" ? 16 : 1;
                             int y1 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
-                            return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, h1 + (y1 + 2 * t1).ToString())) << 32);
+                            return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, h1 + (y1 + 2 * t1).ToString())) << 32);
                         }
                         else
                         {
                             int t2 = Convert.ToUInt16(ADDR.Substring(ADDR.Length - 1, 1), 8);
                             int y1 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 2));
-                            return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, h1 + (((y1 + 2) * 10) + t2).ToString())) << 32);
+                            return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, h1 + (((y1 + 2) * 10) + t2).ToString())) << 32);
                         }
                     }
                     else if (PControl.PNA[pid].IndexOf("MITSUBISHI_Q") > -1)
@@ -743,13 +741,13 @@ namespace GARSATEC
                         {
                             int t1 = h1 == "M" ? 16 : 1;
                             int y1 = Convert.ToUInt16(ADDR.Substring(1, ADDR.Length - 1));
-                            return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, h1 + (y1 + 2 * t1).ToString())) << 32);
+                            return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, h1 + (y1 + 2 * t1).ToString())) << 32);
                         }
                         else
                         {
                             int y1 = ADDR.Length > 1 ? Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 2), 16) : 0;
                             int t2 = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 16);
-                            return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + ((UInt64)Convert.ToUInt64(GET_DWORD(pid, h1 + (((y1 + 2) * 16) + t2).ToString("X").ToString())) << 32);
+                            return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (Convert.ToUInt64(GET_DWORD(pid, h1 + (((y1 + 2) * 16) + t2).ToString("X"))) << 32);
                         }
                     }
                     else if (PControl.PNA[pid].IndexOf("SIEMENS") > -1)
@@ -757,7 +755,7 @@ namespace GARSATEC
                         if (PControl.PNA[pid].IndexOf("MODBUS") > -1)
                         {
                             UInt32 y1 = Convert.ToUInt32(ADDR.Substring(1, ADDR.Length - 1));
-                            return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR.Substring(0, 1) + (y1 + 4).ToString()));
+                            return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + Convert.ToUInt64(GET_DWORD(pid, ADDR.Substring(0, 1) + (y1 + 4).ToString()));
                         }
                         else if (PControl.PNA[pid].IndexOf("_S7") > -1)
                         {
@@ -769,7 +767,7 @@ namespace GARSATEC
                             else
                             {
                                 UInt32 y1 = Convert.ToUInt32(ADDR.Substring(1, ADDR.Length - 1));
-                                return (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR)) + (UInt64)Convert.ToUInt64(GET_DWORD(pid, ADDR.Substring(0, 1) + (y1 + 4).ToString()));
+                                return Convert.ToUInt64(GET_DWORD(pid, ADDR)) + Convert.ToUInt64(GET_DWORD(pid, ADDR.Substring(0, 1) + (y1 + 4).ToString()));
                             }
                         }
                     }
@@ -965,7 +963,7 @@ namespace GARSATEC
                             int t2 = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 16);
                             for (int i = 0; i < LEN; i++)
                             {
-                                wds[i] = GET_DWORD(pid, h1 + (((y1 + i * 2) * 16) + t2).ToString("X").ToString());
+                                wds[i] = GET_DWORD(pid, h1 + (((y1 + i * 2) * 16) + t2).ToString("X"));
                             }
                             return wds;
                         }
@@ -1172,7 +1170,7 @@ namespace GARSATEC
                             int t2 = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 16);
                             for (int i = 0; i < LEN; i++)
                             {
-                                wds[i] = GET_WORD(pid, h1 + (((y1 + i) * 16) + t2).ToString("X").ToString());
+                                wds[i] = GET_WORD(pid, h1 + (((y1 + i) * 16) + t2).ToString("X"));
                             }
                             return wds;
                         }
@@ -1389,7 +1387,7 @@ namespace GARSATEC
                         {
                             int y1 = ADDR.Length > 1 ? Convert.ToInt32(ADDR.Substring(1, ADDR.Length - 2), 16) : 0;
                             int t2 = Convert.ToInt32(ADDR.Substring(ADDR.Length - 1, 1), 16);
-                            return Convert.ToUInt32(GET_WORD(pid, ADDR)) + (Convert.ToUInt32(GET_WORD(pid, h1 + (((y1 + 1) * 16) + t2).ToString("X").ToString())) << 16);
+                            return Convert.ToUInt32(GET_WORD(pid, ADDR)) + (Convert.ToUInt32(GET_WORD(pid, h1 + (((y1 + 1) * 16) + t2).ToString("X"))) << 16);
                         }
                     }
                     else if (PControl.PNA[pid].IndexOf("SIEMENS") > -1)
@@ -2286,14 +2284,14 @@ namespace GARSATEC
             }
             catch (Exception) { new PClass().WErrTxt("SET_String"); }
         }
-        public static void UR_SET_Wd(int i, string ADDR, ulong VAL, string TYPE)
+        public static void UR_SET_Wd(int pid, string ADDR, ulong VAL, string TYPE)
         {
             try
             {
                 lock (LockUR_SET_Wd)
                 {
-                    if (TYPE == "INT16" || TYPE == "UINT16") { SET_WORD(i, ADDR, (ushort)VAL); return; }
-                    else if (TYPE == "INT32" || TYPE == "UINT32" || TYPE == "F32") { SET_DWORD(i, ADDR, (uint)VAL); return; }
+                    if (TYPE == "INT16" || TYPE == "UINT16") { SET_WORD(pid, ADDR, (ushort)VAL); return; }
+                    else if (TYPE == "INT32" || TYPE == "UINT32" || TYPE == "F32") { SET_DWORD(pid, ADDR, (uint)VAL); return; }
                 }
             }
             catch (Exception) { new PClass().WErrTxt("UR_SET_Wd"); }
