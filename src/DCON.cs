@@ -466,7 +466,6 @@ namespace GARSATEC
                                 UpConfig UC = new UpConfig();
                                 // The dialog is modal, so the UI thread waits until it closes.
                                 UC.ShowDialog();
-                                bool ISUP = UC.ISUP;
                             }
 
                             if (funSTR[i] == "配方选择")
@@ -649,7 +648,6 @@ namespace GARSATEC
                 {
                     if (ADDR.Substring(0, 1) == "U")
                     {
-                        string[] tmp = ADDR.Substring(1, ADDR.Length - 1).Split('.');
                         if (MOD == "瞬动")
                         {
                             // Both writes happen in this one call, with no delay between them.
